@@ -1,0 +1,18 @@
+using Newtonsoft.Json;
+
+namespace SellaLor.Model.User
+{
+    /// <summary>
+    /// The mode of server authentication.
+    /// </summary>
+     public enum ServerAuthentication
+    {
+        /// <summary>
+        /// Lowercase names match the strings used by the service; renaming changes serialized
+        /// values.
+        /// </summary>
+        password = 0,
+        pingsso,
+        saml2
+    }
+}
