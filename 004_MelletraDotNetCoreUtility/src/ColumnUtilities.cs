@@ -1,6 +1,6 @@
 using DevExpress.XtraEditors;
 using SellaLor.Model.Data;
-using SellaLor.Model.Data.Schema;
+using static SellaLor.Model.Data.Schema;
 using SellaLor.Utils;
 using System.Collections.Generic;
 
@@ -33,9 +33,9 @@ namespace Melletra.DotNetCore.Utility
             {
                 return null;
             }
-            // Unknown types are left bare, so "Id" with DataType.Unknown stays "Id" and later
+            // Unknown types are left bare, so "Id" with DataType.NONE stays "Id" and later
             // parses back with no type.
-            if (dataType != DataType.Unknown)
+            if (dataType != DataType.NONE)
             {
                 columnName = $"{columnName} ({dataType})";
             }
@@ -98,14 +98,14 @@ namespace Melletra.DotNetCore.Utility
         }
 
         /// <summary>
-        /// Returns the text between the first "(" and the last ")", e.g. "Revenue (Double)" gives
+        /// Returns the text between the last "(" and the last ")", e.g. "Revenue (Double)" gives
         /// "Double". It returns null when there is no such pair or when "(" opens the string.
         /// </summary>
         public static string GetColumnType(string columnName)
         {
             if (!string.IsNullOrEmpty(columnName) && columnName.Contains("(") && columnName.Contains(")"))
             {
-                int firstIndex = columnName.IndexOf("(");
+                int firstIndex = columnName.LastIndexOf("(");
                 if (firstIndex > 0)
                 {
                     int lastIndex = columnName.LastIndexOf(")");
@@ -187,21 +187,19 @@ namespace Melletra.DotNetCore.Utility
             if (_aggregateMethods == null || _aggregateMethods.Count <= 0)
             {
                 _aggregateMethods = new List<string>(5);
-                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.Count.ToString());
-                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.CountDistinct.ToString());
-                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.Sum.ToString());
-                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.Average.ToString());
-                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.YearToDate.ToString());
+                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.COUNT.ToString());
+                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.SUM.ToString());
+                _aggregateMethods.Add(SellaLor.Utils.DataQueryBuilder.AggregateType.AVG.ToString());
             }
             if (_columnTypes == null || _columnTypes.Count <= 0)
             {
                 _columnTypes = new List<string>(6);
-                _columnTypes.Add(DataType.String.ToString());
-                _columnTypes.Add(DataType.Long.ToString());
-                _columnTypes.Add(DataType.Double.ToString());
-                _columnTypes.Add(DataType.Decimal.ToString());
-                _columnTypes.Add(DataType.DateTime.ToString());
-                _columnTypes.Add(DataType.Date.ToString());
+                _columnTypes.Add(DataType.STRING.ToString());
+                _columnTypes.Add(DataType.LONG.ToString());
+                _columnTypes.Add(DataType.DOUBLE.ToString());
+                _columnTypes.Add(DataType.DECIMAL.ToString());
+                _columnTypes.Add(DataType.DATETIME.ToString());
+                _columnTypes.Add(DataType.DATE.ToString());
             }
         }
     }

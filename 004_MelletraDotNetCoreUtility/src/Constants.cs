@@ -38,8 +38,14 @@ namespace Melletra.DotNetCore.Utility
             Excel,
             Word,
             PowerPoint,
-            ExcelAdmin,
-            AllProducts
+            Admin,
+            AllProducts,
+            None,
+            SellaLor,
+            Domopedia,
+            Workbench,
+            Writer,
+            MelletraSdk
         }
         public enum WhereFilterType
         {

@@ -1,5 +1,5 @@
 using SellaLor.Utils;
-using SellaLor.Utils.AesCryptography;
+using static SellaLor.Utils.AesCryptography;
 using System.Security.Cryptography;
 
 namespace Melletra.DotNetCore.Utility

@@ -161,6 +161,7 @@ namespace Melletra.DotNetCore.Utility
             }
             catch (Exception ex)
             {
+                throw;
             }
             return outputLines;
         }

@@ -15,5 +15,6 @@ namespace SellaLor
         Auto,
         Manual,
         System,
+        Socks,
     }
 }

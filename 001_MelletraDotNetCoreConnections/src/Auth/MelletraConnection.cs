@@ -4,7 +4,7 @@ using System.Linq;
 using SellaLor;
 using Melletra.DotNetCore.Connections.Helpers;
 using Melletra.DotNetCore.Utility;
-using Melletra.DotNetCore.Utility.Constants;
+using static Melletra.DotNetCore.Utility.Constants;
 
 namespace Melletra.DotNetCore.Connections.Auth
 {

@@ -31,8 +31,8 @@ namespace Melletra.DotNetCore.Connections.Auth
 
         public IMelletraAuth CreateAuth(MelletraConnection connection, AccountHelper.ConnectionType connectionType)
         {
-            // None means the type is taken from the connection's own settings.
-            if (connectionType == AccountHelper.ConnectionType.None)
+            // Auto means the type is taken from the connection's own settings.
+            if (connectionType == AccountHelper.ConnectionType.Auto)
             {
                 connectionType = DetermineConnectionType(connection);
             }
@@ -52,7 +52,7 @@ namespace Melletra.DotNetCore.Connections.Auth
                     .Case(AccountHelper.ConnectionType.ForceUsernameAndPassword,
                         () => new MelletraUsernameAuth(connection.Username, connection.Password))
                     .Case(AccountHelper.ConnectionType.ForceSSO, () => new MelletraSessionAuth(connection.LastSessionToken))
-                    .Case(c => true, null)
+                    .Case(c => true, (object)null)
                     .Match<IMelletraAuth>();
         }
 

@@ -749,10 +749,7 @@ namespace Melletra.DotNetCore.Connections.Client
                     //ensure auth may have replaced the user or client. Don't want to use
                     //an unusable object
 
-                    if (!ShouldRetry)
-                    {
-                        user = null;
-                    }
+                    user = ShouldRetry ? await EnsureAuthenticated(token, false) : null;
                 }
             }
             finally

@@ -2,7 +2,7 @@ using SellaLor.Model.User;
 using Melletra.DotNetCore.Connections.Account;
 using Melletra.DotNetCore.Connections.Auth;
 using Melletra.DotNetCore.Connections.Client;
-using Melletra.DotNetCore.Utility.Constants;
+using static Melletra.DotNetCore.Utility.Constants;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,7 +54,7 @@ namespace Melletra.DotNetCore.Connections.Helpers
         /// Returns a list of MelletraConnections associated with this account.
         /// </summary>
         /// <returns></returns>
-        public async Task<MelletraConnectionCollection> GetConnections(Product product, CancellationToken token, bool forceRefresh = false)
+        public async Task<MelletraConnectionCollection> GetConnections(Product product, CancellationToken token = default, bool forceRefresh = false)
         {            
             var toReturn = new MelletraConnectionCollection();
             try
@@ -171,6 +171,15 @@ namespace Melletra.DotNetCore.Connections.Helpers
             /// Force Melletra OAuth
             /// </summary>
             ForceOAuth = 4,
+            /// <summary>
+            /// Names the UI uses for the same kinds: the connection's own credentials, a rejected
+            /// password (re-authorise), an SSO session, an API key, and no usable credentials.
+            /// </summary>
+            User = Auto,
+            Reauthenticate = ForceUsernameAndPassword,
+            SSO = ForceSSO,
+            Main = ForceApiKey,
+            AddConnection = 5,
         }
 
         /// <summary>
@@ -515,13 +524,11 @@ namespace Melletra.DotNetCore.Connections.Helpers
                             System.Threading.Thread.Sleep(500);
                             if (token.IsCancellationRequested)
                                 return null;
-                            // Each pass reloads the saved profile for this domain; if it matches
-                            // one already tried the loop skips it and only sleeps and checks the
-                            // token again, so it keeps going until a different profile
-                            // authenticates or cancellation is requested.
+                            // Each pass reloads the saved profile for this domain; when there is
+                            // none, or it matches one already tried, validation fails with null.
                             var newConn = MelletraAccount.Load(connection.Domain);
-                            if (attempts.ContainsKey(newConn))
-                                continue;
+                            if (newConn == null || attempts.ContainsKey(newConn))
+                                return null;
 
                             using (var client = await GetMelletraClient(newConn))
                             {

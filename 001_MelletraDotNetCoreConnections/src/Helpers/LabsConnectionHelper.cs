@@ -189,7 +189,7 @@ namespace Melletra.DotNetCore.Connections.Helpers
             toReturn.Server = proxy.Server;
             switch (proxy.Type)
             {
-                case SellaLor.ProxyType.Http:
+                case SellaLor.ProxyType.Manual:
                     toReturn.Type = LabsClientProxy.ProxyType.Http;
                     break;
                 case SellaLor.ProxyType.Socks:
@@ -198,7 +198,7 @@ namespace Melletra.DotNetCore.Connections.Helpers
                 case SellaLor.ProxyType.None:
                     toReturn.Type = LabsClientProxy.ProxyType.None;
                     break;
-                case SellaLor.ProxyType.Default:
+                case SellaLor.ProxyType.System:
                     toReturn.Type = LabsClientProxy.ProxyType.Default;
                     break;
             }
@@ -219,7 +219,7 @@ namespace Melletra.DotNetCore.Connections.Helpers
             switch (proxy.Type)
             {
                 case LabsClientProxy.ProxyType.Http:
-                    toReturn.Type = SellaLor.ProxyType.Http;
+                    toReturn.Type = SellaLor.ProxyType.Manual;
                     break;
                 case LabsClientProxy.ProxyType.Socks:
                     toReturn.Type = SellaLor.ProxyType.Socks;
@@ -228,7 +228,7 @@ namespace Melletra.DotNetCore.Connections.Helpers
                     toReturn.Type = SellaLor.ProxyType.None;
                     break;
                 case LabsClientProxy.ProxyType.Default:
-                    toReturn.Type = SellaLor.ProxyType.Default;
+                    toReturn.Type = SellaLor.ProxyType.System;
                     break;
             }
             toReturn.Username = proxy.Username;

@@ -102,10 +102,10 @@ namespace Melletra.DotNetCore.Connections.Settings
         WordCardTypesAllowed,
 
         [Setting(typeof(Boolean), Section = "Settings", DefaultValue = false)]
-        SylaTraCommandsEnabled,
+        ExecuteMacros,
 
         [Setting(typeof(Boolean), Section = "Settings", DefaultValue = false)]
-        SylaTraMigrationEnabled,
+        EnableMigration,
 
         [Setting(typeof(String), Section = "Settings", DefaultValue = "")]
         WordPanelState,

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using SellaLor.Model;
 using SellaLor.Model.Auth;
 using SellaLor.Model.Auth.Request;
-using SellaLor.Model.Personas;
 using SellaLor.Model.PublicationGroups;
 using Newtonsoft.Json;
 
@@ -84,7 +83,7 @@ namespace SellaLor.Manager
 
             // The delete is sent as a GET. The result type is only a placeholder, and the returned
             // value is discarded.
-            await _client.GetAsync<Task>(
+            await _client.GetAsync<object>(
                 cancelToken,
                 string.Format("/api/content/v1/saasaas/admin/deleteSpec?id={0}", publicationGroupId));
         }

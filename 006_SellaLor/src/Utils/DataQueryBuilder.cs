@@ -104,15 +104,17 @@ namespace SellaLor.Utils
 
             // With exactly one condition, that expression becomes the Where clause as it is, and
             // its AND/OR type is never read.
-            if(whereExpressions.Count==1)
+            if(expressionCollection.Count==1)
             {
-                return whereExpressions[0].Expression;
+                return expressionCollection[0].Expression;
             }
             // The placeholder becomes the root of the chain. Its AND type is replaced inside the
             // loop as soon as there are two or more conditions.
             var dummy = new ExpressionContainer { Expression = new DataQueryRequest.Expression(), Type = WhereExpresstionType.AND};
             // After this insert the list holds the placeholder at index 0 and the caller's
             // conditions from index 1. The loop indices below rely on that shift by one.
+            // The placeholder goes into a copy, so the builder's own list stays as added.
+            expressionCollection = new List<ExpressionContainer>(expressionCollection);
             expressionCollection.Insert(0, dummy);
             //now have 0, 1, ... , count of query objects (dummy at 0)
             var currentExpression = expressionCollection[0].Expression;
@@ -120,7 +122,7 @@ namespace SellaLor.Utils
             // This builds a right-nested chain in which each node's operator comes from the type
             // of the condition on its left. For conditions a(OR), b(AND), c: root = OR{ a, AND{ b,
             // c } }. The type given with the last condition is never used.
-            for(var i=1; i<whereExpressions.Count;i++)
+            for(var i=1; i<expressionCollection.Count;i++)
             {
                 currentExpression.ExpressionType = expressionCollection[i].Type.ToString();
                 currentExpression.LeftExpression = expressionCollection[i].Expression;
@@ -137,7 +139,7 @@ namespace SellaLor.Utils
                 currentExpression = currentExpression.RightExpression;
             }
             //the top type is a dummy
-            return whereExpressions[0].Expression;
+            return expressionCollection[0].Expression;
         }
 
         /// <summary>

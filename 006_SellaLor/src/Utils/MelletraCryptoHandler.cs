@@ -169,6 +169,7 @@ namespace SellaLor.Utils
                         break;
 
                     case MelletraEncryptionMethods.DpApi:
+                    case MelletraEncryptionMethods.EncryptWithNonStaticKeyForNonAdmin:
                         crypto = new DpApiCryptography(ProtectionScope);
                         break;
 
@@ -211,7 +212,8 @@ namespace SellaLor.Utils
             DpApi,
             Rsa,
             Rsa_DpApi,
-            Aes
+            Aes,
+            EncryptWithNonStaticKeyForNonAdmin
         }
     }
 }

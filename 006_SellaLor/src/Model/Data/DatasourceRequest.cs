@@ -29,7 +29,7 @@ namespace SellaLor.Model.Data
         public string Description { get; set; }
 
         [JsonProperty(PropertyName = "schema")]
-        public Model.Schema  Schema { get; set; }
+        public Schema  Schema { get; set; }
     }
 
 }

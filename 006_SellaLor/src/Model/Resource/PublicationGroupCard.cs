@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using SellaLor.Model.Workspace;
 using SellaLor.Utils;
 
 namespace SellaLor.Model.Resource

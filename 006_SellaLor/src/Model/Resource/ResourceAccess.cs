@@ -15,13 +15,13 @@ namespace SellaLor.Model.Resource
         /// Users with access
         /// </summary>
         [JsonProperty(PropertyName = "users", NullValueHandling = NullValueHandling.Ignore)]
-        public List<User> Users { get; set; }
+        public List<User.User> Users { get; set; }
 
         /// <summary>
         /// Groups with access
         /// </summary>
         [JsonProperty(PropertyName = "groups", NullValueHandling = NullValueHandling.Ignore)]
-        public List<Group> Groups { get; set; }
+        public List<Group.Group> Groups { get; set; }
 
         /// <summary>
         /// Resource for these users and groups

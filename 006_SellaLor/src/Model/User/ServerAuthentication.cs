@@ -13,6 +13,13 @@ namespace SellaLor.Model.User
         /// </summary>
         password = 0,
         pingsso,
-        saml2
+        saml2,
+
+        /// <summary>
+        /// Names the connection dialogs use for the same modes.
+        /// </summary>
+        Dsso = password,
+        Sso = pingsso,
+        Saml = saml2
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SellaLor.Json;
 using Newtonsoft.Json;
 
 namespace SellaLor.Model.Resource.Request

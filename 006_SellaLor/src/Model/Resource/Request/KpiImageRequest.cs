@@ -1,4 +1,3 @@
-using SellaLor.Json;
 using Newtonsoft.Json;
 
 namespace SellaLor.Model.Resource.Request
