@@ -9,7 +9,7 @@ using Melletra.DotNetCore.Connections.Client;
 using Melletra.DotNetCore.Connections.Helpers;
 using Melletra.DotNetCore.Rendering.Utility.Cache;
 using Melletra.DotNetCore.Utility;
-using Melletra.DotNetCore.Utility.Constants;
+using static Melletra.DotNetCore.Utility.Constants;
 using SellaLor;
 using SellaLor.Auth;
 using SellaLor.Model.User;
@@ -202,8 +202,8 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
             {
                 // The first matching case wins. A client that is already unauthenticated stays
                 // unauthenticated, whatever connection type it has.
-                client.Authentication = await MatchCase.For<AccountHelper.ConnectionType>(ClientManager._authProvider.DetermineConnectionType(client.Connection)).Case(t => client.Authentication.GetType().Equals(typeof(MelletraUnauthenticatedAuth)), () => Task.Run(() => new MelletraUnauthenticatedAuth()))
-                                        .Case(t => t == AccountHelper.ConnectionType.Reauthenticate, () => Task.Run<IMelletraAuth>(() =>
+                client.Authentication = await MatchCase.For<AccountHelper.ConnectionType>(ClientManager._authProvider.DetermineConnectionType(client.Connection)).Case(t => client.Authentication.GetType().Equals(typeof(MelletraUnauthenticatedAuth)), () => Task.Run<IMelletraAuth>(() => new MelletraUnauthenticatedAuth()))
+                                        .Case(t => t == AccountHelper.ConnectionType.ForceUsernameAndPassword, () => Task.Run<IMelletraAuth>(() =>
                                         {
                                             // Retry is assumed up front. It is then lowered only
                                             // if the reauthorize dialog reports failure.
@@ -218,12 +218,12 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
 
                                             return client.Authentication;
                                         }))
-                                        .Case(AccountHelper.ConnectionType.SSO, () =>
+                                        .Case(AccountHelper.ConnectionType.ForceSSO, () =>
                                         {
                                             client.ShouldRetry = true;
                                             return ClientManager.CreateSSOConnection(parent, client.Connection);
                                         })
-                                        .Case(t => t == AccountHelper.ConnectionType.AddConnection, () => Task.Run<IMelletraAuth>(() =>
+                                        .Case(t => t == AccountHelper.ConnectionType.ForceApiKey && string.IsNullOrEmpty(client.Connection.ApiKey), () => Task.Run<IMelletraAuth>(() =>
                                         {
                                             client.ShouldRetry = true;
                                             using (var wizard = new NewConnectionWizard(product, client.Connection))
@@ -235,7 +235,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                                             // client.Connection.
                                             return client.Authentication;
                                         }))
-                                        .Case(t => t == AccountHelper.ConnectionType.Main, () => Task.Run<IMelletraAuth>(() =>
+                                        .Case(t => t == AccountHelper.ConnectionType.ForceApiKey, () => Task.Run<IMelletraAuth>(() =>
                                         {
                                             // Temp clients have DisplayAuthWarnings off, so
                                             // background requests fail silently instead of
@@ -247,7 +247,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
 
                                             return client.Authentication;
                                         }))
-                                        .Case(t => true, () => Task.Run(() => new MelletraUnauthenticatedAuth())).Match<Task<IMelletraAuth>>();
+                                        .Case(t => true, () => Task.Run<IMelletraAuth>(() => new MelletraUnauthenticatedAuth())).Match<Task<IMelletraAuth>>();
             };
         }
 

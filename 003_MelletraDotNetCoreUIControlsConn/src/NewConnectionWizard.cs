@@ -558,7 +558,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 TokenErrorControlItem.Visibility = DevExpress.XtraLayout.Utils.LayoutVisibility.Never;
                 // GetCurrentUserAsync acts as the token check: any exception marks the token
                 // invalid and keeps Next disabled.
-                await apiTokenClient.Users.GetCurrentUserAsync();
+                _connection.UserRole = (await apiTokenClient.Users.GetCurrentUserAsync()).Role?.ToLower();
                 tokenErrorLabel.ForeColor = Color.Green;
                 tokenErrorLabel.Text = @"Your Access Token is valid.  Please click ""Next >"".";
                 TokenErrorControlItem.Visibility = DevExpress.XtraLayout.Utils.LayoutVisibility.Always;
@@ -634,8 +634,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 _connection.Username = tokenUsernameBox.Text.Trim();
                 _connection.Password = tokenPasswordBox.Text.Trim();
 
-                // A token is requested only when no key came from the access token page. If an
-                // ApiKey is already present, the else branch clears it to null.
+                // A token is requested only when no key came from the access token page.
                 if (string.IsNullOrEmpty(_connection.ApiKey) && string.IsNullOrEmpty(errorMessage))
                 {
                     // save username and password to the new connection
@@ -656,15 +655,10 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                         //ignore issues with not being able to create an api key
                     }
                 }
-                else
-                {
-                    _connection.ApiKey = null;
-                }
 
-                // _user is set only by the password or two-factor login paths. If the wizard
-                // reaches here without either, this dereference throws, and the outer catch
-                // reports "Failed to create account".
-                _connection.UserRole = _user.Role.ToLower();
+                // _user is set only by the password or two-factor login paths; on the access
+                // token path the role was read when the token was checked.
+                _connection.UserRole = _user?.Role.ToLower() ?? _connection.UserRole;
                 MelletraAccount.Save(_connection);
                 // The account is saved before it is made the default, so the default always refers
                 // to a stored connection.
@@ -686,12 +680,12 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 // saved and Successful is true.
                 try
                 {
-                    var melletraClient = await AccountHelper.GetConnectionHelper().GetMelletraClient(_connection, AccountHelper.ConnectionType.User);
+                    var melletraClient = await AccountHelper.GetConnectionHelper().GetMelletraClient(_connection, AccountHelper.ConnectionType.ForceUsernameAndPassword);
                         var connectionLog = new ConnectionLog();
                         connectionLog.AddMelletraConnectionSettings(_connection);
                         connectionLog.Action = ConnectionLog.ActionType.Create;
 
-                    await RemoteLogger.SendRemoteLog(RemoteLogger.ProcessIds.Connections, AgentLog.LogLevel.INFO, connectionLog, melletraClient);
+                    await RemoteLogger.SendRemoteLog(RemoteLogger.ProcessIds.Connections, AgentLog.LogLevel.Info, connectionLog, melletraClient);
 
                 }
                 catch (Exception)
@@ -748,7 +742,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 _detectedProxy = GetProxy();
                 if (_detectedProxy != null)
                 {
-                    if (_connection.ClientProxy == null || _connection.ClientProxy.Type == ProxyType.NONE)
+                    if (_connection.ClientProxy == null || _connection.ClientProxy.Type == ProxyType.None)
                     {
                         wizardControl.SelectedPage = serverWizardPage;
                         labelControlError.Text = "It appears your network has a proxy server.  Please click \"Configure Proxy Settings...\" and configure your proxy settings.";
@@ -825,6 +819,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                         // A rejected role deletes the connection that CreateSSOConnection
                         // produced, so no unusable account remains.
                         AccountHelper.GetConnectionHelper().DeleteConnection(_connection);
+                        Successful = false;
 
                         string message = $"This account is a {user.Role} user and cannot use the {_product} add-in.";
                         completionWizardPage.Text = "Failed to create account";
@@ -834,6 +829,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 }
                 catch (Exception ex)
                 {
+                    Successful = false;
                     completionWizardPage.Text = "Failed to create account";
                     completeReasonLabel.Text = ex.Message;
                     wizardControl.SelectedPage = completionWizardPage;
@@ -868,7 +864,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                         {
                             proxy = new ClientProxy
                             {
-                                Type = ProxyType.HTTP,
+                                Type = ProxyType.Manual,
                                 Server = uriProxy.Host,
                                 Port = uriProxy.Port
                             };

@@ -60,6 +60,8 @@ namespace DevExpress.XtraGrid
         {
             Controls.Add(Grid);
             Grid.Paint += (s, e) => (_mainView as GridView)?.PaintEmpty(e.Graphics);
+            Grid.DataBindingComplete += (s, e) => FitRows();
+            Grid.ColumnWidthChanged += (s, e) => FitRows();
         }
 
         public RepositoryItemCollection RepositoryItems { get; } = new RepositoryItemCollection();
@@ -79,6 +81,11 @@ namespace DevExpress.XtraGrid
 
         public void BeginInit() { }
         public void EndInit() => Bind();
+
+        private void FitRows()
+        {
+            if (_mainView is GridView view) GridViewInfo.FitRows(view, Grid);
+        }
 
         private void Bind()
         {
@@ -260,7 +267,6 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
             grid.AllowUserToDeleteRows = !readOnly && view.OptionsBehavior.AllowDeleteRows != DefaultBoolean.False;
             grid.AllowUserToResizeRows = view.OptionsCustomization.AllowRowSizing;
             grid.RowHeadersVisible = view.OptionsView.ShowIndicator;
-            grid.AutoSizeRowsMode = view.OptionsView.RowAutoHeight ? DataGridViewAutoSizeRowsMode.AllCells : DataGridViewAutoSizeRowsMode.None;
             if (view.OptionsView.EnableAppearanceEvenRow)
                 grid.AlternatingRowsDefaultCellStyle.BackColor = Color.FromArgb(245, 245, 245);
             if (!view.OptionsSelection.EnableAppearanceFocusedRow && !view.OptionsSelection.EnableAppearanceFocusedCell)
@@ -286,6 +292,25 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
                 if (column.AppearanceCell.Font != null)
                     gridColumn.DefaultCellStyle.Font = column.AppearanceCell.Font;
                 grid.Columns.Add(gridColumn);
+            }
+        }
+
+        /// <summary>With RowAutoHeight, each row grows to the wrapped text of its cells.</summary>
+        public static void FitRows(GridView view, DataGridView grid)
+        {
+            if (!view.OptionsView.RowAutoHeight) return;
+            foreach (DataGridViewRow row in grid.Rows)
+            {
+                int height = grid.RowTemplate.Height;
+                foreach (DataGridViewCell cell in row.Cells)
+                {
+                    var style = cell.OwningColumn.DefaultCellStyle;
+                    if (style.WrapMode != DataGridViewTriState.True) continue;
+                    var text = Convert.ToString(cell.Value);
+                    var size = TextRenderer.MeasureText(text, style.Font ?? grid.Font, new Size(Math.Max(1, cell.OwningColumn.Width - 6), int.MaxValue), TextFormatFlags.WordBreak);
+                    height = Math.Max(height, size.Height + 6);
+                }
+                row.Height = height;
             }
         }
     }

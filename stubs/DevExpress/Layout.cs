@@ -6,6 +6,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraEditors;
@@ -108,19 +109,33 @@ namespace DevExpress.XtraLayout
             if (Caption != null) Caption.Visible = IsVisible;
         }
 
-        /// <summary>Puts a label with the item's text to the left of (or above) its control.</summary>
-        internal void CreateCaption(int groupDistance)
+        /// <summary>
+        /// Makes the label of the item's text; returns how much wider than the designed text width
+        /// it is (the caption column then grows and the control moves right by that much).
+        /// </summary>
+        internal int CreateCaption()
         {
-            if (Caption != null || _control == null || !TextVisible || string.IsNullOrEmpty(Text)) return;
-            int distance = TextToControlDistance >= 0 ? TextToControlDistance : groupDistance;
+            if (Caption != null || _control == null || !TextVisible || string.IsNullOrEmpty(Text)) return 0;
             Caption = new Label { Text = Text, AutoSize = true, BackColor = Color.Transparent };
             if (AppearanceItemCaption.Font != null) Caption.Font = AppearanceItemCaption.Font;
-            var size = new Size(Math.Max(TextSize.Width, Caption.PreferredWidth), Math.Max(TextSize.Height, Caption.PreferredHeight));
-            Caption.Location = TextLocation == Locations.Top
-                ? new Point(_control.Left, _control.Top - size.Height - distance)
-                : new Point(_control.Left - size.Width - distance, _control.Top + (_control.Height - size.Height) / 2);
             _control.Parent?.Controls.Add(Caption);
             Caption.Visible = IsVisible;
+            return TextLocation == Locations.Top ? 0 : Math.Max(0, Caption.PreferredWidth - TextSize.Width);
+        }
+
+        /// <summary>Puts the caption to the left of (or above) the control.</summary>
+        internal void PlaceCaption(int groupDistance, int shift)
+        {
+            if (Caption == null) return;
+            int distance = TextToControlDistance >= 0 ? TextToControlDistance : groupDistance;
+            int height = Math.Max(TextSize.Height, Caption.PreferredHeight);
+            if (TextLocation == Locations.Top)
+            {
+                Caption.Location = new Point(_control.Left, _control.Top - height - distance);
+                return;
+            }
+            _control.SetBounds(_control.Left + shift, _control.Top, _control.Width - shift, _control.Height);
+            Caption.Location = new Point(_control.Left - TextSize.Width - shift - distance, _control.Top + (_control.Height - height) / 2);
         }
     }
 
@@ -159,13 +174,17 @@ namespace DevExpress.XtraLayout
             foreach (var item in Items) item.OnVisibilityChanged();
         }
 
+        /// <summary>Captions of one group share a column as wide as the widest of them.</summary>
         internal void CreateCaptions(int distance)
         {
+            int shift = 0;
             foreach (var item in Items)
             {
                 if (item is LayoutControlGroup group) group.CreateCaptions(group.OptionsItemText.TextToControlDistance);
-                else if (item is LayoutControlItem controlItem) controlItem.CreateCaption(distance);
+                else if (item is LayoutControlItem controlItem) shift = Math.Max(shift, controlItem.CreateCaption());
             }
+            foreach (var item in Items.OfType<LayoutControlItem>())
+                item.PlaceCaption(distance, shift);
         }
     }
 
