@@ -1,0 +1,457 @@
+// Stand-in for the Melletra BI web service (one instance per process), so the add-in's jobs run
+// here: an HTTPS server on 127.0.0.1 serving only the endpoints the SDK (006_SellaLor) calls for
+// those jobs, over the in-memory state of Store.cs, loaded from a seed JSON file.
+// Args: --port N (repeatable) --seed FILE --cert PEM --key PEM
+using System.Net;
+using System.Security.Cryptography.X509Certificates;
+using System.Text.Json.Nodes;
+using MelletraServer;
+using static MelletraServer.Store;
+
+var ports = new List<int>();
+string seed = null, certFile = null, keyFile = null;
+for (var i = 0; i + 1 < args.Length; i += 2)
+{
+    switch (args[i])
+    {
+        case "--port": ports.Add(int.Parse(args[i + 1])); break;
+        case "--seed": seed = args[i + 1]; break;
+        case "--cert": certFile = args[i + 1]; break;
+        case "--key": keyFile = args[i + 1]; break;
+    }
+}
+
+var store = new Store(seed);
+var cert = X509Certificate2.CreateFromPemFile(certFile, keyFile);
+var builder = WebApplication.CreateBuilder();
+builder.Logging.SetMinimumLevel(LogLevel.Warning);
+builder.WebHost.ConfigureKestrel(k =>
+{
+    foreach (var port in ports) k.Listen(IPAddress.Loopback, port, l => l.UseHttps(cert));
+});
+var app = builder.Build();
+var gate = new SemaphoreSlim(1);
+string[] open = { "/api/identity/v1/authentication/method", "/api/domoweb/auth/login", "/api/content/v2/authentication", "/labs/officeaddin/" };
+
+// One request at a time over the store; every path but the open ones needs a valid sid or token.
+app.Use(async (ctx, next) =>
+{
+    await gate.WaitAsync();
+    try
+    {
+        var path = ctx.Request.Path.Value ?? "";
+        if (!open.Any(o => path.StartsWith(o, StringComparison.OrdinalIgnoreCase)))
+        {
+            long? userId = null;
+            foreach (var v in Values(ctx, "X-MELLETRA-Authentication"))
+                if (store.Sessions.TryGetValue(v, out var id)) userId = id;
+            foreach (var v in Values(ctx, "X-MELLETRA-Developer-Token").Concat(Values(ctx, "Authorization").Select(a => a.Replace("Bearer ", ""))))
+                userId = store.TokenOwner(v) ?? userId;
+            if (userId == null || store.User(userId.Value) == null) { ctx.Response.StatusCode = 401; return; }
+            ctx.Items["user"] = store.User(userId.Value);
+        }
+        await next(ctx);
+    }
+    finally { gate.Release(); }
+});
+
+static IEnumerable<string> Values(HttpContext ctx, string header) =>
+    ctx.Request.Headers[header].SelectMany(v => (v ?? "").Split(',')).Select(v => v.Trim()).Where(v => v.Length > 0);
+var relaxed = new System.Text.Json.JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+IResult Json(JsonNode n) => Results.Content(n?.ToJsonString(relaxed) ?? "null", "application/json");
+static IResult Error(int status, string message) => Results.Json(new
+{
+    status, statusReason = Microsoft.AspNetCore.WebUtilities.ReasonPhrases.GetReasonPhrase(status), message, toe = Guid.NewGuid().ToString("N")[..12].ToUpper(),
+}, statusCode: status);
+static async Task<JsonNode> Body(HttpRequest r)
+{
+    var text = await new StreamReader(r.Body).ReadToEndAsync();
+    return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text);
+}
+JsonObject Me(HttpContext ctx) => (JsonObject)ctx.Items["user"];
+static string Q(HttpRequest r, params string[] names) =>
+    names.Select(n => r.Query[n].FirstOrDefault()).FirstOrDefault(v => !string.IsNullOrEmpty(v));
+static JsonArray Page(IEnumerable<JsonNode> items, HttpRequest r, string skipName = "offset")
+{
+    var all = items.ToList();
+    var skip = int.TryParse(Q(r, skipName, "offset"), out var s) ? s : 0;
+    var limit = int.TryParse(Q(r, "limit"), out var l) && l >= 0 ? l : all.Count;
+    return new JsonArray(all.Skip(skip).Take(limit).ToArray());
+}
+
+// ---- version feed (served for the fixed .example host the start script maps here) ---------
+app.MapGet("/labs/officeaddin/admin/currentversion.html", () => Results.Text((S(store.Seed, "currentVersion") ?? "1.0.0.0") + "\n", "text/html"));
+
+// ---- authentication -----------------------------------------------------------------------
+app.MapGet("/api/identity/v1/authentication/method", () => Json(new JsonObject { ["type"] = "password" }));
+app.MapPost("/api/content/v2/authentication", () => Json(new JsonObject { ["success"] = false }));
+app.MapPost("/api/domoweb/auth/login", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    var password = S(b, "password");
+    if (b?["base64"]?.GetValue<bool>() == true && password != null)
+        password = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(password));
+    var u = store.UserByEmail(S(b, "username"));
+    if (u == null || S(u, "password") == null || S(u, "password") != password) return Error(401, "Invalid username or password");
+    var sid = Guid.NewGuid().ToString("N");
+    store.Sessions[sid] = L(u["id"]);
+    return Json(new JsonObject
+    {
+        ["user"] = new JsonObject { ["USER_ID"] = L(u["id"]), ["USER_NAME"] = S(u, "emailAddress"), ["USER_FULLNAME"] = S(u, "displayName"), ["USER_ROLE"] = S(u, "role") },
+        ["sid"] = sid, ["customerHash"] = S(store.Seed, "customer"), ["isCustomerWhitelabeled"] = false, ["systemUser"] = false,
+    });
+});
+app.MapGet("/api/authorization/v1/authorities/me", (HttpContext c) => Json(store.Role(Me(c)["role"])?["authorities"]?.DeepClone() ?? new JsonArray()));
+app.MapPost("/api/data/v1/accesstokens", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    var owner = store.User(L(b?["ownerId"]));
+    if (owner == null) return Error(400, "Unknown owner");
+    var token = store.NewToken(L(owner["id"]));
+    return Json(new JsonObject
+    {
+        ["id"] = store.NextId(), ["name"] = S(b, "name"), ["ownerId"] = L(owner["id"]), ["ownerName"] = S(owner, "displayName"),
+        ["ownerEmail"] = S(owner, "emailAddress"), ["expires"] = L(b["expires"]), ["token"] = token,
+    });
+});
+
+// ---- users --------------------------------------------------------------------------------
+app.MapGet("/api/content/v2/users/me", (HttpContext c) => Json(store.UserV2(Me(c))));
+app.MapGet("/api/content/v1/mobile/environment", (HttpContext c) => Json(new JsonObject
+{
+    ["user"] = store.UserV3(Me(c)), ["customer"] = S(store.Seed, "customer"), ["locale"] = "en-US", ["environment"] = "prod",
+    ["melletraAppsDomain"] = c.Request.Host.ToString(),
+}));
+app.MapGet("/api/content/v2/users", () => Json(new JsonArray(store.Users.OfType<JsonObject>().Select(u => (JsonNode)store.UserV2(u)).ToArray())));
+app.MapGet("/api/content/v3/users/{id:long}", (long id) => store.User(id) is { } u ? Json(store.UserV3(u)) : Error(404, "User not found"));
+app.MapPost("/api/content/v3/users", async (HttpRequest r) =>
+{
+    var b = (await Body(r))?.AsObject();
+    var u = new JsonObject { ["id"] = store.NextId(), ["role"] = "Participant", ["created"] = Now(), ["active"] = true, ["pending"] = true, ["userType"] = "USER" };
+    store.ApplyUser(u, b ?? new JsonObject());
+    if (string.IsNullOrEmpty(S(u, "emailAddress")) || string.IsNullOrEmpty(S(u, "displayName"))) return Error(400, "A name and an email address are required");
+    if (store.UserByEmail(S(u, "emailAddress")) != null) return Error(409, "A user with this email address already exists");
+    store.Users.Add(u);
+    return Json(store.UserV3(u));
+});
+app.MapPut("/api/content/v3/users", async (HttpRequest r) =>
+{
+    var b = (await Body(r))?.AsObject();
+    var u = store.User(L(b?["id"]));
+    if (u == null) return Error(404, "User not found");
+    var other = store.UserByEmail(S(b["detail"], "email") ?? S(b, "emailAddress"));
+    if (other != null && other != u) return Error(409, "A user with this email address already exists");
+    store.ApplyUser(u, b);
+    return Results.Ok();
+});
+app.MapDelete("/domosaas/users/{id:long}", (long id) =>
+{
+    var u = store.User(id);
+    if (u == null) return Error(404, "User not found");
+    store.Users.Remove(u);
+    foreach (var o in store.Groups.Concat(store.Pages).OfType<JsonObject>())
+        Ids(o["userIds"]).Where(x => L(x) == id).ToList().ForEach(x => Ids(o["userIds"]).Remove(x));
+    foreach (var s in store.Sessions.Where(s => s.Value == id).ToList()) store.Sessions.Remove(s.Key);
+    return Results.Ok();
+});
+app.MapPut("/api/identity/v1/password", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    var u = store.User(L(b?["userId"] ?? b?["id"]));
+    var pwd = S(b, "password", "newPassword");
+    if (u == null) return Error(404, "User not found");
+    if (string.IsNullOrEmpty(pwd)) return Error(400, "A password is required");
+    u["password"] = pwd;
+    return Results.Ok();
+});
+app.MapPost("/api/content/v3/users/directSignOn", async (HttpRequest r) =>
+{
+    var value = string.Equals(Q(r, "value"), "true", StringComparison.OrdinalIgnoreCase);
+    foreach (var id in Ids(await Body(r)))
+        if (store.User(L(id)) is { } u) u["directSignOn"] = value;
+    return Results.Ok();
+});
+
+// ---- groups -------------------------------------------------------------------------------
+app.MapGet("/api/content/v2/groups", () => Json(new JsonArray(store.Groups.OfType<JsonObject>().Select(g => (JsonNode)store.GroupJson(g)).ToArray())));
+app.MapGet("/api/content/v2/groups/{id:long}", (long id) => ById(store.Groups, id) is { } g ? Json(store.GroupJson(g)) : Error(404, "Group not found"));
+app.MapPost("/api/content/v2/groups", async (HttpRequest r, HttpContext c) =>
+{
+    var b = await Body(r);
+    if (string.IsNullOrWhiteSpace(S(b, "name"))) return Error(400, "A group name is required");
+    var g = new JsonObject
+    {
+        ["id"] = store.NextId(), ["name"] = S(b, "name"), ["type"] = S(b, "type") ?? "open", ["description"] = S(b, "description"),
+        ["creatorId"] = L(Me(c)["id"]), ["userIds"] = new JsonArray(Ids(b["userIds"]).Where(x => store.User(L(x)) != null).Select(x => (JsonNode)L(x)).ToArray()),
+    };
+    store.Groups.Add(g);
+    return Json(store.GroupJson(g));
+});
+app.MapMethods("/api/content/v2/groups/{id:long}/user/{userId:long}", new[] { "PUT", "POST" }, (long id, long userId) =>
+{
+    var g = ById(store.Groups, id);
+    if (g == null || store.User(userId) == null) return Error(404, "Group or user not found");
+    if (!HasId(g["userIds"], userId)) ((JsonArray)(g["userIds"] ??= new JsonArray())).Add(userId);
+    return Json(store.GroupJson(g));
+});
+app.MapMethods("/api/content/v2/groups/{id:long}/removeuser/{userId:long}", new[] { "PUT", "POST", "DELETE" }, (long id, long userId) =>
+{
+    var g = ById(store.Groups, id);
+    if (g == null) return Error(404, "Group not found");
+    Ids(g["userIds"]).Where(x => L(x) == userId).ToList().ForEach(x => Ids(g["userIds"]).Remove(x));
+    return Json(store.GroupJson(g));
+});
+
+// ---- pages --------------------------------------------------------------------------------
+var top = () => store.Pages.OfType<JsonObject>().Where(p => LN(p["parentPageId"]) == null);
+app.MapGet("/api/content/v1/pages/navigation", () => Json(new JsonObject
+{
+    ["landingPageId"] = top().Select(p => L(p["id"]).ToString()).FirstOrDefault(), ["favorites"] = new JsonArray(),
+    ["pages"] = new JsonArray(top().Select(p => (JsonNode)store.PageJson(p, true)).ToArray()),
+}));
+app.MapMethods("/api/content/v1/pages/adminsummary", new[] { "GET", "POST" }, (HttpRequest r) => Json(new JsonObject
+{
+    ["pageAdminSummaries"] = Page(store.Pages.OfType<JsonObject>().Select(store.PageSummary), r, "skip"), ["totalPageCount"] = store.Pages.Count,
+}));
+app.MapGet("/api/content/v1/pages/{id:long}", (long id) => store.Page(id) is { } p ? Json(store.PageJson(p, true)) : Error(404, "Page not found"));
+app.MapPost("/api/content/v1/pages", async (HttpRequest r, HttpContext c) =>
+{
+    var b = await Body(r);
+    var parent = LN(b?["parentPageId"]) ?? LN(r.Query["parentPageId"].FirstOrDefault());
+    if (string.IsNullOrWhiteSpace(S(b, "title"))) return Error(400, "A page title is required");
+    if (parent != null && store.Page(parent.Value) == null) return Error(404, "Parent page not found");
+    var p = new JsonObject
+    {
+        ["id"] = store.NextId(), ["title"] = S(b, "title"), ["parentPageId"] = parent, ["ownerId"] = L(Me(c)["id"]),
+        ["locked"] = false, ["lastModified"] = Now(), ["userIds"] = new JsonArray(), ["groupIds"] = new JsonArray(),
+    };
+    store.Pages.Add(p);
+    return Json(store.PageJson(p));
+});
+app.MapMethods("/api/content/v1/pages/{id:long}/promote", new[] { "PUT", "POST" }, (long id) =>
+{
+    if (store.Page(id) is not { } p) return Error(404, "Page not found");
+    p["parentPageId"] = null;
+    return Json(id);
+});
+app.MapMethods("/api/content/v1/pages/{id:long}/demote/{parentId:long}", new[] { "PUT", "POST" }, (long id, long parentId) =>
+{
+    if (store.Page(id) is not { } p || store.Page(parentId) == null) return Error(404, "Page not found");
+    if (store.IsSelfOrAncestor(id, parentId)) return Error(400, "A page cannot be placed under itself or its own subpage");
+    p["parentPageId"] = parentId;
+    return Json(id);
+});
+app.MapGet("/api/content/v1/share/accesslist/page/{id:long}", (long id) => store.Page(id) is { } p ? Json(store.Access(p)) : Error(404, "Page not found"));
+app.MapPost("/api/content/v1/share", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    var pages = Ids(b?["resources"]).Where(x => string.Equals(S(x, "type"), "page", StringComparison.OrdinalIgnoreCase)).Select(x => store.Page(L(x["id"]))).ToList();
+    if (pages.Count == 0 || pages.Any(p => p == null)) return Error(404, "Page not found");
+    foreach (var rec in Ids(b["recipients"]))
+    {
+        var isGroup = string.Equals(S(rec, "type"), "group", StringComparison.OrdinalIgnoreCase);
+        var id = L(rec["id"]);
+        if (isGroup ? ById(store.Groups, id) == null : store.User(id) == null) return Error(404, $"Recipient {id} not found");
+        foreach (var p in pages)
+        {
+            var key = isGroup ? "groupIds" : "userIds";
+            if (!HasId(p[key], id)) ((JsonArray)(p[key] ??= new JsonArray())).Add(id);
+        }
+    }
+    return Results.Ok();
+});
+app.MapGet("/api/content/v1/stacks/{id:long}", (long id) => store.Page(id) is { } p ? Json(new JsonObject
+{
+    ["id"] = id.ToString(), ["type"] = "page", ["title"] = S(p, "title"), ["locked"] = false, ["collections"] = new JsonArray(),
+    ["cards"] = new JsonArray(store.CardsOnPage(id).Select(c => (JsonNode)new JsonObject { ["id"] = L(c["id"]).ToString(), ["size"] = "small" }).ToArray()),
+}) : Error(404, "Page not found"));
+app.MapGet("/api/content/v1/pages/{id:long}/cards", (long id) => Json(new JsonArray(store.CardsOnPage(id).Select(c => (JsonNode)store.CardJson(c)).ToArray())));
+app.MapGet("/api/content/v1/access/users/{id:long}", (long id) => Json(new JsonObject
+{
+    ["pages"] = new JsonObject(store.Pages.OfType<JsonObject>().Where(p => HasId(p["userIds"], id) || L(p["ownerId"]) == id)
+        .Select(p => KeyValuePair.Create(L(p["id"]).ToString(), (JsonNode)store.PageJson(p)))),
+    ["cards"] = new JsonArray(store.Cards.OfType<JsonObject>().Where(c => L(c["ownerId"]) == id).Select(c => (JsonNode)store.CardJson(c)).ToArray()),
+}));
+
+// ---- cards --------------------------------------------------------------------------------
+app.MapMethods("/api/content/v1/cards/adminsummary", new[] { "GET", "POST" }, (HttpRequest r) =>
+{
+    var cards = store.Cards.OfType<JsonObject>().Where(c => LN(c["parentId"]) == null).ToList();
+    return Json(new JsonObject { ["cardAdminSummaries"] = Page(cards.Select(store.CardSummary), r, "skip"), ["totalCardCount"] = cards.Count });
+});
+app.MapGet("/api/content/v1/cards", (HttpRequest r) => Json(new JsonArray((Q(r, "urns") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)
+    .Select(u => store.Card(long.TryParse(u, out var id) ? id : 0)).Where(c => c != null).Select(c => (JsonNode)store.CardJson(c)).ToArray())));
+app.MapGet("/api/content/v1/charts/{id:long}", (long id) => store.Card(id) is { } c ? Json(new JsonObject
+{
+    ["id"] = id, ["urn"] = id.ToString(), ["title"] = S(c, "title"), ["datasources"] = store.CardDatasources(c),
+}) : Error(404, "Card not found"));
+app.MapGet("/dataaccess/loaddatasourcesummary", (HttpRequest r) =>
+    store.Card(long.TryParse(Q(r, "kpiId"), out var id) ? id : 0) is { } c && store.KpiDataSet(c) is { } k ? Json(k) : Error(404, "Card or dataset not found"));
+app.MapGet("/api/content/v1/cards/kpi/{id:long}", (long id) => store.Card(id) is { } c ? Json(store.CardEdit(c)) : Error(404, "Card not found"));
+app.MapMethods("/api/content/v1/cards/kpi/edit", new[] { "GET", "POST", "PUT" }, async (HttpRequest r) =>
+{
+    var b = r.Method == "GET" ? null : await Body(r);
+    var cardId = LN(Q(r, "urn", "cardId", "id") ?? S(b, "urn", "cardId", "id"));
+    var dsId = Q(r, "dataSourceId", "datasetId") ?? S(b, "dataSourceId", "datasetId");
+    if (cardId != null) return store.Card(cardId.Value) is { } c ? Json(store.CardEdit(c)) : Error(404, "Card not found");
+    return store.Dataset(dsId) != null ? Json(store.CardEdit(null, dsId)) : Error(404, "DataSet not found");
+});
+app.MapPost("/api/content/v1/cards/kpi", async (HttpRequest r, HttpContext c) =>
+{
+    var b = (await Body(r))?.AsObject() ?? new JsonObject();
+    var pageId = LN(Q(r, "pageId", "page"));
+    var parentId = LN(Q(r, "parentId", "parentUrn", "parentCardId"));
+    var parent = parentId == null ? null : store.Card(parentId.Value);
+    if (parentId != null && parent == null) return Error(404, "Parent card not found");
+    if (parent == null && pageId != null && store.Page(pageId.Value) == null) return Error(404, "Page not found");
+    var card = new JsonObject
+    {
+        ["id"] = store.NextId(), ["type"] = "kpi", ["ownerId"] = L(Me(c)["id"]), ["locked"] = false,
+        ["pageId"] = parent == null ? pageId : null, ["parentId"] = parentId, ["drillPath"] = new JsonArray(),
+    };
+    if (store.SaveDefinition(card, b) is { } err) return Error(400, err);
+    store.Cards.Add(card);
+    if (parent != null) ((JsonArray)(parent["drillPath"] ??= new JsonArray())).Add(L(card["id"]));
+    return Json(store.CardEdit(card));
+});
+app.MapMethods("/api/content/v1/cards/kpi/{id:long}", new[] { "PUT", "POST" }, async (long id, HttpRequest r) =>
+{
+    if (store.Card(id) is not { } card) return Error(404, "Card not found");
+    if (store.SaveDefinition(card, (await Body(r))?.AsObject() ?? new JsonObject()) is { } err) return Error(400, err);
+    return Json(store.CardEdit(card));
+});
+app.MapMethods("/api/content/v1/cards/{id:long}", new[] { "PUT", "POST", "PATCH" }, async (long id, HttpRequest r) =>
+{
+    if (store.Card(id) is not { } card) return Error(404, "Card not found");
+    var b = await Body(r);
+    if (b?["allowTableDrill"] is { } drill) { card["allowTableDrill"] = drill.GetValue<bool>(); if (card["definition"] is JsonObject d) d["allowTableDrill"] = drill.GetValue<bool>(); }
+    if (S(b, "title") is { } title) card["title"] = title;
+    return Json(store.CardJson(card));
+});
+
+// ---- datasets -----------------------------------------------------------------------------
+app.MapGet("/api/data/v3/datasources", (HttpRequest r) =>
+{
+    var nameLike = Q(r, "nameLike"); var owner = Q(r, "ownerId"); var type = Q(r, "displayType");
+    var all = store.Datasets.OfType<JsonObject>()
+        .Where(d => nameLike == null || (S(d, "name") ?? "").Contains(nameLike, StringComparison.OrdinalIgnoreCase))
+        .Where(d => owner == null || S(d, "ownerId") == owner).Where(d => type == null || S(d, "displayType") == type)
+        .OrderBy(d => Q(r, "orderBy") == "name" ? S(d, "name") : "").ToList();
+    var page = Page(all.Select(store.DatasourceJson), r);
+    return Json(new JsonObject
+    {
+        ["dataSources"] = page,
+        ["_metaData"] = new JsonObject { ["totalCount"] = all.Count, ["limit"] = int.TryParse(Q(r, "limit"), out var l) ? l : all.Count, ["offset"] = int.TryParse(Q(r, "offset"), out var o) ? o : 0 },
+    });
+});
+app.MapGet("/api/data/v2/datasources/{id}", (string id) => store.Dataset(id) is { } d ? Json(store.DatasourceV2Get(d)) : Error(404, "DataSet not found"));
+app.MapGet("/api/data/v3/datasources/{id}", (string id) => store.Dataset(id) is { } d ? Json(store.DatasourceV3(d)) : Error(404, "DataSet not found"));
+app.MapDelete("/api/data/v3/datasources/{id}", (string id) =>
+{
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    store.Datasets.Remove(d);
+    return Results.Ok();
+});
+app.MapGet("/api/data/v2/datasources/{id}/schemas/{version}", (string id) => store.Dataset(id) is { } d
+    ? Json(new JsonObject { ["schema"] = d["schema"]?.DeepClone() ?? new JsonObject { ["columns"] = new JsonArray() } }) : Error(404, "DataSet not found"));
+app.MapGet("/api/data/v3/datasources/{id}/dataversions/details", (string id) => store.Dataset(id) is { } d
+    ? Json(new JsonArray(Ids(d["versions"]).Select(v => { var o = v.DeepClone().AsObject(); o["dataSourceId"] = id; return (JsonNode)o; }).ToArray())) : Error(404, "DataSet not found"));
+app.MapGet("/api/data/v2/onboard/imports/history", (HttpRequest r) => store.Dataset(Q(r, "dataSourceId")) is { } d
+    ? Json(Page(store.History(d).Select(h => h.DeepClone()), r)) : Error(404, "DataSet not found"));
+app.MapGet("/api/data/v1/onboard/imports/history/summary", (HttpRequest r) =>
+{
+    if (store.Dataset(Q(r, "dataSourceId")) is not { } d) return Error(404, "DataSet not found");
+    var runs = Ids(d["versions"]).Select(v => (JsonNode)new JsonObject
+    {
+        ["id"] = L(v["dataVersionId"]), ["onboardImportId"] = L(v["dataVersionId"]), ["success"] = S(v, "status") == "SUCCESS",
+        ["startTime"] = DateTimeOffset.Parse(S(v, "datetimeRecorded")).ToUnixTimeMilliseconds(),
+        ["endTime"] = DateTimeOffset.Parse(S(v, "datetimeUploadCompleted")).ToUnixTimeMilliseconds(),
+    }).ToList();
+    return Json(new JsonObject
+    {
+        ["lastExecution"] = runs.LastOrDefault()?.DeepClone(), ["lastSuccessfulExecution"] = runs.LastOrDefault(x => x["success"].GetValue<bool>())?.DeepClone(),
+        ["entries"] = new JsonArray(),
+    });
+});
+app.MapGet("/api/query/v1/data-control/{id}", (string id) => store.Dataset(id) is { } d
+    ? Json(new JsonObject { ["enabled"] = d["pdpEnabled"]?.GetValue<bool>() ?? false }) : Error(404, "DataSet not found"));
+app.MapGet("/api/query/v1/data-control/{id}/filter-groups", (string id, HttpRequest r) =>
+{
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    var withOpen = (Q(r, "options") ?? "").Contains("include_open_policy");
+    return Json(new JsonArray(Ids(d["policies"]).Where(p => withOpen || S(p, "type") != "open").Select(p => (JsonNode)store.Policy(d, p)).ToArray()));
+});
+app.MapPost("/api/query/v1/data-control/{id}/filter-groups", async (string id, HttpRequest r) =>
+{
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    var b = (await Body(r))?.AsObject();
+    if (string.IsNullOrWhiteSpace(S(b, "name"))) return Error(400, "A policy name is required");
+    var p = PolicyFrom(b, store.NextId());
+    ((JsonArray)(d["policies"] ??= new JsonArray())).Add(p);
+    d["pdpEnabled"] = true;
+    return Json(store.Policy(d, p));
+});
+app.MapPut("/api/query/v1/data-control/{id}/filter-groups/{pid:long}", async (string id, long pid, HttpRequest r) =>
+{
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    var list = Ids(d["policies"]);
+    var old = list.FirstOrDefault(p => L(p["filterGroupId"]) == pid);
+    if (old == null) return Error(404, "Policy not found");
+    var p = PolicyFrom((await Body(r))?.AsObject() ?? new JsonObject(), pid);
+    p["type"] = S(old, "type") == "open" ? "open" : p["type"]?.DeepClone();
+    list[list.IndexOf(old)] = p;
+    return Json(store.Policy(d, p));
+});
+app.MapDelete("/api/query/v1/data-control/{id}/filter-groups/{pid:long}", (string id, long pid) =>
+{
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    var old = Ids(d["policies"]).FirstOrDefault(p => L(p["filterGroupId"]) == pid);
+    if (old == null) return Error(404, "Policy not found");
+    if (S(old, "type") == "open") return Error(400, "The open policy cannot be deleted");
+    Ids(d["policies"]).Remove(old);
+    return Results.Ok();
+});
+static JsonObject PolicyFrom(JsonObject b, long id) => new()
+{
+    ["filterGroupId"] = id, ["name"] = S(b, "name"), ["type"] = S(b, "type") ?? "user",
+    ["userIds"] = Ids(b["userIds"]).DeepClone(), ["groupIds"] = Ids(b["groupIds"]).DeepClone(), ["parameters"] = Ids(b["parameters"]).DeepClone(),
+};
+
+// ---- data flows, publication groups, agent logs ---------------------------------------------
+app.MapGet("/api/dataprocessing/v2/dataflows", (HttpRequest r) => Json(new JsonObject
+{
+    ["metaData"] = new JsonObject { ["totalCount"] = store.DataFlows.Count },
+    ["onboardFlows"] = Page(store.DataFlows.Select(f => f.DeepClone()), r),
+}));
+app.MapGet("/api/content/v1/saasaas/admin/getSpec", (HttpRequest r) =>
+{
+    var id = long.TryParse(Q(r, "id"), out var v) ? v : 0;
+    if (id == 0)
+        return Json(new JsonObject { ["specs"] = new JsonArray(store.PubGroups.Select(g => (JsonNode)new JsonObject { ["id"] = L(g["id"]), ["Title"] = S(g, "title") }).ToArray()) });
+    return ById(store.PubGroups, id) is { } pg ? Json(store.PubGroupSpec(pg)) : Error(404, "Publication group not found");
+});
+app.MapGet("/api/content/v1/saasaas/admin/deleteSpec", (HttpRequest r) =>
+{
+    if (ById(store.PubGroups, long.TryParse(Q(r, "id"), out var v) ? v : 0) is not { } pg) return Error(404, "Publication group not found");
+    store.PubGroups.Remove(pg);
+    return Results.Ok();
+});
+app.MapPost("/api/content/v1/saasaas/admin/updateSpec", async (HttpRequest r) =>
+{
+    var b = (await Body(r))?.AsObject();
+    if (string.IsNullOrWhiteSpace(S(b, "title"))) return Error(400, "A publication group title is required");
+    var pg = ById(store.PubGroups, L(b["id"]));
+    if (pg == null) store.PubGroups.Add(pg = new JsonObject { ["id"] = store.NextId() });
+    pg["title"] = S(b, "title"); pg["landingPage"] = L(b["landingPage"]);
+    pg["pages"] = Ids(b["pages"]).DeepClone(); pg["filters"] = Ids(b["filters"]).DeepClone(); pg["groups"] = Ids(b["groups"]).DeepClone();
+    pg["dataSourceIds"] = new JsonArray(Ids(b["sources"]).Select(s => S(s["ds"], "dataSourceId")).Where(s => s != null).Select(s => (JsonNode)s).ToArray());
+    return Results.Ok();
+});
+app.MapPost("/api/data/v1/onboard/agents/{agentId}/logs/{level}", async (string agentId, string level, HttpRequest r) =>
+{
+    store.Logs.Add(new JsonObject { ["agentId"] = agentId, ["level"] = level, ["received"] = Now(), ["log"] = await Body(r) });
+    return Results.Ok();
+});
+app.MapGet("/api/data/v1/onboard/agents/{agentId}/logs", () => Json(store.Logs.DeepClone()));
+
+app.Run();
