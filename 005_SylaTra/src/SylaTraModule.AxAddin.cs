@@ -3,7 +3,7 @@ using Melletra.DotNetCore.CheckForNewerVersion.Utilities;
 using Melletra.DotNetCore.Connections.Client;
 using Melletra.DotNetCore.Connections.Helpers;
 using Melletra.DotNetCore.UI.Controls.Connections;
-using Melletra.DotNetCore.Utility.Constants;
+using static Melletra.DotNetCore.Utility.Constants;
 using SylaTra.Controls;
 using SylaTra.Domain;
 using SylaTra.Domain.Exporters;
@@ -325,7 +325,7 @@ namespace SylaTra
                 }
 
                 if (resultSheet != null)
-                    Marshal.ReleaseComObject(resultSheet);
+                    if (Marshal.IsComObject(resultSheet)) Marshal.ReleaseComObject(resultSheet);
             }
         }
 
@@ -398,19 +398,19 @@ namespace SylaTra
                 // processes to hang around in Task Manager
                 if (sheet != null)
                 {
-                    Marshal.ReleaseComObject(sheet);
+                    if (Marshal.IsComObject(sheet)) Marshal.ReleaseComObject(sheet);
                 }
                 if (dataRange != null)
                 {
-                    Marshal.ReleaseComObject(dataRange);
+                    if (Marshal.IsComObject(dataRange)) Marshal.ReleaseComObject(dataRange);
                 }
                 if (queryTable != null)
                 {
-                    Marshal.ReleaseComObject(queryTable);
+                    if (Marshal.IsComObject(queryTable)) Marshal.ReleaseComObject(queryTable);
                 }
                 if (queryTables != null)
                 {
-                    Marshal.ReleaseComObject(queryTables);
+                    if (Marshal.IsComObject(queryTables)) Marshal.ReleaseComObject(queryTables);
                 }
 
                 if (dataFileInfo.Exists)
@@ -671,7 +671,7 @@ namespace SylaTra
                     if (currentRange != null)
                     {
                         currentRange.Value = data[col - 1];
-                        Marshal.ReleaseComObject(currentRange);
+                        if (Marshal.IsComObject(currentRange)) Marshal.ReleaseComObject(currentRange);
                     }
                 }
                 if (callAutoFit)
@@ -684,7 +684,7 @@ namespace SylaTra
                 // to hang around even after Excel has been closed causing orphaned Excel
                 // processes to hang around in Task Manager
                 if (currentSheet != null)
-                    Marshal.ReleaseComObject(currentSheet);
+                    if (Marshal.IsComObject(currentSheet)) Marshal.ReleaseComObject(currentSheet);
             }
         }
 
@@ -734,7 +734,7 @@ namespace SylaTra
                 // to hang around even after Excel has been closed causing orphaned Excel
                 // processes to hang around in Task Manager
                 if (currentSheet != null)
-                    Marshal.ReleaseComObject(currentSheet);
+                    if (Marshal.IsComObject(currentSheet)) Marshal.ReleaseComObject(currentSheet);
             }
             return result;
         }
@@ -763,7 +763,7 @@ namespace SylaTra
                     // We need to remove our instances of Excel or they will just continue
                     // to hang around even after Excel has been closed causing orphaned Excel
                     // processes to hang around in Task Manager
-                    Marshal.ReleaseComObject(sheet);
+                    if (Marshal.IsComObject(sheet)) Marshal.ReleaseComObject(sheet);
                 }
             }
             finally
@@ -772,7 +772,7 @@ namespace SylaTra
                 // to hang around even after Excel has been closed causing orphaned Excel
                 // processes to hang around in Task Manager
                 if (sheets != null)
-                    Marshal.ReleaseComObject(sheets);
+                    if (Marshal.IsComObject(sheets)) Marshal.ReleaseComObject(sheets);
             }
 
             return result;
@@ -826,7 +826,7 @@ namespace SylaTra
                 // to hang around even after Excel has been closed causing orphaned Excel
                 // processes to hang around in Task Manager
                 if (sheets != null)
-                    Marshal.ReleaseComObject(sheets);
+                    if (Marshal.IsComObject(sheets)) Marshal.ReleaseComObject(sheets);
             }
 
             return result;

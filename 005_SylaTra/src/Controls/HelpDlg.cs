@@ -154,7 +154,7 @@ namespace SylaTra.Controls
                     "[NONE]"});
                 _data.Rows.Add(new object[] { "Change Parent Page", 
                     "Change the parent of an existing page or promote an existing page to a top-level page",
-                    "changeparent", 
+                    "changeparentpage", 
                     "The domain of the instance that contains the page to be changed (e.g. mycompany.melletra.com)", 
                     "The page id or page name of the page you would like to change", 
                     "[NONE]", 

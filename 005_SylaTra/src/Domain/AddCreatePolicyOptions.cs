@@ -39,8 +39,8 @@ namespace SylaTra.Domain
             this.UserGroupName = GetValue(options, 9);
 
             // Policy name, data set id, filter field name and filter value are required, checked
-            // in that order. The first missing one stops the checks. The policy, user and group
-            // ids are not checked here.
+            // in that order; an "All Rows" filter has no value. The first missing one stops the
+            // checks. The policy, user and group ids are not checked here.
             if (string.IsNullOrEmpty(this.PDPPolicyName))
             {
                 this.ErrorMessage = "Error - 'Policy Name' is required when creating a Policy";
@@ -56,7 +56,7 @@ namespace SylaTra.Domain
                 this.ErrorMessage = "Error - 'Filter Field Name' is required when creating a Policy";
                 return;
             }
-            else if (string.IsNullOrEmpty(this.FilterFieldValue))
+            else if (string.IsNullOrEmpty(this.FilterFieldValue) && this.FilterFieldName != "All Rows")
             {
                 this.ErrorMessage = "Error - 'FilterField Value' is required when creating a Policy";
                 return;

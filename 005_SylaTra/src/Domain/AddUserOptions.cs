@@ -61,12 +61,12 @@ namespace SylaTra.Domain
             }
             else if (string.IsNullOrEmpty(this.UserType))
             {
-                this.ErrorMessage = "Error - 'User ProcessingType' is required when adding a user";
+                this.ErrorMessage = "Error - 'User Type' is required when adding a user";
                 return;
             }
             else if (!_validUserTypes.ContainsKey(this.UserType.ToLower()))
             {
-                this.ErrorMessage = string.Format("Error - '{0}' is not a valid 'User ProcessingType'.  Please use one of the following: {1}", this.UserType, string.Join(", ", _validUserTypes.Keys));
+                this.ErrorMessage = string.Format("Error - '{0}' is not a valid 'User Type'.  Please use one of the following: {1}", this.UserType, string.Join(", ", _validUserTypes.Keys));
                 return;
             }
 

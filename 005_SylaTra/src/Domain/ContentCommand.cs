@@ -151,16 +151,13 @@ namespace SylaTra.Domain
                             }
                             else
                             {
-                                // A segment that does not split into a name and a value adds the
-                                // whole raw options string, not just that segment.
-                                // RemoveEmptyEntries makes "allowduplicate=" and "=true" count as
-                                // one part each. For example,
-                                // "allowduplicate|sendnotification=true" adds
-                                // "allowduplicate|sendnotification=true" and then
-                                // "sendnotification". IsValid then rejects the first entry,
-                                // because it matches no option name unless the whole cell is a
-                                // single bare option name.
-                                cmd.Options.Add(cmd.OptionsString);
+                                // A segment that does not split into a name and a value is a bare
+                                // option name and adds itself, lowercased. RemoveEmptyEntries
+                                // makes "allowduplicate=" and "=true" count as one part each. For
+                                // example, "allowduplicate|sendnotification=true" adds
+                                // "allowduplicate" and then "sendnotification". IsValid rejects a
+                                // segment that matches no option name.
+                                cmd.Options.Add(t.ToLower());
                             }
                         }
                     }
@@ -198,7 +195,7 @@ namespace SylaTra.Domain
                     // store add page values
                     cmd.AddPageOptions = new AddPageOptions(cmdValues);
                 }
-                else if (cmd.Command.Equals("copycard", StringComparison.CurrentCultureIgnoreCase) || cmd.Command.Equals("updatecard", StringComparison.CurrentCultureIgnoreCase)) // Copy & update card
+                else if (cmd.Command.Equals("copycard", StringComparison.CurrentCultureIgnoreCase) || cmd.Command.Equals("synccard", StringComparison.CurrentCultureIgnoreCase)) // Copy & sync card
                 {
                     //store card values
                     cmd.AddCardOptions = new AddCardOptions(cmdValues);
@@ -756,10 +753,9 @@ namespace SylaTra.Domain
 
         /// <summary>
         /// Flattens the public properties into one row of values using reflection. Options is
-        /// skipped because OptionsString already carries the same information as text.
-        /// AddUserOptions is expanded into its own values, while the other option objects are added
-        /// as single objects. The column order follows the order GetProperties returns, which .NET
-        /// does not promise to be declaration order.
+        /// skipped because OptionsString already carries the same information as text. Each
+        /// option object is expanded into its own values. The column order follows the order
+        /// GetProperties returns, which .NET does not promise to be declaration order.
         /// </summary>
         public List<object> ToObjectList()
         {
@@ -770,14 +766,14 @@ namespace SylaTra.Domain
             {
                 if (property.Name == "Options")
                     continue;
-                if (property.Name == "AddUserOptions")
+                if (property.Name.StartsWith("Add") && property.Name.EndsWith("Options"))
                 {
-                    var options = property.GetValue(this, null) as AddUserOptions;
-                    // A command without user options adds nothing for this property, so rows for
-                    // other commands are shorter than rows for user commands.
+                    var options = property.GetValue(this, null);
+                    // A command without these options adds nothing for this property, so rows
+                    // differ in length from command to command.
                     if (options != null)
                     {
-                        res.AddRange(options.ToObjectList());
+                        res.AddRange((List<object>)options.GetType().GetMethod("ToObjectList").Invoke(options, null));
                     }
                 }
                 else

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 
 using Worksheet = Microsoft.Office.Interop.Excel.Worksheet;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace SylaTra.Domain
 {
@@ -131,7 +132,7 @@ namespace SylaTra.Domain
                 {
                     // The sheet's COM reference is released on every path, including after an
                     // exception.
-                    Marshal.ReleaseComObject(activeSheet);
+                    if (Marshal.IsComObject(activeSheet)) Marshal.ReleaseComObject(activeSheet);
                 }
             }
 
@@ -175,7 +176,7 @@ namespace SylaTra.Domain
             {
                 if (activeSheet != null)
                 {
-                    Marshal.ReleaseComObject(activeSheet);
+                    if (Marshal.IsComObject(activeSheet)) Marshal.ReleaseComObject(activeSheet);
                 }
             }
         }
@@ -215,7 +216,7 @@ namespace SylaTra.Domain
             {
                 if (activeSheet != null)
                 {
-                    Marshal.ReleaseComObject(activeSheet);
+                    if (Marshal.IsComObject(activeSheet)) Marshal.ReleaseComObject(activeSheet);
                 }
             }
         }

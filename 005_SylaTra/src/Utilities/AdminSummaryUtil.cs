@@ -10,8 +10,8 @@ namespace SylaTra.Utilities
     public class AdminSummaryUtil
     {
         /// <summary>
-        /// Pages through the admin summary until offset passes the total; e.g. total 120 and limit
-        /// 50 requests offsets 0, 50, 100, 150.
+        /// Pages through the admin summary until the next offset reaches the total; e.g. total 120
+        /// and limit 50 requests offsets 0, 50, 100.
         /// </summary>
         public static async System.Threading.Tasks.Task<PageAdminSummary> GetPageSummaries(MitaLorClient client, CancellationToken token = default(CancellationToken), int limit = 50, int offset = 0)
         {
@@ -30,7 +30,7 @@ namespace SylaTra.Utilities
                 
                 retval.PageAdminSummaries.AddRange(pageSummaries.PageAdminSummaries);
 
-                if (offset > pageSummaries.TotalPageCount.Value)
+                if (offset + limit >= pageSummaries.TotalPageCount.Value)
                 {
                     keepProcessing = false;
                 }
@@ -56,7 +56,7 @@ namespace SylaTra.Utilities
                 var blah = await client.GetDatasetCollectionAsync(limit, offset, token);
                 rv.AddRange(blah.DataSources);
 
-                if (offset > blah.Metadata.TotalDatasourceCount)
+                if (offset + limit >= blah.Metadata.TotalDatasourceCount)
                 {
                     cont = false;
                 }
@@ -78,9 +78,8 @@ namespace SylaTra.Utilities
 
                 rv.CardAdminSummaries.AddRange(cardSummaries.CardAdminSummaries);
 
-                // With no total reported the loop only ends on an exception, so the service must
-                // return TotalCardCount.
-                if (cardSummaries.TotalCardCount.HasValue && offset > cardSummaries.TotalCardCount.Value)
+                // With no total reported, paging stops after this page.
+                if (!cardSummaries.TotalCardCount.HasValue || offset + limit >= cardSummaries.TotalCardCount.Value)
                 {
                     cont = false;
                 }

@@ -236,9 +236,9 @@ namespace SylaTra.Utilities
                         {
                             await exporter.FetchData();
                             // Logging runs only after a successful fetch and shares the
-                            // cancellation token.
+                            // cancellation token; a failure to log leaves the export as it is.
                             await SylaTra.Logging.LoggingUtility.LogExport(this.CancellationTokenSource.Token, client.Connection,
-                                client, dataType, this.Instance);
+                                client, dataType, this.Instance).ContinueWith(t => { });
                         }
                         catch (OperationCanceledException)
                         {

@@ -1,4 +1,5 @@
-using Excel;
+using Microsoft.Office.Interop.Excel;
+using Excel = Microsoft.Office.Interop.Excel;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -113,9 +114,9 @@ namespace SylaTra.Utilities
 
                     // Releases every cell right away; many reads would otherwise pile up live COM
                     // references.
-                    Marshal.ReleaseComObject(cell);
+                    if (Marshal.IsComObject(cell)) Marshal.ReleaseComObject(cell);
 	            }
-                Marshal.ReleaseComObject(row);
+                if (Marshal.IsComObject(row)) Marshal.ReleaseComObject(row);
             }
 
             return currentRow;
@@ -166,7 +167,7 @@ namespace SylaTra.Utilities
                 if (_activeSheet != null)
                 {
                     //Release the COM object.
-                    Marshal.ReleaseComObject(_activeSheet);
+                    if (Marshal.IsComObject(_activeSheet)) Marshal.ReleaseComObject(_activeSheet);
                 }
             }
             catch (Exception)
@@ -178,7 +179,7 @@ namespace SylaTra.Utilities
                 if (_dataRange != null)
                 {
                     //Release the COM object.
-                    Marshal.ReleaseComObject(_dataRange);
+                    if (Marshal.IsComObject(_dataRange)) Marshal.ReleaseComObject(_dataRange);
                 }
             }
             catch (Exception)

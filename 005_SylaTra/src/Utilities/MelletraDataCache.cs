@@ -9,7 +9,6 @@ using Melletra.DotNetCore.Connections.Auth;
 using Melletra.DotNetCore.Connections.Helpers;
 using Melletra.DotNetCore.Connections.Account;
 using System;
-using System.Management.Instrumentation;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Linq;
@@ -138,7 +137,7 @@ namespace SylaTra.Utilities
         /// <returns></returns>
         public async Task<MitaLorClient> GetClient()
         {
-            // Builds the client once. A missing saved connection throws InstanceNotFoundException
+            // Builds the client once. A missing saved connection throws InvalidOperationException
             // each time, because the field stays null and the next call tries again.
             if (_melletraClient == null)
             {
@@ -146,7 +145,7 @@ namespace SylaTra.Utilities
 
                 if (melletraConnection == null)
                 {
-                    throw new InstanceNotFoundException(string.Format("A connection to instance '{0}' could not be found.  Please add one and try again.", _melletraInstance));
+                    throw new InvalidOperationException(string.Format("A connection to instance '{0}' could not be found.  Please add one and try again.", _melletraInstance));
                 }
 
                 _melletraClient = _melletraClient ?? await AccountHelper.GetConnectionHelper().GetMelletraClient(melletraConnection);
@@ -515,8 +514,8 @@ namespace SylaTra.Utilities
 
         private async Task<CardDataSource> GetCardDataSource(long cardId, string cardType)
         {
-            // Throws NullReferenceException if the card type is null.
-            if (_invalidCardTypes.Contains(cardType.ToLower()))
+            // A card with no type is looked up like any other.
+            if (_invalidCardTypes.Contains((cardType ?? "").ToLower()))
             {
                 return null;
             }

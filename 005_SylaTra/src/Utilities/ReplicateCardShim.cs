@@ -9,11 +9,6 @@ namespace SylaTra.Utilities
     using SellaLor.Model.Data;
     using SellaLor.Model.Resource;
     using SellaLor.Model.Resource.cardkpi;
-    using SellaLor.Model.Resource.Page;
-    using SellaLor.Model.Resource.Page.Details;
-    using SellaLor.Model.Resource.Page.Update;
-    using SellaLor.Model.Resource.Stream;
-    using SellaLor.Model.Resource.Stream.Execution;
 
     using Melletra.DotNetCore.Connections.Client;
     using Melletra.DotNetCore.Connections.Exceptions;
@@ -581,12 +576,22 @@ namespace SylaTra.Utilities
                 try
                 {
                     List<string> drillPathCards = await this.GetDrillIdsInOrder(sourceCardId, _sourceclient);
+                    // Drill cards pair by position with the destination card's own drill path; one
+                    // with no counterpart there is copied under the destination card.
+                    List<string> destDrillPathCards = await this.GetDrillIdsInOrder(destinationCardId, _destclient);
                     
                     foreach (string cardId in drillPathCards)
                     {
                         if (_token.IsCancellationRequested) return null;
                         _updateProgressBar($"Synchronizing drill card \"{cardId}\"...");
-                        await this.SyncDrillCards(cardId, response.Id, sourceDatasetId, destinationDatasetId);
+                        if (drillPathCards.IndexOf(cardId) < destDrillPathCards.Count)
+                        {
+                            await this.SyncDrillCards(cardId, long.Parse(destDrillPathCards[drillPathCards.IndexOf(cardId)]), sourceDatasetId, destinationDatasetId);
+                        }
+                        else
+                        {
+                            await this.ReplicateDrillCards(cardId, response.Id, sourceDatasetId, destinationDatasetId);
+                        }
                         updatedDrillPath = true;
                     }
                 }
@@ -689,8 +694,6 @@ namespace SylaTra.Utilities
 
                 try
                 {
-                    // Syncs the drill card into the destination parent card id, not into a
-                    // matching drill card.
                     return await SyncCard(drillCardId, destCardId.ToString(), dataset.Id, overriddenDestinationDatasetId);
                 }
                 catch (Exception ex)

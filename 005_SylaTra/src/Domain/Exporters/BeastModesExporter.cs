@@ -25,7 +25,7 @@ namespace SylaTra.Domain.Exporters
             this.Header.Add("DataSet Id");
             this.Header.Add("DataSet Name");
             this.Header.Add("Beast Mode Name");
-            this.Header.Add("Beast Mode Data ProcessingType");
+            this.Header.Add("Beast Mode Data Type");
             this.Header.Add("Beast Mode Formula");
             this.Header.Add("Is Duplicate");
             this.Header.Add("Duplicate of");
@@ -112,6 +112,8 @@ namespace SylaTra.Domain.Exporters
             // A null card writes nothing.
             if (card != null)
             {
+                // Fields the failed card had already added are dropped first.
+                this.ClearRow();
                 var data = string.Format("Error getting beastmodes for card '{0}:{1}'", card.CardTitle, card.CardId);
                 this.AddField(data, true);
                 for (int i = 0; i < this.Header.Count - 1; i++)

@@ -28,7 +28,7 @@ namespace SylaTra.Domain.Exporters
             Header.Add("Data Flow Id");
             Header.Add("Name");
             Header.Add("Description");
-            Header.Add("Database ProcessingType");
+            Header.Add("Database Type");
             Header.Add("Dap Data Flow Id");
             Header.Add("Document Version");
             Header.Add("Responsible User Id");

@@ -21,7 +21,7 @@ namespace SylaTra.Domain.Exporters
             this.Header.Add("Data Flow Id");
             this.Header.Add("Name");
             this.Header.Add("Description");
-            this.Header.Add("Database ProcessingType");
+            this.Header.Add("Database Type");
             this.Header.Add("Dap Data Flow Id");
             this.Header.Add("Document Version");
             this.Header.Add("Responsible User Id");

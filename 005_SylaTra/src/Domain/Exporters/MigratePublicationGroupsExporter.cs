@@ -221,11 +221,12 @@ namespace SylaTra.Domain.Exporters
 
         private async Task WritePublicationGroup(PubGroup group, Filter filter, DataSourceInfo dataSourceInfo, string emailAddress, Group userGroup)
         {
-            // Empty emails and emails with no matching user are skipped without writing a row.
+            // Empty emails, emails with no matching user and filters whose data source is not
+            // among the group's are skipped without writing a row.
             if(!string.IsNullOrEmpty(emailAddress))
             {
                 User user = await Cache.GetUserByEmail(emailAddress);
-                if (null != user)
+                if (null != user && dataSourceInfo != null)
                 {
                     string title = user.DisplayName;
                     // The filter name is appended only when it is longer than one character. For
@@ -257,11 +258,12 @@ namespace SylaTra.Domain.Exporters
 
         private async Task WritePublicationGroup(PubGroup pubgroup, Filter filter, DataSourceInfo dataSourceInfo, long userGroupId, Group userGroup)
         {
-            // Ids of zero or below, and ids with no cached group, are skipped.
+            // Ids of zero or below, ids with no cached group and filters with an unknown data
+            // source are skipped.
             if(userGroupId > 0)
             {
                 SellaLor.Model.Group.Group group = await Cache.GetGroup(userGroupId);
-                if(group != null)
+                if(group != null && dataSourceInfo != null)
                 {
                     string title = group.Name;
                     if (filter.Name != null && filter.Name.Length > 1)

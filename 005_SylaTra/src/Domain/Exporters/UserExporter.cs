@@ -130,7 +130,7 @@ namespace SylaTra.Domain.Exporters
                         this.CreateUser(client, name, title, profile, email, phone, employeeNumber, userDict, row).GetAwaiter().GetResult();
                         createdCount++;
                     }
-                    catch (ArgumentException)
+                    catch (Exception e) when (e is ArgumentException || e is FormatException)
                     {
                         errorCount++;
                     }
@@ -163,7 +163,7 @@ namespace SylaTra.Domain.Exporters
                     }
                 }
 
-                Marshal.ReleaseComObject(row);
+                if (Marshal.IsComObject(row)) Marshal.ReleaseComObject(row);
             }
             this.Exporter.SetCompleteMessage($"{createdCount} user(s) created, {updatedCount} user(s) updated with {errorCount} errors.");
         }
@@ -193,13 +193,13 @@ namespace SylaTra.Domain.Exporters
             }
             if (profile == null)
             {
-                ((Excel.Range)row.Cells[4]).Borders.Color = System.Drawing.Color.Red;
+                ((Excel.Range)row.Cells[4]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[4]).Borders.Color = System.Drawing.Color.LightGray;
                 throw new System.ArgumentException("Profile cannot be empty");
             }
             if (email == null)
             {
-                ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.Red;
+                ((Excel.Range)row.Cells[5]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.LightGray;
                 throw new System.ArgumentException("Email cannot be empty");
             }
@@ -231,19 +231,19 @@ namespace SylaTra.Domain.Exporters
         {
             if (name == null)
             {
-                ((Excel.Range)row.Cells[2]).Borders.Color = System.Drawing.Color.Red;
+                ((Excel.Range)row.Cells[2]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[2]).Borders.Color = System.Drawing.Color.LightGray;
                 throw new System.ArgumentException("Name cannot be empty");
             }
             if (profile == null)
             {
-                ((Excel.Range)row.Cells[4]).Borders.Color = System.Drawing.Color.Red;
+                ((Excel.Range)row.Cells[4]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[4]).Borders.Color = System.Drawing.Color.LightGray;
                 throw new System.ArgumentException("Profile cannot be empty");
             }
             if (email == null)
             {
-                ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.Red;
+                ((Excel.Range)row.Cells[5]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.LightGray;
                 throw new System.ArgumentException("Email cannot be empty");
             }
@@ -251,17 +251,17 @@ namespace SylaTra.Domain.Exporters
             // not in the dictionary, so duplicate new rows are not caught here.
             if (users.Values.Any(exitingUser => exitingUser.EmailAddress.ToLowerInvariant().Equals(email.ToLowerInvariant())))
             {
-                ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.Red;
+                ((Excel.Range)row.Cells[5]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.LightGray;
                 throw new System.ArgumentException("Email already exists");
             }
 
             // Employee number must parse as a long; any other text throws FormatException, which
-            // the caller does not catch.
+            // the caller counts as an error.
             var userReq = new UserRequest() { DisplayName = name, Role = profile, Detail = new SimpleUserDetail() { Email = email, EmployeeNumber = employeeNumber == null ? (long?)null : long.Parse(employeeNumber), Title = title, PhoneNumber = phone } };
 
             this.Exporter.UpdateProgressBar($"Creating user {email}...");
-            var u = await client.CreateUserAsync(userReq);
+            var u = await client.CreateUserAsync(userReq, true);
 
             ((Excel.Range)row.Cells[2]).Borders.Color = System.Drawing.Color.LightGray;
             ((Excel.Range)row.Cells[4]).Borders.Color = System.Drawing.Color.LightGray;

@@ -1,0 +1,161 @@
+// Stands in for Excel's interop query tables and sheet custom properties
+// (Microsoft.Office.Interop.Excel): a "TEXT;<file>" query reads the delimited text file into the
+// sheet's cells on Refresh; custom properties are name/value pairs kept with the sheet.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace Microsoft.Office.Interop.Excel
+{
+    public enum XlTextParsingType
+    {
+        xlDelimited = 1
+    }
+
+    public enum XlTextQualifier
+    {
+        xlTextQualifierNone = -4142,
+        xlTextQualifierDoubleQuote = 1,
+        xlTextQualifierSingleQuote = 2
+    }
+
+    public class QueryTables : IEnumerable
+    {
+        private readonly List<QueryTable> _tables = new List<QueryTable>();
+
+        public int Count => _tables.Count;
+
+        public QueryTable Add(object Connection, Range Destination, object Sql = null)
+        {
+            var table = new QueryTable(Connection, Destination);
+            _tables.Add(table);
+            return table;
+        }
+
+        public IEnumerator GetEnumerator() => _tables.ToList().GetEnumerator();
+    }
+
+    public class QueryTable
+    {
+        internal QueryTable(object connection, Range destination)
+        {
+            Connection = connection;
+            Destination = destination;
+        }
+
+        public object Connection { get; set; }
+
+        public Range Destination { get; }
+
+        public bool AdjustColumnWidth { get; set; } = true;
+
+        public XlTextParsingType TextFileParseType { get; set; } = XlTextParsingType.xlDelimited;
+
+        public XlTextQualifier TextFileTextQualifier { get; set; } = XlTextQualifier.xlTextQualifierDoubleQuote;
+
+        public bool TextFileCommaDelimiter { get; set; }
+
+        /// <summary>
+        /// Reads the text file of a "TEXT;" connection into the cells from Destination on: one line a
+        /// row, split at commas when TextFileCommaDelimiter is set; a field wrapped in the text
+        /// qualifier may hold delimiters, line breaks and doubled qualifiers. Each field is stored
+        /// as typed input.
+        /// </summary>
+        public bool Refresh(object BackgroundQuery = null)
+        {
+            string connection = Connection as string;
+            if (connection == null || !connection.StartsWith("TEXT;", StringComparison.OrdinalIgnoreCase))
+                throw new NotSupportedException("Only \"TEXT;<file>\" query tables can be read: " + Connection);
+
+            string text;
+            using (var reader = new StreamReader(connection.Substring(5), Encoding.UTF8, true))
+                text = reader.ReadToEnd();
+
+            char? qualifier = TextFileTextQualifier == XlTextQualifier.xlTextQualifierDoubleQuote ? '"'
+                : TextFileTextQualifier == XlTextQualifier.xlTextQualifierSingleQuote ? '\'' : (char?)null;
+            Worksheet sheet = Destination.Worksheet;
+            int row = 0, column = 0, lastColumn = 0;
+            var field = new StringBuilder();
+            bool quoted = false, lineStarted = false;
+            for (int i = 0; i <= text.Length; i++)
+            {
+                bool end = i == text.Length;
+                char ch = end ? '\n' : text[i];
+                if (quoted && !end)
+                {
+                    if (ch != qualifier)
+                        field.Append(ch);
+                    else if (i + 1 < text.Length && text[i + 1] == qualifier)
+                        field.Append(text[++i]);
+                    else
+                        quoted = false;
+                }
+                else if (ch == '\r' || ch == '\n')
+                {
+                    if (end && !lineStarted)
+                        break;
+                    if (ch == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
+                        i++;
+                    sheet.SetValue(Destination.Row + row++, Destination.Column + column, field.ToString());
+                    lastColumn = Math.Max(lastColumn, column);
+                    field.Clear();
+                    column = 0;
+                    lineStarted = false;
+                    continue;
+                }
+                else if (ch == ',' && TextFileCommaDelimiter)
+                {
+                    sheet.SetValue(Destination.Row + row, Destination.Column + column++, field.ToString());
+                    field.Clear();
+                }
+                else if (ch == qualifier && field.Length == 0)
+                    quoted = true;
+                else
+                    field.Append(ch);
+                lineStarted |= !end;
+            }
+
+            sheet.OnChange(new Range(sheet, Destination.Row, Destination.Column, Destination.Row + Math.Max(row, 1) - 1, Destination.Column + lastColumn, Range.Kind.Cells));
+            return true;
+        }
+    }
+
+    public class CustomProperties : IEnumerable
+    {
+        private readonly List<CustomProperty> _properties = new List<CustomProperty>();
+
+        public int Count => _properties.Count;
+
+        public CustomProperty Add(string Name, object Value)
+        {
+            var property = new CustomProperty(this, Name, Value);
+            _properties.Add(property);
+            return property;
+        }
+
+        internal void Remove(CustomProperty property) => _properties.Remove(property);
+
+        public IEnumerator GetEnumerator() => _properties.ToList().GetEnumerator();
+    }
+
+    public class CustomProperty
+    {
+        private readonly CustomProperties _owner;
+
+        internal CustomProperty(CustomProperties owner, string name, object value)
+        {
+            _owner = owner;
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; set; }
+
+        public dynamic Value { get; set; }
+
+        public void Delete() => _owner.Remove(this);
+    }
+}
