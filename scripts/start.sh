@@ -60,5 +60,6 @@ fi
 
 [ "${1:-}" = "--servers-only" ] && exit 0
 
-# 5. The program. >>> ExcelHost start (wired by the lead) <<<
-MONO_IOMAP=all xvfb-run -a mono stubs/ExcelHost/bin/Debug/net48/ExcelHost.exe
+# 5. The program: build it, then ExcelHost loads the add-in under Xvfb (a CSV path may follow).
+dotnet build SylaTra.sln -nologo -v q 2>&1 | grep -E " error " || true
+MONO_IOMAP=all xvfb-run -a -s "-screen 0 1280x1024x24" mono stubs/ExcelHost/bin/Debug/net48/ExcelHost.exe "$@"
