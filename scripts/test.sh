@@ -5,7 +5,9 @@ cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 dotnet build SylaTra.sln -nologo -v q 2>&1 | grep -E "error|Build succeeded|Time Elapsed" | sort -u
 [ "${PIPESTATUS[0]}" -eq 0 ]
-if [ -x scripts/start.sh ]; then bash scripts/start.sh --servers-only; fi
+bash scripts/start.sh --servers-only
+# In CI the stand-in instances stop with the tests.
+[ -n "${CI:-}" ] && trap 'kill $(cat /tmp/melletra-server-*.pid) 2>/dev/null || true' EXIT
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 dlls=$(ls tests/*/bin/Debug/net48/*.Tests.dll 2>/dev/null || true)
 [ -n "$dlls" ] || { echo "no test assemblies"; exit 1; }
