@@ -203,21 +203,24 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 // The first matching case wins. A client that is already unauthenticated stays
                 // unauthenticated, whatever connection type it has.
                 client.Authentication = await MatchCase.For<AccountHelper.ConnectionType>(ClientManager._authProvider.DetermineConnectionType(client.Connection)).Case(t => client.Authentication.GetType().Equals(typeof(MelletraUnauthenticatedAuth)), () => Task.Run<IMelletraAuth>(() => new MelletraUnauthenticatedAuth()))
-                                        .Case(t => t == AccountHelper.ConnectionType.ForceUsernameAndPassword, () => Task.Run<IMelletraAuth>(() =>
+                                        .Case(t => t == AccountHelper.ConnectionType.ForceUsernameAndPassword, () =>
                                         {
                                             // Retry is assumed up front. It is then lowered only
                                             // if the reauthorize dialog reports failure.
                                             client.ShouldRetry = true;
-                                            // Runs on a pool thread via Task.Run, yet shows the
-                                            // dialog directly with the UI parent.
-                                            using (var reauth = new ReAuthorizeConnectionDlg(product, client.Connection))
+                                            // Shown on the UI thread while the request waits, so
+                                            // the retry signs in anew with the re-entered password.
+                                            _syncContext.Send(o =>
                                             {
-                                                reauth.ShowDialog(parent);
-                                                client.ShouldRetry = reauth.Success;
-                                            }
+                                                using (var reauth = new ReAuthorizeConnectionDlg(product, client.Connection))
+                                                {
+                                                    reauth.ShowDialog(parent);
+                                                    client.ShouldRetry = reauth.Success;
+                                                }
+                                            }, null);
 
-                                            return client.Authentication;
-                                        }))
+                                            return Task.FromResult<IMelletraAuth>(new MelletraUsernameAuth(client.Connection.Username, client.Connection.Password));
+                                        })
                                         .Case(AccountHelper.ConnectionType.ForceSSO, () =>
                                         {
                                             client.ShouldRetry = true;

@@ -75,20 +75,11 @@ namespace SylaTra.Domain.Exporters
                 int index = specDetailsJson.IndexOf(',');
                 specDetailsJson = "{" + specDetailsJson.Substring(index + 1);
 
-                string dataSourceJson = JsonConvert.SerializeObject(publicationGroup.DataSourceInfo);
-                int length = specDetailsJson.Length;
-                int length2 = dataSourceJson.Length;
+                // One "sources" entry per data source, each with empty "fields" and "_hover":false.
+                string dataSourceJson = string.Join(",", (publicationGroup.DataSourceInfo ?? new List<DataSourceInfo>()).ConvertAll(ds => "{\"all\":true,\"ds\":" + JsonConvert.SerializeObject(ds) + ",\"fields\":[],\"_hover\":false}"));
 
-                // Drops the spec's closing brace and appends a "sources" array whose "ds" value is
-                // the serialized data source info minus its first character. For a list "[{...}]"
-                // that leaves "{...}]".
-                specDetailsJson = specDetailsJson.Substring(0, length - 1) + ",\"sources\":[{\"all\":true,\"ds\":" + dataSourceJson.Substring(1, length2 - 1);
-
-                length = specDetailsJson.Length;
-
-                // Cuts the last two characters and closes the source entry with empty "fields" and
-                // "_hover":false, then closes the array and the object.
-                specDetailsJson = specDetailsJson.Substring(0, length - 2) + "},\"fields\":[],\"_hover\":false}]}";
+                // Drops the spec's closing brace, appends the "sources" array and closes the object.
+                specDetailsJson = specDetailsJson.Substring(0, specDetailsJson.Length - 1) + ",\"sources\":[" + dataSourceJson + "]}";
 
                 AddField(specDetailsJson, false);
 
