@@ -62,7 +62,7 @@ namespace Microsoft.Office.Interop.Excel
         /// Reads the text file of a "TEXT;" connection into the cells from Destination on: one line a
         /// row, split at commas when TextFileCommaDelimiter is set; a field wrapped in the text
         /// qualifier may hold delimiters, line breaks and doubled qualifiers. Each field is stored
-        /// as typed input.
+        /// as typed input, except that a leading ' stays part of the text, as Excel's import keeps it.
         /// </summary>
         public bool Refresh(object BackgroundQuery = null)
         {
@@ -99,7 +99,7 @@ namespace Microsoft.Office.Interop.Excel
                         break;
                     if (ch == '\r' && i + 1 < text.Length && text[i + 1] == '\n')
                         i++;
-                    sheet.SetValue(Destination.Row + row++, Destination.Column + column, field.ToString());
+                    sheet.SetValue(Destination.Row + row++, Destination.Column + column, Imported(field));
                     lastColumn = Math.Max(lastColumn, column);
                     field.Clear();
                     column = 0;
@@ -108,7 +108,7 @@ namespace Microsoft.Office.Interop.Excel
                 }
                 else if (ch == ',' && TextFileCommaDelimiter)
                 {
-                    sheet.SetValue(Destination.Row + row, Destination.Column + column++, field.ToString());
+                    sheet.SetValue(Destination.Row + row, Destination.Column + column++, Imported(field));
                     field.Clear();
                 }
                 else if (ch == qualifier && field.Length == 0)
@@ -121,6 +121,8 @@ namespace Microsoft.Office.Interop.Excel
             sheet.OnChange(new Range(sheet, Destination.Row, Destination.Column, Destination.Row + Math.Max(row, 1) - 1, Destination.Column + lastColumn, Range.Kind.Cells));
             return true;
         }
+
+        private static string Imported(StringBuilder field) => field.Length > 0 && field[0] == '\'' ? "'" + field : field.ToString();
     }
 
     public class CustomProperties : IEnumerable

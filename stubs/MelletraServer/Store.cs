@@ -381,7 +381,7 @@ public class Store
         ["id"] = S(v, "dataVersionId"), ["importId"] = S(v, "dataVersionId"), ["currentPhase"] = "DATASTORE",
         ["currentState"] = S(v, "status"), ["dateTimeStarted"] = S(v, "datetimeRecorded"), ["dateTimeEnded"] = S(v, "datetimeUploadCompleted"),
         ["runtime"] = S(v, "runDurationSeconds"), ["success"] = S(v, "status") == "SUCCESS", ["duration"] = L(v["runDurationSeconds"]) * 1000,
-        ["errors"] = new JsonArray(),
+        ["errors"] = S(v, "statusMessage") is { } m ? new JsonArray(new JsonObject { ["executionId"] = L(v["dataVersionId"]), ["category"] = S(v, "status"), ["message"] = m }) : new JsonArray(),
         ["phases"] = new JsonObject { ["IMPORT"] = new JsonObject { ["dateStarted"] = S(v, "datetimeRecorded") } },
     }).ToArray());
 

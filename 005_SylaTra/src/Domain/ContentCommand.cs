@@ -726,8 +726,8 @@ namespace SylaTra.Domain
                 {
                     if (option != AddToExistingPageCommand && option != AllowDuplicateCommand && option != SendNotificationCommand && option != AddUserToDirectSignOnListCommand)
                     {
-                        Result = string.Format("Error - 'Option' {0} is not a valid option. Please use {1}, {2}, or {3}.",
-                            option, AddToExistingPageCommand, AllowDuplicateCommand, SendNotificationCommand);
+                        Result = string.Format("Error - 'Option' {0} is not a valid option. Please use {1}, {2}, {3}, or {4}.",
+                            option, AddToExistingPageCommand, AllowDuplicateCommand, SendNotificationCommand, AddUserToDirectSignOnListCommand);
                         return false;
                     }
                 }

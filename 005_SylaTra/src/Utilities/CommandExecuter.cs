@@ -193,20 +193,22 @@ namespace SylaTra.Utilities
             {
                 MelletraDataCache destCache = await this.GetCache(cmd.DestinationDomain);
                 var shim = new ReplicateCardShim(client, await destCache.GetClient(), token, this._log.Add, this.UpdateProgressBar);
+                // Cards copied or synced change the destination, so later rows read it afresh.
+                this._caches.Remove(cmd.DestinationDomain);
                 if (command == ContentCommand.CopyCardCommand[1])
                 {
                     CardSummary card = Find(await cache.GetCards(), cmd.SourceInfo, c => c.CardId, c => c.CardTitle, "Card");
                     PageSummary page = Find(await destCache.GetPages(), cmd.DestinationInfo, p => p.PageId, p => p.PageTitle, "Page");
                     var dataSets = await this.GetDataSetIds(client, destCache, card.CardId.ToString(), cmd.AddCardOptions?.DataSetId, allowDuplicate);
                     var response = await shim.ReplicateCard(card.CardId.ToString(), dataSets.Item1, dataSets.Item2, page.PageId);
-                    return this.ShimResult(response != null, string.Format("Card '{0}' copied to page '{1}' as card {2}.", card.CardTitle, page.PageTitle, response?.Id));
+                    return this.ShimResult(response != null, string.Format(response != null ? "Card '{0}' copied to page '{1}' as card {2}." : "Card '{0}' was not copied to page '{1}'.", card.CardTitle, page.PageTitle, response?.Id));
                 }
 
                 if (command == ContentCommand.SyncCardCommand[1])
                 {
                     var dataSets = await this.GetDataSetIds(client, destCache, cmd.SourceInfo, cmd.AddCardOptions?.DataSetId, allowDuplicate);
                     var response = await shim.SyncCard(cmd.SourceInfo, cmd.DestinationInfo, dataSets.Item1, dataSets.Item2);
-                    return this.ShimResult(response != null, string.Format("Card {0} synchronized to card {1}.", cmd.SourceInfo, cmd.DestinationInfo));
+                    return this.ShimResult(response != null, string.Format(response != null ? "Card {0} synchronized to card {1}." : "Card {0} was not synchronized to card {1}.", cmd.SourceInfo, cmd.DestinationInfo));
                 }
 
                 PageSummary sourcePage = Find(await cache.GetPages(), cmd.SourceInfo, p => p.PageId, p => p.PageTitle, "Page");
@@ -281,7 +283,7 @@ namespace SylaTra.Utilities
             {
                 string currentDataSetId = (await this.GetDataSetIds(client, null, cmd.SourceInfo, cmd.DestinationInfo, false)).Item1;
                 var response = await new ReplicateCardShim(client, client, token, this._log.Add, this.UpdateProgressBar).SyncCard(cmd.SourceInfo, cmd.SourceInfo, currentDataSetId, cmd.DestinationInfo);
-                return this.ShimResult(response != null, string.Format("Card {0} now uses data set {1}.", cmd.SourceInfo, cmd.DestinationInfo));
+                return this.ShimResult(response != null, string.Format(response != null ? "Card {0} now uses data set {1}." : "Card {0} was not moved to data set {1}.", cmd.SourceInfo, cmd.DestinationInfo));
             }
 
             if (command == ContentCommand.ChangeParentPageCommand[1])
@@ -319,6 +321,7 @@ namespace SylaTra.Utilities
             {
                 // MitaLorClient has no delete wrapper, so the SDK's manager is called directly.
                 await client.DataSets.DeleteAsync(token, cmd.SourceInfo);
+                this._caches.Remove(cmd.SourceDomain);
                 return string.Format("Success - Data set {0} deleted.", cmd.SourceInfo);
             }
 
@@ -330,6 +333,9 @@ namespace SylaTra.Utilities
                     return string.Format("Error - A user with the email address '{0}' already exists.", o.EmailAddress);
                 }
 
+                // An unknown group fails the row before the user is created.
+                List<Group> groups = await cache.GetGroups();
+                (o.AddGroupIdOrName ?? "").Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToList().ForEach(g => Find(groups, g.Trim(), x => x.Id, x => x.Name, "Group"));
                 User user = await client.CreateUserAsync(NewUserRequest(o.FullName, AddUserOptions.GetRole(o.UserType), o.EmailAddress, o.EmployeeNumber, o.Title, o.PhoneNumber), sendNotification, token);
                 this._caches.Remove(cmd.SourceDomain);
                 await this.UpdateUserDetails(cmd, cache, client, user.Id);

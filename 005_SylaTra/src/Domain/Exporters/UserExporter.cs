@@ -130,7 +130,7 @@ namespace SylaTra.Domain.Exporters
                         this.CreateUser(client, name, title, profile, email, phone, employeeNumber, userDict, row).GetAwaiter().GetResult();
                         createdCount++;
                     }
-                    catch (Exception e) when (e is ArgumentException || e is FormatException)
+                    catch (Exception e) when (e is ArgumentException || e is FormatException || e is System.Net.Http.HttpRequestException)
                     {
                         errorCount++;
                     }
@@ -157,7 +157,7 @@ namespace SylaTra.Domain.Exporters
                         this.UpdateUser(client, name, title, profile, email, phone, employeeNumber, user, row).GetAwaiter().GetResult();
                         updatedCount++;
                     }
-                    catch (ArgumentException)
+                    catch (Exception e) when (e is ArgumentException || e is System.Net.Http.HttpRequestException)
                     {
                         errorCount++;
                     }
