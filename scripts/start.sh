@@ -7,7 +7,7 @@
 set -euo pipefail
 cd "$(dirname "$0")/.."
 srv=stubs/MelletraServer
-certs=${SYLATRA_CERTS:-$HOME/.local/share/sylatra-standin}   # kept outside the checkout, so every clone shares one CA
+certs=${SYLATRA_CERTS:-/var/lib/sylatra-standin}   # outside the checkout, so every clone and user shares one CA
 hosts="app.example"   # fixed hosts a job calls (the version feed in 005 Constants.2.cs)
 mkdir -p "$certs"
 
