@@ -288,7 +288,7 @@ namespace SylaTra
             _parser.CurrentRow = row + 1;
 
             CommandExecuter executer = CommandExecuter.GetInstance();
-            // A new handler is attached on every run, so the handler count grows with each click.
+            // GetInstance makes a new executer for every run, so each run has one handler.
             executer.CommandsComplete += new CommandExecuter.CommandsCompleteEventHandler(CommandsComplete);
 
             using (var dlg = new Controls.ProgressDlg(executer, false, null, true))
