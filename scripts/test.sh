@@ -4,7 +4,6 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
 dotnet build SylaTra.sln -nologo -v q 2>&1 | grep -E "error|Build succeeded|Time Elapsed" | sort -u
-[ "${PIPESTATUS[0]}" -eq 0 ]
 bash scripts/start.sh --servers-only
 # In CI the stand-in instances stop with the tests.
 [ -n "${CI:-}" ] && trap 'kill $(cat /tmp/melletra-server-*.pid) 2>/dev/null || true' EXIT

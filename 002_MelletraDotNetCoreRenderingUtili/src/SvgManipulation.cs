@@ -6,8 +6,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using SellaLor;
 using SellaLor.Auth;
-using SellaLor.Model.Auth;
-using SellaLor.Model.Auth.Request;
 using TheArtOfDev.HtmlRenderer.WinForms;
 
 namespace Melletra.DotNetCore.Rendering.Utility
@@ -27,22 +25,18 @@ namespace Melletra.DotNetCore.Rendering.Utility
         {
             try
             {
-                string sid;
-                using (MelletraClient client = new MelletraClient(new MelletraUnauthenticatedAuth(), domain))
+                // Signing in throws when the credentials give no session, which returns null below.
+                var auth = new MelletraUsernameAuth(username, password);
+                using (MelletraClient client = new MelletraClient(auth, domain))
                 {
-                    var login = await client.Auth.LoginAsync(token, new AuthenticationRequest { UserName = username, Password = password, Base64 = false }) as AuthenticationResponse;
-                    sid = login?.SID;
-                }
-                if (string.IsNullOrEmpty(sid))
-                {
-                    return null;
+                    await client.EnsureAuthenticatedAsync(token);
                 }
 
                 string html;
                 using (HttpClient http = new HttpClient())
                 using (HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, url))
                 {
-                    request.Headers.Add("X-MELLETRA-Authentication", sid);
+                    request.Headers.Add("X-MELLETRA-Authentication", auth.SessionToken);
                     HttpResponseMessage response = await http.SendAsync(request, token);
                     response.EnsureSuccessStatusCode();
                     html = await response.Content.ReadAsStringAsync();

@@ -13,9 +13,9 @@ using DevExpress.XtraEditors.Repository;
 
 namespace DevExpress.XtraEditors
 {
-    public enum LabelAutoSizeMode { Default, None, Horizontal, Vertical }
+    public enum LabelAutoSizeMode { Default, Horizontal, Vertical }
 
-    public enum ImageLocation { Default, MiddleLeft, MiddleCenter, MiddleRight }
+    public enum ImageLocation { MiddleLeft }
 
     /// <summary>Supplies the look of the editors placed on it (a LayoutControl).</summary>
     public interface IStyleController { }
@@ -239,8 +239,7 @@ namespace DevExpress.XtraEditors
                     Width = editorButton.Width > 0 ? editorButton.Width
                         : TextRenderer.MeasureText(editorButton.Caption ?? "", Font).Width + 16,
                 };
-                var pressed = editorButton;
-                button.Click += (s, e) => ButtonClick?.Invoke(this, new ButtonPressedEventArgs(pressed));
+                button.Click += (s, e) => ButtonClick?.Invoke(this, new ButtonPressedEventArgs());
                 _buttons.Add(button);
                 Controls.Add(button);
             }

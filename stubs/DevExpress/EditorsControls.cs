@@ -6,15 +6,15 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraEditors.Controls
 {
-    public enum BorderStyles { Default, NoBorder, Simple, Flat, HotFlat, UltraFlat, Style3D, Office2003 }
+    public enum BorderStyles { Default, NoBorder, UltraFlat }
 
-    public enum ButtonPredefines { Glyph, Ellipsis, Combo }
+    public enum ButtonPredefines { Glyph }
 
-    public enum CameraMenuItemVisibility { Auto, Always, Never }
+    public enum CameraMenuItemVisibility { Auto }
 
     public enum PictureSizeMode { Clip, Stretch, Zoom }
 
-    public enum TextEditStyles { Standard, DisableTextEditor, HideTextEditor }
+    public enum TextEditStyles { Standard, HideTextEditor }
 
     public class EditorButton
     {
@@ -22,28 +22,20 @@ namespace DevExpress.XtraEditors.Controls
             ImageLocation imageLocation, Image image, KeyShortcut shortcut, AppearanceObject appearance,
             string toolTip, object tag, object superTip, bool enableImageTransparency)
         {
-            Kind = kind;
             Caption = caption;
             Width = width;
             Enabled = enabled;
             Visible = visible;
             IsLeft = isLeft;
             Image = image;
-            Shortcut = shortcut;
-            ToolTip = toolTip;
-            Tag = tag;
         }
 
-        public ButtonPredefines Kind { get; set; }
         public string Caption { get; set; }
         public int Width { get; set; }
         public bool Enabled { get; set; }
         public bool Visible { get; set; }
         public bool IsLeft { get; set; }
         public Image Image { get; set; }
-        public KeyShortcut Shortcut { get; set; }
-        public string ToolTip { get; set; }
-        public object Tag { get; set; }
     }
 
     public class EditorButtonCollection : Collection<EditorButton>
@@ -72,11 +64,7 @@ namespace DevExpress.XtraEditors.Controls
         protected override void ClearItems() { base.ClearItems(); Changed?.Invoke(this, EventArgs.Empty); }
     }
 
-    public class ButtonPressedEventArgs : EventArgs
-    {
-        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
-        public EditorButton Button { get; }
-    }
+    public class ButtonPressedEventArgs : EventArgs { }
 
     public delegate void ButtonPressedEventHandler(object sender, ButtonPressedEventArgs e);
 }

@@ -119,7 +119,6 @@ namespace DevExpress.XtraGrid.Views.Base
         public Graphics Graphics { get; }
         public Rectangle Bounds { get; }
         public AppearanceObject Appearance { get; }
-        public bool Handled { get; set; }
     }
 
     public delegate void CustomDrawEventHandler(object sender, CustomDrawEventArgs e);
@@ -180,7 +179,7 @@ namespace DevExpress.XtraGrid.Columns
 
 namespace DevExpress.XtraGrid.Views.Grid
 {
-    public enum DrawFocusRectStyle { CellFocus, RowFocus, None }
+    public enum DrawFocusRectStyle { RowFocus }
 
     public class GridOptionsBehavior
     {

@@ -35,9 +35,9 @@ namespace DevExpress.XtraLayout.Utils
 
 namespace DevExpress.XtraLayout
 {
-    public enum SizeConstraintsType { Default, Custom }
+    public enum SizeConstraintsType { Custom }
 
-    public enum TextAlignModeItem { UseParentOptions, CustomSize }
+    public enum TextAlignModeItem { CustomSize }
 
     public class OptionsView
     {

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 
 namespace DevExpress.XtraTab
 {
-    public enum TabButtons { Default, None }
+    public enum TabButtons { None }
 
     public class XtraTabControl : TabControl, ISupportInitialize
     {

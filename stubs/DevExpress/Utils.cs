@@ -7,18 +7,16 @@ namespace DevExpress.Utils
 {
     public enum DefaultBoolean { True, False, Default }
 
-    public enum Locations { Default, Left, Top, Right, Bottom }
+    public enum Locations { Default, Top }
 
     public class KeyShortcut
     {
-        public KeyShortcut(Keys key) { Key = key; }
-        public Keys Key { get; }
+        public KeyShortcut(Keys key) { }
     }
 
     public class AppearanceOptions
     {
         public bool UseFont { get; set; }
-        public bool UseForeColor { get; set; }
         public bool UseBackColor { get; set; }
     }
 
@@ -72,7 +70,7 @@ namespace DevExpress.Utils.Drawing.Helpers
 
 namespace DevExpress.LookAndFeel
 {
-    public enum LookAndFeelStyle { Flat, UltraFlat, Style3D, Office2003, Skin }
+    public enum LookAndFeelStyle { UltraFlat, Skin }
 
     public class UserLookAndFeel
     {

@@ -61,31 +61,24 @@ namespace Microsoft.Office.Interop.Excel
     {
     }
 
-    public class Workbooks : IEnumerable
+    public class Workbooks
     {
         private readonly _Application _app;
-        private readonly List<Workbook> _books = new List<Workbook>();
+        private int _created;
 
         internal Workbooks(_Application app)
         {
             _app = app;
         }
 
-        public int Count => _books.Count;
-
-        public Workbook this[object Index] => Index is string name ? _books.First(b => b.Name == name) : _books[Convert.ToInt32(Index) - 1];
-
         /// <summary>A new workbook of one empty sheet, which becomes the active workbook.</summary>
         public Workbook Add(object Template = null)
         {
-            var book = new Workbook(_app, "Book" + (_books.Count + 1));
-            _books.Add(book);
+            var book = new Workbook(_app, "Book" + ++_created);
             book.Sheets.Add();
             book.Activate();
             return book;
         }
-
-        public IEnumerator GetEnumerator() => _books.ToList().GetEnumerator();
     }
 
     public class _Workbook

@@ -17,25 +17,12 @@ namespace Microsoft.Office.Interop.Excel
 
     public enum XlTextQualifier
     {
-        xlTextQualifierNone = -4142,
-        xlTextQualifierDoubleQuote = 1,
-        xlTextQualifierSingleQuote = 2
+        xlTextQualifierDoubleQuote = 1
     }
 
-    public class QueryTables : IEnumerable
+    public class QueryTables
     {
-        private readonly List<QueryTable> _tables = new List<QueryTable>();
-
-        public int Count => _tables.Count;
-
-        public QueryTable Add(object Connection, Range Destination, object Sql = null)
-        {
-            var table = new QueryTable(Connection, Destination);
-            _tables.Add(table);
-            return table;
-        }
-
-        public IEnumerator GetEnumerator() => _tables.ToList().GetEnumerator();
+        public QueryTable Add(object Connection, Range Destination, object Sql = null) => new QueryTable(Connection, Destination);
     }
 
     public class QueryTable
@@ -46,7 +33,7 @@ namespace Microsoft.Office.Interop.Excel
             Destination = destination;
         }
 
-        public object Connection { get; set; }
+        public object Connection { get; }
 
         public Range Destination { get; }
 
@@ -60,8 +47,8 @@ namespace Microsoft.Office.Interop.Excel
 
         /// <summary>
         /// Reads the text file of a "TEXT;" connection into the cells from Destination on: one line a
-        /// row, split at commas when TextFileCommaDelimiter is set; a field wrapped in the text
-        /// qualifier may hold delimiters, line breaks and doubled qualifiers. Each field is stored
+        /// row, split at commas when TextFileCommaDelimiter is set; a field wrapped in double quotes
+        /// (the only text qualifier) may hold delimiters, line breaks and doubled quotes. Each field is stored
         /// as typed input, except that a leading ' stays part of the text, as Excel's import keeps it.
         /// </summary>
         public bool Refresh(object BackgroundQuery = null)
@@ -74,8 +61,7 @@ namespace Microsoft.Office.Interop.Excel
             using (var reader = new StreamReader(connection.Substring(5), Encoding.UTF8, true))
                 text = reader.ReadToEnd();
 
-            char? qualifier = TextFileTextQualifier == XlTextQualifier.xlTextQualifierDoubleQuote ? '"'
-                : TextFileTextQualifier == XlTextQualifier.xlTextQualifierSingleQuote ? '\'' : (char?)null;
+            const char qualifier = '"';
             Worksheet sheet = Destination.Worksheet;
             int row = 0, column = 0, lastColumn = 0;
             var field = new StringBuilder();
@@ -129,8 +115,6 @@ namespace Microsoft.Office.Interop.Excel
     {
         private readonly List<CustomProperty> _properties = new List<CustomProperty>();
 
-        public int Count => _properties.Count;
-
         public CustomProperty Add(string Name, object Value)
         {
             var property = new CustomProperty(this, Name, Value);
@@ -154,7 +138,7 @@ namespace Microsoft.Office.Interop.Excel
             Value = value;
         }
 
-        public string Name { get; set; }
+        public string Name { get; }
 
         public dynamic Value { get; set; }
 

@@ -124,14 +124,7 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>One cell's value, or a 1-based object[,] for a block. Setting a block takes an array or one value for every cell.</summary>
         public object Value
         {
-            get => Read(false);
-            set => Write(value);
-        }
-
-        /// <summary>As Value, with dates as their serial numbers.</summary>
-        public object Value2
-        {
-            get => Read(true);
+            get => Read();
             set => Write(value);
         }
 
@@ -158,21 +151,15 @@ namespace Microsoft.Office.Interop.Excel
 
         private Range Cell(int row, int column) => new Range(Worksheet, row, column, row, column, Kind.Cells);
 
-        private object Read(bool serialDates)
+        private object Read()
         {
             if (RowCount == 1 && ColumnCount == 1)
-                return ReadCell(Row, Column, serialDates);
+                return Worksheet.GetValue(Row, Column);
             var values = Array.CreateInstance(typeof(object), new[] { RowCount, ColumnCount }, new[] { 1, 1 });
             for (int r = 1; r <= RowCount; r++)
                 for (int c = 1; c <= ColumnCount; c++)
-                    values.SetValue(ReadCell(Row + r - 1, Column + c - 1, serialDates), r, c);
+                    values.SetValue(Worksheet.GetValue(Row + r - 1, Column + c - 1), r, c);
             return values;
-        }
-
-        private object ReadCell(int row, int column, bool serialDates)
-        {
-            object value = Worksheet.GetValue(row, column);
-            return serialDates && value is DateTime date ? date.ToOADate() : value;
         }
 
         private void Write(object value)

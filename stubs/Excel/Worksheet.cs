@@ -41,8 +41,6 @@ namespace Microsoft.Office.Interop.Excel
 
         public Range Cells => new Range(this, 1, 1, MaxRows, MaxColumns, Range.Kind.Cells);
 
-        public Range Rows => new Range(this, 1, 1, MaxRows, MaxColumns, Range.Kind.Rows);
-
         public Range Columns => new Range(this, 1, 1, MaxRows, MaxColumns, Range.Kind.Columns);
 
         /// <summary>The smallest block holding every value; A1 when the sheet is empty.</summary>

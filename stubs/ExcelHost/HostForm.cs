@@ -252,9 +252,8 @@ namespace ExcelHost
             grid.CellValuePushed += (s, e) => ((Excel.Range)sheet.Cells[e.RowIndex + 1, e.ColumnIndex + 1]).Value = e.Value;
             grid.CellFormatting += (s, e) =>
             {
-                object color = ((Excel.Range)sheet.Cells[e.RowIndex + 1, e.ColumnIndex + 1]).Interior.Color;
-                if (color != null)
-                    e.CellStyle.BackColor = color is Color named ? named : ColorTranslator.FromOle(Convert.ToInt32(color));
+                if (((Excel.Range)sheet.Cells[e.RowIndex + 1, e.ColumnIndex + 1]).Interior.Color is Color color)
+                    e.CellStyle.BackColor = color;
             };
             grid.RowPostPaint += (s, e) => TextRenderer.DrawText(e.Graphics, (e.RowIndex + 1).ToString(), grid.Font,
                 new Rectangle(e.RowBounds.Left, e.RowBounds.Top, grid.RowHeadersWidth, e.RowBounds.Height), grid.ForeColor);

@@ -64,9 +64,7 @@ namespace LumenWorks.Framework.IO.Csv
                 return false;
             }
 
-            if (record.Count > _fieldCount)
-                throw new InvalidDataException(string.Format("A record has {0} fields where {1} are expected.", record.Count, _fieldCount));
-            if (record.Count < _fieldCount && MissingFieldAction == MissingFieldAction.ParseError)
+            if (record.Count > _fieldCount || record.Count < _fieldCount && MissingFieldAction == MissingFieldAction.ParseError)
                 throw new InvalidDataException(string.Format("A record has {0} fields where {1} are expected.", record.Count, _fieldCount));
             while (record.Count < _fieldCount)
                 record.Add(null);

@@ -69,12 +69,11 @@ static async Task<JsonNode> Body(HttpRequest r)
     return string.IsNullOrWhiteSpace(text) ? null : JsonNode.Parse(text);
 }
 JsonObject Me(HttpContext ctx) => (JsonObject)ctx.Items["user"];
-static string Q(HttpRequest r, params string[] names) =>
-    names.Select(n => r.Query[n].FirstOrDefault()).FirstOrDefault(v => !string.IsNullOrEmpty(v));
+static string Q(HttpRequest r, string name) => r.Query[name].FirstOrDefault() is { Length: > 0 } v ? v : null;
 static JsonArray Page(IEnumerable<JsonNode> items, HttpRequest r, string skipName = "offset")
 {
     var all = items.ToList();
-    var skip = int.TryParse(Q(r, skipName, "offset"), out var s) ? s : 0;
+    var skip = int.TryParse(Q(r, skipName), out var s) ? s : 0;
     var limit = int.TryParse(Q(r, "limit"), out var l) && l >= 0 ? l : all.Count;
     return new JsonArray(all.Skip(skip).Take(limit).ToArray());
 }
@@ -139,7 +138,7 @@ app.MapPut("/api/content/v3/users", async (HttpRequest r) =>
     var b = (await Body(r))?.AsObject();
     var u = store.User(L(b?["id"]));
     if (u == null) return Error(404, "User not found");
-    var other = store.UserByEmail(S(b["detail"], "email") ?? S(b, "emailAddress"));
+    var other = store.UserByEmail(S(b["detail"], "email"));
     if (other != null && other != u) return Error(409, "A user with this email address already exists");
     store.ApplyUser(u, b);
     return Results.Ok();
@@ -157,8 +156,8 @@ app.MapDelete("/domosaas/users/{id:long}", (long id) =>
 app.MapPut("/api/identity/v1/password", async (HttpRequest r) =>
 {
     var b = await Body(r);
-    var u = store.User(L(b?["userId"] ?? b?["id"]));
-    var pwd = S(b, "password", "newPassword");
+    var u = store.User(L(b?["userId"]));
+    var pwd = S(b, "password");
     if (u == null) return Error(404, "User not found");
     if (string.IsNullOrEmpty(pwd)) return Error(400, "A password is required");
     u["password"] = pwd;
@@ -187,14 +186,14 @@ app.MapPost("/api/content/v2/groups", async (HttpRequest r, HttpContext c) =>
     store.Groups.Add(g);
     return Json(store.GroupJson(g));
 });
-app.MapMethods("/api/content/v2/groups/{id:long}/user/{userId:long}", new[] { "PUT", "POST" }, (long id, long userId) =>
+app.MapPut("/api/content/v2/groups/{id:long}/user/{userId:long}", (long id, long userId) =>
 {
     var g = ById(store.Groups, id);
     if (g == null || store.User(userId) == null) return Error(404, "Group or user not found");
     if (!HasId(g["userIds"], userId)) ((JsonArray)(g["userIds"] ??= new JsonArray())).Add(userId);
     return Json(store.GroupJson(g));
 });
-app.MapMethods("/api/content/v2/groups/{id:long}/removeuser/{userId:long}", new[] { "PUT", "POST", "DELETE" }, (long id, long userId) =>
+app.MapPut("/api/content/v2/groups/{id:long}/removeuser/{userId:long}", (long id, long userId) =>
 {
     var g = ById(store.Groups, id);
     if (g == null) return Error(404, "Group not found");
@@ -203,21 +202,14 @@ app.MapMethods("/api/content/v2/groups/{id:long}/removeuser/{userId:long}", new[
 });
 
 // ---- pages --------------------------------------------------------------------------------
-var top = () => store.Pages.OfType<JsonObject>().Where(p => LN(p["parentPageId"]) == null);
-app.MapGet("/api/content/v1/pages/navigation", () => Json(new JsonObject
-{
-    ["landingPageId"] = top().Select(p => L(p["id"]).ToString()).FirstOrDefault(), ["favorites"] = new JsonArray(),
-    ["pages"] = new JsonArray(top().Select(p => (JsonNode)store.PageJson(p, true)).ToArray()),
-}));
-app.MapMethods("/api/content/v1/pages/adminsummary", new[] { "GET", "POST" }, (HttpRequest r) => Json(new JsonObject
+app.MapGet("/api/content/v1/pages/adminsummary", (HttpRequest r) => Json(new JsonObject
 {
     ["pageAdminSummaries"] = Page(store.Pages.OfType<JsonObject>().Select(store.PageSummary), r, "skip"), ["totalPageCount"] = store.Pages.Count,
 }));
-app.MapGet("/api/content/v1/pages/{id:long}", (long id) => store.Page(id) is { } p ? Json(store.PageJson(p, true)) : Error(404, "Page not found"));
 app.MapPost("/api/content/v1/pages", async (HttpRequest r, HttpContext c) =>
 {
     var b = await Body(r);
-    var parent = LN(b?["parentPageId"]) ?? LN(r.Query["parentPageId"].FirstOrDefault());
+    var parent = LN(b?["parentPageId"]);
     if (string.IsNullOrWhiteSpace(S(b, "title"))) return Error(400, "A page title is required");
     if (parent != null && store.Page(parent.Value) == null) return Error(404, "Parent page not found");
     var p = new JsonObject
@@ -228,13 +220,13 @@ app.MapPost("/api/content/v1/pages", async (HttpRequest r, HttpContext c) =>
     store.Pages.Add(p);
     return Json(store.PageJson(p));
 });
-app.MapMethods("/api/content/v1/pages/{id:long}/promote", new[] { "PUT", "POST" }, (long id) =>
+app.MapPut("/api/content/v1/pages/{id:long}/promote", (long id) =>
 {
     if (store.Page(id) is not { } p) return Error(404, "Page not found");
     p["parentPageId"] = null;
     return Json(id);
 });
-app.MapMethods("/api/content/v1/pages/{id:long}/demote/{parentId:long}", new[] { "PUT", "POST" }, (long id, long parentId) =>
+app.MapPut("/api/content/v1/pages/{id:long}/demote/{parentId:long}", (long id, long parentId) =>
 {
     if (store.Page(id) is not { } p || store.Page(parentId) == null) return Error(404, "Page not found");
     if (store.IsSelfOrAncestor(id, parentId)) return Error(400, "A page cannot be placed under itself or its own subpage");
@@ -265,16 +257,9 @@ app.MapGet("/api/content/v1/stacks/{id:long}", (long id) => store.Page(id) is { 
     ["id"] = id.ToString(), ["type"] = "page", ["title"] = S(p, "title"), ["locked"] = false, ["collections"] = new JsonArray(),
     ["cards"] = new JsonArray(store.CardsOnPage(id).Select(c => (JsonNode)new JsonObject { ["id"] = L(c["id"]).ToString(), ["size"] = "small" }).ToArray()),
 }) : Error(404, "Page not found"));
-app.MapGet("/api/content/v1/pages/{id:long}/cards", (long id) => Json(new JsonArray(store.CardsOnPage(id).Select(c => (JsonNode)store.CardJson(c)).ToArray())));
-app.MapGet("/api/content/v1/access/users/{id:long}", (long id) => Json(new JsonObject
-{
-    ["pages"] = new JsonObject(store.Pages.OfType<JsonObject>().Where(p => HasId(p["userIds"], id) || L(p["ownerId"]) == id)
-        .Select(p => KeyValuePair.Create(L(p["id"]).ToString(), (JsonNode)store.PageJson(p)))),
-    ["cards"] = new JsonArray(store.Cards.OfType<JsonObject>().Where(c => L(c["ownerId"]) == id).Select(c => (JsonNode)store.CardJson(c)).ToArray()),
-}));
 
 // ---- cards --------------------------------------------------------------------------------
-app.MapMethods("/api/content/v1/cards/adminsummary", new[] { "GET", "POST" }, (HttpRequest r) =>
+app.MapGet("/api/content/v1/cards/adminsummary", (HttpRequest r) =>
 {
     var cards = store.Cards.OfType<JsonObject>().Where(c => LN(c["parentId"]) == null).ToList();
     return Json(new JsonObject { ["cardAdminSummaries"] = Page(cards.Select(store.CardSummary), r, "skip"), ["totalCardCount"] = cards.Count });
@@ -288,19 +273,19 @@ app.MapGet("/api/content/v1/charts/{id:long}", (long id) => store.Card(id) is { 
 app.MapGet("/dataaccess/loaddatasourcesummary", (HttpRequest r) =>
     store.Card(long.TryParse(Q(r, "kpiId"), out var id) ? id : 0) is { } c && store.KpiDataSet(c) is { } k ? Json(k) : Error(404, "Card or dataset not found"));
 app.MapGet("/api/content/v1/cards/kpi/{id:long}", (long id) => store.Card(id) is { } c ? Json(store.CardEdit(c)) : Error(404, "Card not found"));
-app.MapMethods("/api/content/v1/cards/kpi/edit", new[] { "GET", "POST", "PUT" }, async (HttpRequest r) =>
+app.MapPost("/api/content/v1/cards/kpi/edit", async (HttpRequest r) =>
 {
-    var b = r.Method == "GET" ? null : await Body(r);
-    var cardId = LN(Q(r, "urn", "cardId", "id") ?? S(b, "urn", "cardId", "id"));
-    var dsId = Q(r, "dataSourceId", "datasetId") ?? S(b, "dataSourceId", "datasetId");
+    var b = await Body(r);
+    var cardId = LN(S(b, "urn"));
+    var dsId = S(b, "dataSourceId");
     if (cardId != null) return store.Card(cardId.Value) is { } c ? Json(store.CardEdit(c)) : Error(404, "Card not found");
     return store.Dataset(dsId) != null ? Json(store.CardEdit(null, dsId)) : Error(404, "DataSet not found");
 });
 app.MapPost("/api/content/v1/cards/kpi", async (HttpRequest r, HttpContext c) =>
 {
     var b = (await Body(r))?.AsObject() ?? new JsonObject();
-    var pageId = LN(Q(r, "pageId", "page"));
-    var parentId = LN(Q(r, "parentId", "parentUrn", "parentCardId"));
+    var pageId = LN(Q(r, "pageId"));
+    var parentId = LN(Q(r, "parentUrn"));
     var parent = parentId == null ? null : store.Card(parentId.Value);
     if (parentId != null && parent == null) return Error(404, "Parent card not found");
     if (parent == null && pageId != null && store.Page(pageId.Value) == null) return Error(404, "Page not found");
@@ -314,18 +299,17 @@ app.MapPost("/api/content/v1/cards/kpi", async (HttpRequest r, HttpContext c) =>
     if (parent != null) ((JsonArray)(parent["drillPath"] ??= new JsonArray())).Add(L(card["id"]));
     return Json(store.CardEdit(card));
 });
-app.MapMethods("/api/content/v1/cards/kpi/{id:long}", new[] { "PUT", "POST" }, async (long id, HttpRequest r) =>
+app.MapPut("/api/content/v1/cards/kpi/{id:long}", async (long id, HttpRequest r) =>
 {
     if (store.Card(id) is not { } card) return Error(404, "Card not found");
     if (store.SaveDefinition(card, (await Body(r))?.AsObject() ?? new JsonObject()) is { } err) return Error(400, err);
     return Json(store.CardEdit(card));
 });
-app.MapMethods("/api/content/v1/cards/{id:long}", new[] { "PUT", "POST", "PATCH" }, async (long id, HttpRequest r) =>
+app.MapPut("/api/content/v1/cards/{id:long}", async (long id, HttpRequest r) =>
 {
     if (store.Card(id) is not { } card) return Error(404, "Card not found");
     var b = await Body(r);
     if (b?["allowTableDrill"] is { } drill) { card["allowTableDrill"] = drill.GetValue<bool>(); if (card["definition"] is JsonObject d) d["allowTableDrill"] = drill.GetValue<bool>(); }
-    if (S(b, "title") is { } title) card["title"] = title;
     return Json(store.CardJson(card));
 });
 
@@ -452,6 +436,5 @@ app.MapPost("/api/data/v1/onboard/agents/{agentId}/logs/{level}", async (string 
     store.Logs.Add(new JsonObject { ["agentId"] = agentId, ["level"] = level, ["received"] = Now(), ["log"] = await Body(r) });
     return Results.Ok();
 });
-app.MapGet("/api/data/v1/onboard/agents/{agentId}/logs", () => Json(store.Logs.DeepClone()));
 
 app.Run();

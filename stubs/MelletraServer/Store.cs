@@ -37,18 +37,9 @@ public class Store
     public static long Now() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
     // ---- small JSON helpers -------------------------------------------------------------
-    public static string S(JsonNode n, params string[] names)
-    {
-        foreach (var name in names)
-        {
-            var v = n?[name];
-            if (v is JsonValue jv) return jv.ToString();
-        }
-        return null;
-    }
+    public static string S(JsonNode n, string name) => n?[name] is JsonValue v ? v.ToString() : null;
     public static long L(JsonNode n) => n == null ? 0 : long.TryParse(n.ToString(), out var v) ? v : 0;
     public static long? LN(JsonNode n) => n == null || !long.TryParse(n.ToString(), out var v) ? null : v;
-    public static JsonArray A(IEnumerable<JsonNode> items) => new(items.Select(i => i?.DeepClone()).ToArray());
     public static JsonArray Ids(JsonNode n) => n as JsonArray ?? new JsonArray();
     public static bool HasId(JsonNode list, long id) => Ids(list).Any(x => L(x) == id);
     public static JsonObject ById(JsonArray list, long id) => list.OfType<JsonObject>().FirstOrDefault(o => L(o["id"]) == id);
@@ -83,18 +74,17 @@ public class Store
         },
     };
 
-    /// Copies the fields a UserRequest / UserV3 / User body carries onto the stored user; absent fields stay.
+    /// Copies the fields a UserRequest / UserV3 body carries onto the stored user; absent fields stay.
     public void ApplyUser(JsonObject u, JsonObject body)
     {
-        var d = body["detail"] as JsonObject;
+        var d = body["detail"];
         void Set(string key, string v) { if (v != null) u[key] = v; }
         Set("displayName", S(body, "displayName"));
-        var role = Role(body["role"]) ?? Role(body["roleId"]);
-        if (role != null) u["role"] = S(role, "name");
-        Set("emailAddress", S(d, "email", "emailAddress") ?? S(body, "emailAddress", "email"));
-        Set("title", S(d, "title") ?? S(body, "title"));
-        Set("phoneNumber", S(d, "phoneNumber") ?? S(body, "phoneNumber"));
-        Set("employeeNumber", S(d, "employeeNumber") ?? S(body, "employeeNumber"));
+        if (Role(body["role"]) is { } role) u["role"] = S(role, "name");
+        Set("emailAddress", S(d, "email"));
+        Set("title", S(d, "title"));
+        Set("phoneNumber", S(d, "phoneNumber"));
+        Set("employeeNumber", S(d, "employeeNumber"));
         u["modified"] = Now();
     }
 
@@ -114,19 +104,12 @@ public class Store
     public IEnumerable<JsonObject> CardsOnPage(long pageId) =>
         Cards.OfType<JsonObject>().Where(c => LN(c["parentId"]) == null && L(c["pageId"]) == pageId);
 
-    public JsonObject PageJson(JsonObject p, bool withChildren = false)
+    public JsonObject PageJson(JsonObject p) => new()
     {
-        var id = L(p["id"]);
-        var o = new JsonObject
-        {
-            ["id"] = id.ToString(), ["parentPageId"] = LN(p["parentPageId"]), ["title"] = S(p, "title"),
-            ["locked"] = p["locked"]?.GetValue<bool>() ?? false, ["sharedView"] = false, ["pageVisible"] = true,
-            ["owner"] = L(p["ownerId"]), ["ownerName"] = S(User(L(p["ownerId"])), "displayName"),
-        };
-        if (withChildren)
-            o["children"] = new JsonArray(Pages.OfType<JsonObject>().Where(c => LN(c["parentPageId"]) == id).Select(c => (JsonNode)PageJson(c, true)).ToArray());
-        return o;
-    }
+        ["id"] = L(p["id"]).ToString(), ["parentPageId"] = LN(p["parentPageId"]), ["title"] = S(p, "title"),
+        ["locked"] = p["locked"]?.GetValue<bool>() ?? false, ["sharedView"] = false, ["pageVisible"] = true,
+        ["owner"] = L(p["ownerId"]), ["ownerName"] = S(User(L(p["ownerId"])), "displayName"),
+    };
 
     public JsonObject PageSummary(JsonObject p)
     {
@@ -164,9 +147,7 @@ public class Store
     // ---- cards --------------------------------------------------------------------------
     public JsonObject Card(long id) => ById(Cards, id);
 
-    public IEnumerable<string> CardDatasetIds(JsonObject c) =>
-        (c["definition"]?["subscriptions"] as JsonObject ?? new JsonObject())
-            .Select(s => S(s.Value, "dataSourceId")).Where(d => d != null).Distinct();
+    public IEnumerable<string> CardDatasetIds(JsonObject c) => CardDatasetIdsOf(c["definition"]?["subscriptions"] as JsonObject ?? new JsonObject());
 
     public JsonArray CardDatasources(JsonObject c) => new(CardDatasetIds(c).Select(Dataset).Where(d => d != null)
         .Select(d => (JsonNode)new JsonObject

@@ -2,15 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
-using System.Windows.Forms;
-using Melletra.DotNetCore.Connections.Auth;
-using Melletra.DotNetCore.UI.Controls.Connections;
 using SellaLor;
-using SellaLor.Auth;
 using SellaLor.Model.Resource;
 using SellaLor.Model.Resource.cardkpi;
-using SylaTra.Controls;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -32,7 +26,7 @@ namespace SylaTra.Tests
         [Fact]
         public void CardCommands_CopyWithBeastModesAndDrillCards_SyncAndMissingCard()
         {
-            using (MelletraClient b = Sdk(B))
+            using (MelletraClient b = ModuleDriver.Sdk(B))
             {
                 long pageId = long.Parse(b.Resources.CreatePageAsync(None, "CC Cards " + _tag, null).Result.Id);
                 List<string> results = Execute(
@@ -95,7 +89,7 @@ namespace SylaTra.Tests
             // The page now holds two cards of that title: the row reads the page afresh and cannot pair them.
             Assert.StartsWith("ERROR - Card 'Top Customers': More than one Card on the destination page is named 'Top Customers'.", results[10]);
 
-            using (MelletraClient a = Sdk(A), b = Sdk(B))
+            using (MelletraClient a = ModuleDriver.Sdk(A), b = ModuleDriver.Sdk(B))
             {
                 List<PageSummary> pagesA = a.Resources.GetPageAdminSummaryAsync(None, 10000, 0).Result.PageAdminSummaries;
                 PageSummary childPage = pagesA.Single(p => p.PageTitle == child);
@@ -110,7 +104,7 @@ namespace SylaTra.Tests
         public void DataSetCommands_ChangeAndDelete()
         {
             const string StockSummaryA = "3f2a1c40-0a11-4b6e-9c01-5a1e00000005", SalesEnrichedB = "7b9d2e60-0b22-4c7f-8d02-5a1e00001004";
-            using (MelletraClient a = Sdk(A), b = Sdk(B))
+            using (MelletraClient a = ModuleDriver.Sdk(A), b = ModuleDriver.Sdk(B))
             {
                 // A card of its own on Inventory, made from "Stock on Hand".
                 var definition = new UpdateCardKpiDefinition(a.Resources.GetEditCardAsync(None, "4005", null).Result.Definition) { Title = "CC Stock " + _tag };
@@ -150,19 +144,10 @@ namespace SylaTra.Tests
                         for (int c = 0; c < row.cells.Length; c++)
                             ((Excel.Range)sheet.Cells[row.r + 1, c + 1]).Value = row.cells[c];
                 });
-                Task<ProgressDlg> opened = driver.WhenFormOpens<ProgressDlg>(dlg => ModuleDriver.Find<Button>(dlg, x => x.Text == "Start").PerformClick());
-                Task clicked = driver.Click("ExecuteCommandsRibbonButton");
-                ProgressDlg dialog = opened.Result;
-                driver.WaitFor(() => ModuleDriver.Find<Button>(dialog, x => x.Text == "Close") != null, "the commands to finish", 180);
-                driver.Do(() => ModuleDriver.Find<Button>(dialog, x => x.Text == "Close").PerformClick());
-                clicked.Wait(10000);
+                driver.RunProgress("ExecuteCommandsRibbonButton");
                 return driver.Do(() => ModuleDriver.Rows(driver.Sheet("Sheet1Output")).Skip(1).Select(r => r[0]).ToList());
             }
         }
-
-        private static MelletraClient Sdk(string domain) =>
-            ClientManager.GetTempClient(new MelletraConnection { Domain = domain, Username = ModuleDriver.Admin, Password = ModuleDriver.Password },
-                new MelletraUsernameAuth(ModuleDriver.Admin, ModuleDriver.Password));
 
         private static List<CardSummary> CardsOn(MelletraClient client, long pageId) =>
             client.Resources.GetCardAdminSummaryAsync(None, 10000, 0).Result.CardAdminSummaries

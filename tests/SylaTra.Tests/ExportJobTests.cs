@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Forms;
 using SellaLor;
 using SellaLor.Auth;
 using SellaLor.Model.User;
-using SylaTra.Controls;
 using SylaTra.Controls.ExportData;
 using SylaTra.Utilities;
 using Xunit;
@@ -86,7 +84,6 @@ namespace SylaTra.Tests
         /// </summary>
         private static string Run(ModuleDriver driver, string button, params string[] types)
         {
-            Task<ProgressDlg> progress = driver.WhenFormOpens<ProgressDlg>(p => ModuleDriver.Find<Button>(p, b => b.Text == "Start").PerformClick());
             driver.WhenFormOpens<ExportMelletraDataDlg>(dlg =>
             {
                 ModuleDriver.Find<ComboBox>(dlg).SelectedItem = ModuleDriver.DomainA;
@@ -96,13 +93,7 @@ namespace SylaTra.Tests
                 // Posted: the button opens the modal progress dialog.
                 dlg.BeginInvoke((Action)(() => ModuleDriver.Find<Button>(dlg, b => b.Text == button && b.Visible).PerformClick()));
             });
-            Task clicked = driver.Click("ExportDataRibbonButton");
-            ProgressDlg dialog = progress.Result;
-            driver.WaitFor(() => ModuleDriver.Find<Button>(dialog, b => b.Text == "Close") != null, "the " + button + " to finish", 120);
-            string message = driver.Do(() => ModuleDriver.Find<Label>(dialog).Text);
-            driver.Do(() => ModuleDriver.Find<Button>(dialog, b => b.Text == "Close").PerformClick());
-            clicked.Wait(10000);
-            return message;
+            return driver.RunProgress("ExportDataRibbonButton");
         }
 
         /// <summary>The given columns (0-based) of each row below the sheet's header, joined.</summary>

@@ -132,14 +132,8 @@ namespace SylaTra.Tests
             public string Progress(string button, bool pickConnection)
             {
                 Task pick = pickConnection ? _driver.WhenFormOpens<MelletraConnectionDlg>(d => ModuleDriver.Find<Button>(d, b => b.Text == "OK").PerformClick()) : Task.CompletedTask;
-                Task<ProgressDlg> start = _driver.WhenFormOpens<ProgressDlg>(d => ModuleDriver.Find<Button>(d, b => b.Text == "Start").PerformClick());
-                Task click = _driver.Click(button);
+                string message = _driver.RunProgress(button);
                 pick.Wait();
-                ProgressDlg dlg = start.Result;
-                _driver.WaitFor(() => ModuleDriver.Find<Button>(dlg, b => b.Text == "Close") != null, "the end of the run", 60);
-                string message = _driver.Do(() => ModuleDriver.Find<Label>(dlg).Text);
-                _driver.Post(() => ModuleDriver.Find<Button>(dlg, b => b.Text == "Close").PerformClick());
-                click.Wait();
                 return message;
             }
 

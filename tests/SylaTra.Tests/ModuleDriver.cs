@@ -11,7 +11,9 @@ using Melletra.DotNetCore.Connections.Auth;
 using Melletra.DotNetCore.Connections.Client;
 using Melletra.DotNetCore.UI.Controls.Connections;
 using Microsoft.Win32;
+using SellaLor;
 using SellaLor.Auth;
+using SylaTra.Controls;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace SylaTra.Tests
@@ -105,6 +107,10 @@ namespace SylaTra.Tests
             return connection;
         }
 
+        /// <summary>An SDK client signed in to the instance with a username and password.</summary>
+        public static MelletraClient Sdk(string domain, string user = Admin, string password = Password) =>
+            ClientManager.GetTempClient(new MelletraConnection { Domain = domain, Username = user, Password = password }, new MelletraUsernameAuth(user, password));
+
         /// <summary>A ribbon control of the module by its designer field name (e.g. "ConnectButton").</summary>
         public T Ribbon<T>(string field) where T : ADXRibbonControl =>
             (T)typeof(SylaTraModule).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Module);
@@ -128,6 +134,22 @@ namespace SylaTra.Tests
 
         /// <summary>Clicks a ribbon button as ExcelHost does (posted: a click may open a modal dialog).</summary>
         public Task Click(string button) => Post(() => Ribbon<ADXRibbonButton>(button).PerformClick());
+
+        /// <summary>
+        /// Clicks a ribbon button that opens the progress dialog, presses Start, waits for the end, presses
+        /// Close and returns the dialog's last message.
+        /// </summary>
+        public string RunProgress(string button)
+        {
+            Task<ProgressDlg> opened = WhenFormOpens<ProgressDlg>(d => Find<Button>(d, b => b.Text == "Start").PerformClick());
+            Task clicked = Click(button);
+            ProgressDlg dialog = opened.Result;
+            WaitFor(() => Find<Button>(dialog, b => b.Text == "Close") != null, "the end of the run", 180);
+            string message = Do(() => Find<Label>(dialog).Text);
+            Do(() => Find<Button>(dialog, b => b.Text == "Close").PerformClick());
+            clicked.Wait(10000);
+            return message;
+        }
 
         public void WaitFor(Func<bool> condition, string what, int seconds = 30)
         {

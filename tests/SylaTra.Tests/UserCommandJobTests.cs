@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using System.Windows.Forms;
-using Melletra.DotNetCore.Connections.Auth;
-using Melletra.DotNetCore.UI.Controls.Connections;
 using SellaLor;
-using SellaLor.Auth;
 using SellaLor.Model.Group;
 using SellaLor.Model.User;
-using SylaTra.Controls;
 using Xunit;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -66,7 +61,7 @@ namespace SylaTra.Tests
             Assert.Equal("Error - User '" + three + "' could not be found.", results[10]);
             Assert.Contains("You cannot run commands from the 'Output' worksheet.", refused);
 
-            using (MelletraClient a = Sdk(A))
+            using (MelletraClient a = ModuleDriver.Sdk(A))
             {
                 List<User> users = a.Users.GetUsersAsync(None).Result;
                 User userOne = users.Single(u => u.EmailAddress == one), userTwo = users.Single(u => u.EmailAddress == two);
@@ -76,8 +71,8 @@ namespace SylaTra.Tests
                 // Groups by name and by id were added, West Region removed again; the passwords sign in.
                 Assert.Equal(new[] { true, false, false }, new long[] { 2001, 2002, 2003 }.Select(g => a.Groups.GetGroupAsync(None, g).Result.UserIds.Contains(userOne.Id)));
                 Assert.Contains(userTwo.Id, a.Groups.GetGroupAsync(None, 2003).Result.UserIds);
-                Assert.Equal(userOne.Id, Sdk(A, one, "Pw1!" + _tag).Users.GetCurrentUserAsync(None).Result.Id);
-                Assert.Equal(userTwo.Id, Sdk(A, two, "Pw2!" + _tag).Users.GetCurrentUserAsync(None).Result.Id);
+                Assert.Equal(userOne.Id, ModuleDriver.Sdk(A, one, "Pw1!" + _tag).Users.GetCurrentUserAsync(None).Result.Id);
+                Assert.Equal(userTwo.Id, ModuleDriver.Sdk(A, two, "Pw2!" + _tag).Users.GetCurrentUserAsync(None).Result.Id);
             }
         }
 
@@ -85,7 +80,7 @@ namespace SylaTra.Tests
         public void CopyUser_CreatesTheUserOnTheDestinationOnce()
         {
             string email = Email("copy");
-            using (MelletraClient a = Sdk(A), b = Sdk(B))
+            using (MelletraClient a = ModuleDriver.Sdk(A), b = ModuleDriver.Sdk(B))
             {
                 a.Users.CreateUserAsync(None, new UserRequest { DisplayName = "UC Copy " + _tag, Role = "Editor", Detail = new SimpleUserDetail { Email = email, Title = "Analyst" } }, false).Wait();
                 List<string> results = Execute(null,
@@ -108,7 +103,7 @@ namespace SylaTra.Tests
         {
             string email = Email("member");
             const long SamA = 1003, SamB = 1103, RobinB = 1102;
-            using (MelletraClient a = Sdk(A), b = Sdk(B))
+            using (MelletraClient a = ModuleDriver.Sdk(A), b = ModuleDriver.Sdk(B))
             {
                 long member = a.Users.CreateUserAsync(None, new UserRequest { DisplayName = "UC Member " + _tag, Role = "Participant", Detail = new SimpleUserDetail { Email = email } }, false).Result.Id;
                 a.Groups.CreateGroupAsync(None, new Group { Name = "UC Source " + _tag, UserIds = new List<long> { member, SamA } }).Wait();
@@ -160,19 +155,11 @@ namespace SylaTra.Tests
                             ((Excel.Range)sheet.Cells[inserted, c + 1]).Value = row.Item2[c];
                     });
                 }
-                Task<ProgressDlg> opened = driver.WhenFormOpens<ProgressDlg>(dlg => ModuleDriver.Find<Button>(dlg, x => x.Text == "Start").PerformClick());
-                Task clicked = driver.Click("ExecuteCommandsRibbonButton");
-                ProgressDlg dialog = opened.Result;
-                driver.WaitFor(() => ModuleDriver.Find<Button>(dialog, x => x.Text == "Close") != null, "the commands to finish", 180);
-                driver.Do(() => ModuleDriver.Find<Button>(dialog, x => x.Text == "Close").PerformClick());
-                clicked.Wait(10000);
+                driver.RunProgress("ExecuteCommandsRibbonButton");
                 List<string> results = driver.Do(() => ModuleDriver.Rows(driver.Sheet("Sheet1Output")).Skip(1).Select(r => r[0]).ToList());
                 after?.Invoke(driver);
                 return results;
             }
         }
-
-        private static MelletraClient Sdk(string domain, string user = ModuleDriver.Admin, string password = ModuleDriver.Password) =>
-            ClientManager.GetTempClient(new MelletraConnection { Domain = domain, Username = user, Password = password }, new MelletraUsernameAuth(user, password));
     }
 }

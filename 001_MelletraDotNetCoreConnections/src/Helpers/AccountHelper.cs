@@ -172,13 +172,8 @@ namespace Melletra.DotNetCore.Connections.Helpers
             /// </summary>
             ForceOAuth = 4,
             /// <summary>
-            /// Names the UI uses for the same kinds: the connection's own credentials, a rejected
-            /// password (re-authorise), an SSO session, an API key, and no usable credentials.
+            /// No usable credentials.
             /// </summary>
-            User = Auto,
-            Reauthenticate = ForceUsernameAndPassword,
-            SSO = ForceSSO,
-            Main = ForceApiKey,
             AddConnection = 5,
         }
 

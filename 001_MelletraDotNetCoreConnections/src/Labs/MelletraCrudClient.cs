@@ -15,14 +15,13 @@ namespace Melletra.DotNetCore.Labs.Services.LabsServicesApi
     {
         private const string ApplicationsUrl = "/api/crud/v1/applications";
         private readonly LabsHttp _http;
+        private readonly string _username;
 
         public MelletraCrudClient(LabsAuth auth, string username, string domain, LabsClientProxy proxy)
         {
-            Username = username;
+            _username = username;
             _http = new LabsHttp(auth, $"https://{domain}", proxy);
         }
-
-        public string Username { get; private set; }
 
         /// <summary>
         /// The application the header token belongs to; throws when the token is refused.
@@ -48,7 +47,7 @@ namespace Melletra.DotNetCore.Labs.Services.LabsServicesApi
 
         public Task<CrudApplication> CreateApplicationAsync(CancellationToken token, string appName, string domain)
         {
-            return _http.SendAsync<CrudApplication>(token, HttpMethod.Post, ApplicationsUrl, new { name = appName, owner = Username });
+            return _http.SendAsync<CrudApplication>(token, HttpMethod.Post, ApplicationsUrl, new { name = appName, owner = _username });
         }
     }
 

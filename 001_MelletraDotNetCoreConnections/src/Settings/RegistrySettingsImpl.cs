@@ -29,7 +29,7 @@ namespace Melletra.DotNetCore.Connections.Settings
             }
         }
 
-        protected override List<string> GetSubSections(string section)
+        public override List<string> getSections(string section)
         {
             using (RegistryKey key = Registry.CurrentUser.OpenSubKey(GetPath(section)))
             {

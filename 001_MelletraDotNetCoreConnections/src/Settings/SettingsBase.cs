@@ -45,14 +45,6 @@ namespace Melletra.DotNetCore.Connections.Settings
             return Read(GetSection(GetSetting(s), arg), s.ToString()) != null;
         }
 
-        /// <summary>
-        /// Names of the sections directly under the given one, e.g. the servers under "Connection".
-        /// </summary>
-        public List<string> getSections(string section)
-        {
-            return GetSubSections(section);
-        }
-
         public void removeSection(T s, string arg)
         {
             DeleteSection(GetSection(GetSetting(s), arg));
@@ -62,7 +54,10 @@ namespace Melletra.DotNetCore.Connections.Settings
 
         protected abstract void Write(string section, string name, string value);
 
-        protected abstract List<string> GetSubSections(string section);
+        /// <summary>
+        /// Names of the sections directly under the given one, e.g. the servers under "Connection".
+        /// </summary>
+        public abstract List<string> getSections(string section);
 
         protected abstract void DeleteSection(string section);
 

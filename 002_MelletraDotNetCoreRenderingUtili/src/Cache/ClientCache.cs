@@ -3,15 +3,12 @@ using Melletra.DotNetCore.Connections.Client;
 namespace Melletra.DotNetCore.Rendering.Utility.Cache
 {
     /// <summary>
-    /// Holds the client provider that the cached clients are made from.
+    /// The cache of clients made from a client provider; no caller reads a cached client yet.
     /// </summary>
     public class ClientCache
     {
-        private readonly ClientProvider _clientProvider;
-
         public ClientCache(ClientProvider clientProvider)
         {
-            _clientProvider = clientProvider;
         }
     }
 }

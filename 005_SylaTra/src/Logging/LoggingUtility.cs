@@ -20,7 +20,7 @@ namespace SylaTra.Logging
             return RemoteLogger.SendRemoteLog(RemoteLogger.ProcessIds.ExcelAdmin, AgentLog.LogLevel.Info, new ExcelAdminExportDataLog(dataType, instance), client);
         }
 
-        public static Task LogCommand(CancellationToken token, MelletraConnection connection, MitaLorClient client, ContentCommand command)
+        public static Task LogCommand(MitaLorClient client, ContentCommand command)
         {
             return RemoteLogger.SendRemoteLog(RemoteLogger.ProcessIds.ExcelAdmin, AgentLog.LogLevel.Info, new ExcelAdminCommandsLog(command), client);
         }

@@ -176,7 +176,7 @@ namespace SylaTra.Utilities
             if (result.StartsWith("Success"))
             {
                 // A failure to log leaves the result as it is.
-                await LoggingUtility.LogCommand(this.CancellationTokenSource.Token, client.Connection, client, cmd).ContinueWith(t => { });
+                await LoggingUtility.LogCommand(client, cmd).ContinueWith(t => { });
             }
 
             return result;
@@ -192,7 +192,8 @@ namespace SylaTra.Utilities
             if (command == ContentCommand.CopyCardCommand[1] || command == ContentCommand.SyncCardCommand[1] || command == ContentCommand.CopyPageCommand[1] || command == ContentCommand.SyncPageCommand[1])
             {
                 MelletraDataCache destCache = await this.GetCache(cmd.DestinationDomain);
-                var shim = new ReplicateCardShim(client, await destCache.GetClient(), token, this._log.Add, this.UpdateProgressBar);
+                MitaLorClient destClient = await destCache.GetClient();
+                var shim = new ReplicateCardShim(client, destClient, token, this._log.Add, this.UpdateProgressBar);
                 // Cards copied or synced change the destination, so later rows read it afresh.
                 this._caches.Remove(cmd.DestinationDomain);
                 if (command == ContentCommand.CopyCardCommand[1])
@@ -231,8 +232,7 @@ namespace SylaTra.Utilities
                             return string.Format("Error - Page '{0}' could not be found on '{1}'.", cmd.DestinationInfo, cmd.DestinationDomain);
                         }
 
-                        destPageId = GetPageId(await (await destCache.GetClient()).CreatePageAsync(destPage?.PageTitle ?? cmd.DestinationInfo, null, token));
-                        this._caches.Remove(cmd.DestinationDomain);
+                        destPageId = GetPageId(await destClient.CreatePageAsync(destPage?.PageTitle ?? cmd.DestinationInfo, null, token));
                     }
                     else
                     {

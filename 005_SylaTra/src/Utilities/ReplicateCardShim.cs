@@ -584,9 +584,10 @@ namespace SylaTra.Utilities
                     {
                         if (_token.IsCancellationRequested) return null;
                         _updateProgressBar($"Synchronizing drill card \"{cardId}\"...");
-                        if (drillPathCards.IndexOf(cardId) < destDrillPathCards.Count)
+                        int index = drillPathCards.IndexOf(cardId);
+                        if (index < destDrillPathCards.Count)
                         {
-                            await this.SyncDrillCards(cardId, long.Parse(destDrillPathCards[drillPathCards.IndexOf(cardId)]), sourceDatasetId, destinationDatasetId);
+                            await this.SyncDrillCards(cardId, long.Parse(destDrillPathCards[index]), sourceDatasetId, destinationDatasetId);
                         }
                         else
                         {

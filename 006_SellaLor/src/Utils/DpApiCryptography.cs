@@ -9,21 +9,21 @@ namespace SellaLor.Utils
     /// </summary>
     public class DpApiCryptography : IMelletraCrypto
     {
+        private readonly DataProtectionScope _scope;
+
         public DpApiCryptography(DataProtectionScope scope)
         {
-            Scope = scope;
+            _scope = scope;
         }
-
-        public DataProtectionScope Scope { get; private set; }
 
         public byte[] Decrypt(byte[] value)
         {
-            return ProtectedData.Unprotect(value, null, Scope);
+            return ProtectedData.Unprotect(value, null, _scope);
         }
 
         public byte[] Encrypt(byte[] value)
         {
-            return ProtectedData.Protect(value, null, Scope);
+            return ProtectedData.Protect(value, null, _scope);
         }
 
         public Encoding GetEncoding()

@@ -15,7 +15,6 @@ namespace SellaLor.Model.Resource
         public enum Part
         {
             Metadata,
-            Datasources,
             Datasources_v2,
             Properties
         }

@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-
 namespace SellaLor.Model.Stream
 {
     /// <summary>
@@ -7,8 +5,5 @@ namespace SellaLor.Model.Stream
     /// </summary>
     public class StreamExecutionPhase
     {
-        [JsonProperty("phase")]
-        [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
-        public PhaseTypes Phase { get; set; }
     }
 }

@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-
 namespace SellaLor.Model.Stream
 {
     /// <summary>
@@ -7,8 +5,5 @@ namespace SellaLor.Model.Stream
     /// </summary>
     public class StreamTransport
     {
-        [JsonProperty("type")]
-        [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
-        public TransportType Type { get; set; }
     }
 }
