@@ -74,7 +74,8 @@ namespace SylaTra.Tests
                 new[] { "TRUE", "syncpage", A, "Customers", B, copy, "" },
                 new[] { "TRUE", "copypage", A, "3004", B, copy, "" },
                 new[] { "TRUE", "copypage", A, "3004", B, copy, "addtoexistingpage=true" },
-                new[] { "TRUE", "syncpage", A, "Customers", B, copy, "" });
+                new[] { "TRUE", "syncpage", A, "Customers", B, copy, "" },
+                new[] { "TRUE", "syncpage", A, "Customers", B, copy, "allowduplicate=true" });
 
             Assert.StartsWith("Success - Page '" + top + "' created", results[0]);
             Assert.StartsWith("Success - Page '" + child + "' created", results[1]);
@@ -86,8 +87,10 @@ namespace SylaTra.Tests
             Assert.Equal("Success - 1 of 1 card(s) synchronized to page '" + copy + "'.", results[7]);
             Assert.StartsWith("Error - Page '" + copy + "' already exists", results[8]);
             Assert.StartsWith("Success - 1 of 1 card(s) copied to page", results[9]);
-            // The page now holds two cards of that title: the row reads the page afresh and cannot pair them.
+            // The page now holds two cards of that title: the row reads the page afresh and cannot pair them,
+            // unless allowduplicate lets it take the first.
             Assert.StartsWith("ERROR - Card 'Top Customers': More than one Card on the destination page is named 'Top Customers'.", results[10]);
+            Assert.Equal("Success - 1 of 1 card(s) synchronized to page '" + copy + "'.", results[11]);
 
             using (MelletraClient a = ModuleDriver.Sdk(A), b = ModuleDriver.Sdk(B))
             {

@@ -266,7 +266,7 @@ namespace SylaTra.Utilities
                 {
                     try
                     {
-                        CardSummary destCard = Find(destCards, card.CardTitle, c => null, c => c.CardTitle, "Card on the destination page");
+                        CardSummary destCard = Find(destCards, card.CardTitle, c => null, c => c.CardTitle, "Card on the destination page", allowDuplicate);
                         var dataSets = await this.GetDataSetIds(client, destCache, card.CardId.ToString(), null, allowDuplicate);
                         done += await shim.SyncCard(card.CardId.ToString(), destCard.CardId.ToString(), dataSets.Item1, dataSets.Item2) != null ? 1 : 0;
                     }
