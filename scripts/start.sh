@@ -8,19 +8,25 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 srv=stubs/MelletraServer
 certs=${SYLATRA_CERTS:-/var/lib/sylatra-standin}   # outside the checkout, so every clone and user shares one CA
-hosts="app.example"   # fixed hosts a job calls (the version feed in 005 Constants.2.cs)
+# fixed hosts a job calls: the version feed (005 Constants.2.cs), user replication (006 UsersManager),
+# the Labs services (001 LabsConnectionHelper)
+hosts="app.example replication.example office-services.example"
 mkdir -p "$certs"
 
-# 1. A small CA and a server certificate for localhost and the fixed hosts (made once).
-if [ ! -f "$certs/server.pem" ]; then
-  san="DNS:localhost"; for h in $hosts; do san="$san,DNS:$h"; done
+# 1. A small CA (made once) and a server certificate for localhost and the fixed hosts (made again
+#    when the hosts change).
+san="DNS:localhost"; for h in $hosts; do san="$san,DNS:$h"; done
+if [ ! -f "$certs/ca.pem" ]; then
   openssl req -x509 -newkey rsa:2048 -nodes -days 3650 -subj "/CN=SylaTra stand-in CA" \
     -keyout "$certs/ca.key" -out "$certs/ca.pem" -addext "basicConstraints=critical,CA:TRUE" \
     -addext "keyUsage=critical,keyCertSign,cRLSign" 2>/dev/null
+fi
+if [ ! -f "$certs/server.pem" ] || [ "$(cat "$certs/server.san" 2>/dev/null)" != "$san" ]; then
   openssl req -newkey rsa:2048 -nodes -subj "/CN=localhost" -keyout "$certs/server.key" -out "$certs/server.csr" 2>/dev/null
   printf "subjectAltName=%s\nextendedKeyUsage=serverAuth\nbasicConstraints=CA:FALSE\n" "$san" > "$certs/server.ext"
   openssl x509 -req -in "$certs/server.csr" -CA "$certs/ca.pem" -CAkey "$certs/ca.key" -CAcreateserial \
     -days 825 -extfile "$certs/server.ext" -out "$certs/server.pem" 2>/dev/null
+  echo "$san" > "$certs/server.san"
 fi
 
 # 2. Trust the CA system-wide; the ca-certificates-mono hook hands it to Mono's store.

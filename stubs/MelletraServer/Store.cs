@@ -6,7 +6,7 @@ using System.Text.Json.Nodes;
 
 namespace MelletraServer;
 
-public class Store
+public partial class Store
 {
     public JsonObject Seed;
     public JsonArray Users, Groups, Pages, Cards, Datasets, DataFlows, PubGroups, Logs = new();
