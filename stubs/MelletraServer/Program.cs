@@ -401,6 +401,23 @@ static JsonObject PolicyFrom(JsonObject b, long id) => new()
     ["userIds"] = Ids(b["userIds"]).DeepClone(), ["groupIds"] = Ids(b["groupIds"]).DeepClone(), ["parameters"] = Ids(b["parameters"]).DeepClone(),
 };
 
+// ---- dataset jobs: create and update, uploads and data versions, query, SUMO, export, data files --
+IResult Evaluate(Func<JsonObject> query)
+{
+    try { return Json(query()); }
+    catch (DataError ex) { return Error(400, ex.Message); }
+}
+app.MapPost("/api/data/v2/datasources/{id}/data", async (string id, HttpRequest r) =>
+{
+    var q = QueryOf(await Body(r));
+    return store.Dataset(id) is { } d ? Evaluate(() => store.Query(d, q)) : Error(404, "DataSet not found");
+});
+app.MapPost("/api/content/v1/cards/{id:long}/data/sumo", async (long id, HttpRequest r) =>
+{
+    var q = QueryOf(await Body(r));
+    return store.Card(id) is { } c ? Evaluate(() => store.CardQuery(c, q)) : Error(404, "Card not found");
+});
+
 // ---- data flows, publication groups, agent logs ---------------------------------------------
 app.MapGet("/api/dataprocessing/v2/dataflows", (HttpRequest r) => Json(new JsonObject
 {
