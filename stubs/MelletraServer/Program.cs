@@ -417,6 +417,138 @@ app.MapPost("/api/content/v1/cards/{id:long}/data/sumo", async (long id, HttpReq
     var q = QueryOf(await Body(r));
     return store.Card(id) is { } c ? Evaluate(() => store.CardQuery(c, q)) : Error(404, "Card not found");
 });
+app.MapMethods("/api/query/v1/execute/export/{id}", new[] { "GET", "POST" }, async (string id, HttpRequest r) =>
+{
+    var q = QueryOf(await Body(r));
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    try { return Results.Text(ToCsv(store.Query(d, q), Q(r, "includeHeader") != "false"), "text/csv"); }
+    catch (DataError ex) { return Error(400, ex.Message); }
+});
+app.MapPost("/api/data/v2/datasources", async (HttpRequest r, HttpContext c) =>
+{
+    var b = await Body(r);
+    if (string.IsNullOrWhiteSpace(S(b, "dataSourceName"))) return Error(400, "A dataset name is required");
+    if (SchemaError(b["schema"]) is { } err) return Error(400, err);
+    var d = new JsonObject
+    {
+        ["id"] = Guid.NewGuid().ToString(), ["name"] = S(b, "dataSourceName"), ["displayType"] = S(b, "dataSourceType") ?? "api", ["type"] = "API",
+        ["dataProviderType"] = S(b, "dataSourceType") ?? "api", ["description"] = S(b, "dataSourceDescription"), ["ownerId"] = L(Me(c)["id"]),
+        ["created"] = Now(), ["lastUpdated"] = Now(), ["rowCount"] = 0, ["versions"] = new JsonArray(), ["rows"] = new JsonArray(),
+    };
+    store.SetSchema(d, b["schema"]);
+    d["schemaId"] = 1;
+    store.Datasets.Add(d);
+    return Json(new JsonObject { ["dataSource"] = new JsonObject { ["dataSourceId"] = S(d, "id"), ["dataSourceName"] = S(d, "name") } });
+});
+app.MapPost("/api/data/v2/datasources/{id}/schemas", async (string id, HttpRequest r) =>
+{
+    var b = await Body(r);
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    if (SchemaError(b) is { } err) return Error(400, err);
+    store.SetSchema(d, b);
+    return Results.Ok();
+});
+app.MapPut("/api/data/v3/datasources/{id}/properties", async (string id, HttpRequest r) =>
+{
+    var b = await Body(r);
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    if (b?["dataSourceName"] != null && string.IsNullOrWhiteSpace(S(b, "dataSourceName"))) return Error(400, "A dataset name is required");
+    foreach (var (from, to) in new[] { ("dataSourceName", "name"), ("dataSourceDescription", "description"), ("dataProviderType", "dataProviderType") })
+        if (S(b, from) is { } v) d[to] = v;
+    return Results.Ok();
+});
+app.MapPut("/api/data/v2/datasources/{id}/responsibleUsers", async (string id, HttpRequest r) =>
+{
+    var owner = store.User(L((await Body(r))?["responsibleUserId"]));
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    if (owner == null) return Error(400, "Unknown user");
+    d["ownerId"] = L(owner["id"]);
+    return Results.Ok();
+});
+app.MapGet("/api/data/v2/datasources/providers", () => Json(new JsonArray(store.Datasets.OfType<JsonObject>().GroupBy(d => S(d, "dataProviderType") ?? "api")
+    .OrderBy(p => p.Key).Select(p => (JsonNode)new JsonObject
+    {
+        ["key"] = p.Key, ["name"] = p.Key, ["authenticationScheme"] = "fields",
+        ["accounts"] = new JsonArray(p.GroupBy(d => L(d["ownerId"])).Select(o => (JsonNode)new JsonObject
+        {
+            ["id"] = o.Key, ["name"] = $"{p.Key} ({S(store.User(o.Key), "displayName")})", ["userId"] = o.Key, ["displayName"] = S(store.User(o.Key), "displayName"),
+            ["dataProviderType"] = p.Key, ["valid"] = true, ["expired"] = false, ["dataSourceCount"] = o.Count(),
+        }).ToArray()),
+    }).ToArray())));
+app.MapGet("/api/data/v3/datasources/filters/owners", () => Json(new JsonArray(store.Datasets.Select(d => store.User(L(d["ownerId"]))).Where(u => u != null)
+    .DistinctBy(u => L(u["id"])).OrderBy(u => S(u, "displayName"))
+    .Select(u => (JsonNode)new JsonObject { ["key"] = L(u["id"]).ToString(), ["display"] = S(u, "displayName") }).ToArray())));
+app.MapGet("/api/data/v3/datasources/filters/displaytypes", () => Json(new JsonArray(store.Datasets.Select(d => S(d, "displayType")).Where(t => t != null)
+    .Distinct().Order().Select(t => (JsonNode)new JsonObject { ["key"] = t }).ToArray())));
+app.MapGet("/api/data/v2/datasources/{id}/dataversionstatuses/{version:long}", (string id, long version) =>
+{
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    if (Ids(d["versions"]).FirstOrDefault(v => L(v["dataVersionId"]) == version) is not { } v) return Error(404, "Data version not found");
+    return Json(new JsonObject
+    {
+        ["status"] = new JsonObject
+        {
+            ["dataSourceId"] = id, ["dataVersionId"] = version, ["percentComplete"] = 100, ["dateCompleted"] = S(v, "datetimeUploadCompleted"),
+            ["statusCode"] = S(v, "status"), ["message"] = S(v, "statusMessage") ?? S(v, "note"),
+        },
+    });
+});
+// a data version with no rows (clear) or with the rows as they are (data unchanged)
+app.MapPost("/api/data/v2/datasources/{id}/dataversions", (string id, HttpRequest r) =>
+{
+    if (store.Dataset(id) is not { } d) return Error(404, "DataSet not found");
+    var clear = Q(r, "norows") == "true";
+    if (!clear && Q(r, "dataunchanged") != "true") return Error(400, "Either norows or dataunchanged is required");
+    if (clear) d["rows"] = new JsonArray();
+    store.NewVersion(d, "SUCCESS", null, 0, DateTime.UtcNow, clear ? "NO_ROWS" : "DATA_UNCHANGED");
+    return Results.Ok();
+});
+app.MapPost("/api/data/v3/datasources/{id}/uploads", (string id) =>
+{
+    if (store.Dataset(id) == null) return Error(404, "DataSet not found");
+    var uploadId = store.NextId();
+    store.Uploads[uploadId] = new UploadState { DatasetId = id };
+    return Json(new JsonObject { ["dataSourceId"] = id, ["uploadId"] = uploadId, ["requestedAsOf"] = Now() });
+});
+app.MapPut("/api/data/v3/datasources/{id}/uploads/{uploadId:long}/parts/{part:int}", async (string id, long uploadId, int part, HttpRequest r) =>
+{
+    if (!store.Uploads.TryGetValue(uploadId, out var up) || up.DatasetId != id) return Error(404, "Upload not found");
+    var body = r.Body;
+    if (r.Headers.ContentEncoding.ToString().Contains("gzip")) body = new System.IO.Compression.GZipStream(body, System.IO.Compression.CompressionMode.Decompress);
+    up.Parts[part] = await new StreamReader(body).ReadToEndAsync();
+    return Results.Ok();
+});
+app.MapPut("/api/data/v3/datasources/{id}/uploads/{uploadId:long}/{step}", async (string id, long uploadId, string step, HttpRequest r) =>
+{
+    var b = await Body(r);
+    if (!store.Uploads.TryGetValue(uploadId, out var up) || up.DatasetId != id || store.Dataset(id) is not { } d) return Error(404, "Upload not found");
+    if (step != "commit" && step != "abort") return Error(404, "Unknown upload step");
+    store.Uploads.Remove(uploadId);
+    if (step == "abort") return Results.Ok();
+    var status = store.Commit(d, up, S(b, "action") == "APPEND" ? "APPEND" : "REPLACE");
+    return Json(new JsonObject
+    {
+        ["dataSourceId"] = id, ["uploadId"] = uploadId, ["status"] = S(status["progress"], "status"),
+        ["size"] = new JsonObject { ["rowCount"] = L(status["detail"]["rowCount"]), ["columnCount"] = L(status["detail"]["columnCount"]), ["partCount"] = up.Parts.Count },
+        ["indexing"] = new JsonObject { ["requested"] = true, ["requestedOn"] = Now(), ["requestKey"] = S(status["progress"], "requestKey") },
+    });
+});
+app.MapGet("/api/data/v3/datasources/{id}/indexes/{key}/statuses", (string id, string key) =>
+    store.IndexStatuses.TryGetValue(key, out var s) && S(s, "dataSourceId") == id ? Json(s.DeepClone()) : Error(404, "Index request not found"));
+app.MapPost("/api/data/v1/data-files", async (HttpRequest r, HttpContext c) =>
+{
+    using var content = new MemoryStream();
+    await r.Body.CopyToAsync(content);
+    var f = new JsonObject
+    {
+        ["dataFileId"] = store.NextId(), ["name"] = Q(r, "name"), ["description"] = Q(r, "description"), ["contentType"] = r.ContentType,
+        ["public"] = Q(r, "public") == "True", ["entityType"] = Q(r, "entity-type"), ["entityId"] = Q(r, "entity-id"), ["ownerId"] = L(Me(c)["id"]),
+        ["size"] = content.Length, ["content"] = Convert.ToBase64String(content.ToArray()),
+        ["hash"] = Q(r, "withhash") == "True" ? Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(content.ToArray())).ToLowerInvariant() : null,
+    };
+    store.DataFiles.Add(f);
+    return Json(new JsonObject { ["dataFileId"] = L(f["dataFileId"]) });
+});
 
 // ---- data flows, publication groups, agent logs ---------------------------------------------
 app.MapGet("/api/dataprocessing/v2/dataflows", (HttpRequest r) => Json(new JsonObject

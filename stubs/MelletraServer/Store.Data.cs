@@ -1,7 +1,9 @@
 // The stand-in's work on dataset rows: the query evaluator (the query forms the SDK's DataQueryBuilder
-// and DataQueryRequest produce, evaluated over a dataset's "rows") and a card's table (SUMO) from its
-// dataset's rows.
+// and DataQueryRequest produce, evaluated over a dataset's "rows"), a card's table (SUMO) from its
+// dataset's rows, CSV export, schema changes, multipart uploads parsed into rows by the schema with
+// their data versions and index statuses, and uploaded data files.
 using System.Globalization;
+using System.Text;
 using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 
@@ -255,5 +257,136 @@ public partial class Store
             },
             _ => "STRING",
         };
+    }
+
+    // ---- schemas, uploads, data versions, export, data files -------------------------------
+    public class UploadState
+    {
+        public string DatasetId;
+        public readonly SortedDictionary<int, string> Parts = new();
+    }
+    public readonly Dictionary<long, UploadState> Uploads = new();
+    public readonly Dictionary<string, JsonObject> IndexStatuses = new();
+    public readonly JsonArray DataFiles = new();
+    static readonly string[] ColumnTypes = { "STRING", "DOUBLE", "LONG", "DATE", "DATETIME", "DECIMAL" };
+
+    /// Why a schema can't be stored (a column without a name or a known type, a name twice), or null.
+    public static string SchemaError(JsonNode schema)
+    {
+        var cols = Ids(schema?["columns"]);
+        if (cols.Count == 0) return "A schema needs at least one column";
+        if (cols.FirstOrDefault(c => string.IsNullOrWhiteSpace(S(c, "name")) || !ColumnTypes.Contains(S(c, "type"))) is { } bad)
+            return $"Column '{S(bad, "name")}' needs a name and one of the types {string.Join(", ", ColumnTypes)}";
+        return cols.GroupBy(c => S(c, "name")).FirstOrDefault(g => g.Count() > 1) is { } twice ? $"Column '{twice.Key}' is named twice" : null;
+    }
+
+    /// Stores a new schema; the rows keep their values under the column names they had (null in a new
+    /// column), and the dataset's schema version goes up.
+    public void SetSchema(JsonObject ds, JsonNode schema)
+    {
+        var old = Ids(ds["schema"]?["columns"]).Select(c => S(c, "name")).ToList();
+        var now = Ids(schema["columns"]).Select(c => S(c, "name")).ToList();
+        ds["rows"] = new JsonArray(Ids(ds["rows"]).Select(r => (JsonNode)new JsonArray(now.Select(n => old.IndexOf(n) is var i && i >= 0 ? r[i]?.DeepClone() : null).ToArray())).ToArray());
+        ds["schema"] = new JsonObject { ["columns"] = schema["columns"].DeepClone(), ["objects"] = schema["objects"]?.DeepClone() ?? new JsonArray() };
+        ds["schemaId"] = (LN(ds["schemaId"]) ?? 1) + 1;
+    }
+
+    /// Records a data version of the dataset's current rows (a SUCCESS one also updates its row count).
+    public JsonObject NewVersion(JsonObject ds, string status, string message, long sizeBytes, DateTime started, string note = null)
+    {
+        var versions = ds["versions"] as JsonArray ?? (JsonArray)(ds["versions"] = new JsonArray());
+        var ended = DateTime.UtcNow;
+        var v = new JsonObject
+        {
+            ["dataVersionId"] = versions.Select(x => L(x["dataVersionId"])).DefaultIfEmpty().Max() + 1, ["schemaId"] = LN(ds["schemaId"]) ?? 1,
+            ["status"] = status, ["statusMessage"] = message, ["datetimeRecorded"] = started.ToString("yyyy-MM-ddTHH:mm:ssZ"),
+            ["datetimeUploadCompleted"] = ended.ToString("yyyy-MM-ddTHH:mm:ssZ"), ["runDurationSeconds"] = (long)(ended - started).TotalSeconds,
+            ["sizeBytes"] = sizeBytes, ["rowCount"] = Ids(ds["rows"]).Count, ["note"] = note,
+        };
+        versions.Add(v);
+        if (status == "SUCCESS") { ds["rowCount"] = Ids(ds["rows"]).Count; ds["lastUpdated"] = Now(); }
+        return v;
+    }
+
+    /// Commits an upload: its parts in part order are parsed as CSV records into rows by the schema and
+    /// replace the rows (REPLACE) or are added to them (APPEND); a record that doesn't fit leaves the
+    /// rows as they were and makes the version and the index status an ERROR. Returns the index status.
+    public JsonObject Commit(JsonObject ds, UploadState upload, string action)
+    {
+        var started = DateTime.UtcNow;
+        var cols = Ids(ds["schema"]?["columns"]);
+        var parsed = new List<JsonNode>();
+        string error = null;
+        try
+        {
+            foreach (var record in upload.Parts.Values.SelectMany(Csv))
+            {
+                if (record.Length != cols.Count) throw new DataError($"Row {parsed.Count + 1} has {record.Length} fields, the schema {cols.Count} columns");
+                parsed.Add(new JsonArray(cols.Select((c, i) => Typed(S(c, "type"), record[i], parsed.Count + 1, S(c, "name"))).ToArray()));
+            }
+            var rows = action == "APPEND" ? Ids(ds["rows"]).Select(r => r.DeepClone()).Concat(parsed) : parsed;
+            ds["rows"] = new JsonArray(rows.ToArray());
+        }
+        catch (DataError ex) { error = ex.Message; }
+        NewVersion(ds, error == null ? "SUCCESS" : "ERROR", error, upload.Parts.Values.Sum(p => (long)Encoding.UTF8.GetByteCount(p)), started, action);
+        var key = Guid.NewGuid().ToString("N");
+        return IndexStatuses[key] = new JsonObject
+        {
+            ["dataSourceId"] = S(ds, "id"),
+            ["progress"] = new JsonObject { ["requestKey"] = key, ["status"] = error == null ? "SUCCESS" : "ERROR", ["progress"] = 100, ["message"] = error, ["lastUpdate"] = Now() },
+            ["detail"] = new JsonObject { ["rowCount"] = error == null ? parsed.Count : 0, ["columnCount"] = cols.Count },
+        };
+    }
+
+    /// A CSV field as a value of the column's type: \N is null, and so is an empty field but in a STRING column.
+    static JsonNode Typed(string type, string text, int row, string column)
+    {
+        var inv = CultureInfo.InvariantCulture;
+        if (text == "\\N" || (text == "" && type != "STRING")) return null;
+        switch (type)
+        {
+            case "LONG" when long.TryParse(text, NumberStyles.Integer, inv, out var l): return l;
+            case "DOUBLE" or "DECIMAL" when double.TryParse(text, NumberStyles.Float, inv, out var d): return d;
+            case "DATE" when DateTime.TryParse(text, inv, DateTimeStyles.None, out var t): return t.ToString("yyyy-MM-dd");
+            case "DATETIME" when DateTime.TryParse(text, inv, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var t): return t.ToString("yyyy-MM-ddTHH:mm:ss");
+            case "STRING": return text;
+        }
+        throw new DataError($"Row {row}: '{text}' is not a {type} value for column '{column}'");
+    }
+
+    /// The records of a CSV text: quoted fields with doubled quotes and line breaks inside; empty lines skipped.
+    public static IEnumerable<string[]> Csv(string text)
+    {
+        var fields = new List<string>();
+        var field = new StringBuilder();
+        bool quoted = false, any = false;
+        for (var i = 0; i <= text.Length; i++)
+        {
+            var ch = i < text.Length ? text[i] : '\n';
+            if (quoted)
+            {
+                if (ch != '"') field.Append(ch);
+                else if (i + 1 < text.Length && text[i + 1] == '"') field.Append(text[++i]);
+                else quoted = false;
+            }
+            else if (ch == '"') quoted = any = true;
+            else if (ch == ',') { fields.Add(field.ToString()); field.Clear(); any = true; }
+            else if (ch == '\n' || ch == '\r')
+            {
+                if (any || field.Length > 0) { fields.Add(field.ToString()); yield return fields.ToArray(); }
+                fields.Clear(); field.Clear(); any = false;
+            }
+            else field.Append(ch);
+        }
+    }
+
+    /// A query result as CSV (nulls as \N, a field quoted when it holds a comma, quote or line break).
+    public static string ToCsv(JsonObject result, bool header)
+    {
+        static string Field(JsonNode n) => n == null ? "\\N"
+            : n.ToString() is var s && s.IndexOfAny(new[] { ',', '"', '\n', '\r' }) >= 0 ? "\"" + s.Replace("\"", "\"\"") + "\"" : s;
+        var lines = Ids(result["rows"]).Select(r => string.Join(",", Ids(r).Select(Field)));
+        if (header) lines = lines.Prepend(string.Join(",", Ids(result["columns"]).Select(Field)));
+        return string.Concat(lines.Select(l => l + "\n"));
     }
 }

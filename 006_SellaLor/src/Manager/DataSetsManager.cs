@@ -254,6 +254,7 @@ namespace SellaLor.Manager
         {
             if (string.IsNullOrEmpty(dataSetId)) throw new ArgumentNullException("dataSetId cannot be null");
 
+            await client.EnsureAuthenticatedAsync(cancellationToken);
             await client.PutAsync(cancellationToken, string.Format("/api/data/v3/datasources/{0}/properties", dataSetId), updatedProperties, false);
         }
 
