@@ -50,5 +50,217 @@ namespace LibraryExample
         }
 
         // ---- jobs: one short method each, named as the README lists them ----
+
+        // ---- jobs 16-18 and 20: agents and jobs, push channel, Buzz, data access keys and replication ----
+        private static void Print(SellaLor.Model.Agent.Agent a) =>
+            Console.WriteLine($"agent {a.Id} '{a.Name}' ({a.Type}), owner {a.OwnerId}, {a.LocalAccount} at {a.IPAddress}, " +
+                $"started {(a.StartedUnixTimestampExtendedUtc == 0 ? "never" : a.StartedDateTimeUtc.ToString("u"))}, DSNs: {string.Join(", ", a.DSNs ?? new System.Collections.Generic.List<string>())}");
+
+        private static void Print(SellaLor.Model.Agent.AgentJob j) =>
+            Console.WriteLine($"job {j.Id} '{j.Name}' of agent {j.AgentId}, schedule: {j.Schedule ?? "none"}, " +
+                $"last run: {j.LastRunDateTimeUtc?.ToString("u") ?? "never"}, last success: {j.LastSuccessfulRunTimeUtc?.ToString("u") ?? "never"}, config ({j.ConfigType}): {j.JobConfig}");
+
+        private static async Task CreateAgent(string[] inputs) => Print(await _client.Agents.CreateAsync(None, inputs[0], inputs[1]));
+
+        private static async Task Agents(string[] inputs) =>
+            (await _client.Agents.GetAsync(None, inputs.ElementAtOrDefault(0), inputs.ElementAtOrDefault(1))).ForEach(Print);
+
+        private static async Task Agent(string[] inputs) => Print(await _client.Agents.GetAsync(None, long.Parse(inputs[0])));
+
+        private static async Task UpdateAgent(string[] inputs)
+        {
+            var agent = await _client.Agents.GetAsync(None, long.Parse(inputs[0]));
+            agent.Name = inputs[1];
+            await _client.Agents.UpdateAsync(None, agent);
+            Print(await _client.Agents.GetAsync(None, agent.Id));
+        }
+
+        private static async Task StartAgent(string[] inputs)
+        {
+            var agent = await _client.Agents.GetAsync(None, long.Parse(inputs[0]));
+            agent.DSNs = inputs.Skip(1).ToList();
+            var jobs = await _client.Agents.StartAsync(None, agent);
+            Print(await _client.Agents.GetAsync(None, agent.Id));
+            Console.WriteLine($"{jobs.Count} job(s) to run:");
+            jobs.ForEach(Print);
+        }
+
+        private static async Task DeleteAgent(string[] inputs)
+        {
+            await _client.Agents.DeleteAsync(None, long.Parse(inputs[0]));
+            Console.WriteLine("deleted agent " + inputs[0]);
+        }
+
+        private static async Task ShouldAutoUpdate(string[] inputs) =>
+            Console.WriteLine("should auto-update: " + await _client.Agents.ShouldAutoUpdate(None, inputs.Select(long.Parse).ToArray()));
+
+        /// <summary>The config: JSON text (an object) or any other text (XML).</summary>
+        private static object JobConfig(string text) => text.TrimStart().StartsWith("{") ? (object)Newtonsoft.Json.Linq.JObject.Parse(text) : text;
+
+        private static async Task CreateJob(string[] inputs) => Print(await _client.Agents.CreateAgentJobAsync(None, long.Parse(inputs[0]),
+            new SellaLor.Model.Agent.AgentJob { Name = inputs[1] }, inputs.Length > 2 ? JobConfig(inputs[2]) : null));
+
+        private static async Task Jobs(string[] inputs) => (await _client.Agents.GetAgentJobsAsync(None, long.Parse(inputs[0]))).ForEach(Print);
+
+        private static async Task Job(string[] inputs) => Print(await _client.Agents.GetAgentJobAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1])));
+
+        private static async Task JobByName(string[] inputs)
+        {
+            var job = await _client.Agents.GetJobByNameAsync(None, long.Parse(inputs[0]), inputs[1]);
+            if (job == null) Console.WriteLine($"agent {inputs[0]} has no job named '{inputs[1]}'");
+            else Print(job);
+        }
+
+        private static async Task UpdateJob(string[] inputs)
+        {
+            var job = await _client.Agents.GetAgentJobAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1]));
+            job.Name = inputs[2];
+            await _client.Agents.UpdateAgentJobAsync(None, job);
+            if (inputs.Length > 3) await _client.Agents.UpdateAgentJobConfigAsync(None, job.AgentId, job.Id, JobConfig(inputs[3]));
+            Print(await _client.Agents.GetAgentJobAsync(None, job.AgentId, job.Id));
+        }
+
+        private static async Task ScheduleJob(string[] inputs)
+        {
+            var schedule = new SellaLor.Model.Agent.AgentJobSchedule
+            {
+                Type = (SellaLor.Model.Agent.AgentJobSchedule.AgentJobScheduleType)Enum.Parse(typeof(SellaLor.Model.Agent.AgentJobSchedule.AgentJobScheduleType), inputs[2], true),
+                Value = inputs[3],
+            };
+            await _client.Agents.UpdateAgentJobScheduleAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1]), schedule);
+            Print(await _client.Agents.GetAgentJobAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1])));
+        }
+
+        private static async Task UnscheduleJob(string[] inputs)
+        {
+            await _client.Agents.DeleteAgentJobScheduleAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1]));
+            Print(await _client.Agents.GetAgentJobAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1])));
+        }
+
+        private static async Task DeleteJob(string[] inputs)
+        {
+            await _client.Agents.DeleteJobAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1]));
+            Console.WriteLine($"deleted job {inputs[1]} of agent {inputs[0]}");
+        }
+
+        /// <summary>Reports a run of ROWS rows; with an error text, a failed run.</summary>
+        private static async Task ReportRun(string[] inputs)
+        {
+            var run = new SellaLor.Model.Agent.AgentExecution
+            {
+                StartTime = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(), RowCount = long.Parse(inputs[2]), Duration = 1, Successful = inputs.Length < 4,
+            };
+            if (inputs.Length > 3) run.SetErrorMessage(inputs[3]);
+            await _client.Agents.SendExecutionStatusAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1]), run);
+            Print(await _client.Agents.GetAgentJobAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1])));
+        }
+
+        private static async Task Runs(string[] inputs)
+        {
+            var history = await _client.Agents.GetJobExecutionHistoryAsync(None, long.Parse(inputs[0]), long.Parse(inputs[1]), inputs.Length > 2 ? long.Parse(inputs[2]) : 10);
+            Console.WriteLine($"{history.MeataData.TotalResults} run(s) in all, the latest {history.Executions.Count}:");
+            foreach (var run in history.Executions)
+                Console.WriteLine($"  run {run.ExecutionId} at {DateTimeOffset.FromUnixTimeMilliseconds(run.StartTime):u}: {(run.Successful ? "succeeded" : "failed")}, {run.RowCount} rows");
+        }
+
+        /// <summary>KIND disabled, error, success or norows; TEXT is the error message, or on success the dataset's name.</summary>
+        private static async Task Notify(string[] inputs)
+        {
+            var recipients = inputs[1].Split(',').ToList();
+            var now = DateTime.UtcNow.ToString("u");
+            var run = new SellaLor.Model.Agent.AgentExecutionNotification();
+            if (inputs[0] == "disabled")
+            {
+                var disabled = new SellaLor.Model.Agent.AgentJobsDisabledNotification();
+                disabled.Parameters.JobsCount = "1";
+                disabled.Parameters.Created = now;
+                disabled.Parameters.ErrorMessages.Add(inputs[2]);
+                await _client.Agents.SendJobsDisabledNotificationAsync(None, recipients, disabled);
+            }
+            else if (inputs[0] == "error")
+            {
+                run.Parameters.Created = now;
+                run.AddErrorMessage(inputs[2]);
+                await _client.Agents.SendJobErrorNotification(None, recipients, run);
+            }
+            else
+            {
+                run.Parameters.Created = now;
+                run.Parameters.DataSourceName = inputs[2];
+                await _client.Agents.SendJobSuccessNotification(None, recipients, run, inputs[0] == "norows");
+            }
+            Console.WriteLine($"sent the {inputs[0]} notification to {inputs[1]}");
+        }
+
+        /// <summary>Connects to the agent's channel, binds EVENT, sends it with TEXT and prints what comes back.</summary>
+        private static async Task Push(string[] inputs)
+        {
+            var connected = new TaskCompletionSource<bool>();
+            var received = new TaskCompletionSource<SellaLor.Model.Pusher.PusherBindEventArgs>();
+            _client.RequestProgress += (message, items) =>
+            {
+                if (message.StartsWith("Pusher successfully connected")) connected.TrySetResult(true);
+                if (message.StartsWith("Pusher error")) connected.TrySetException(new Exception(string.Format(message, items)));
+            };
+            _client.Pusher.OnPusherEvent += (sender, e) => received.TrySetResult(e);
+            await _client.Pusher.Connect(None, long.Parse(inputs[0]));
+            _client.Pusher.Bind(inputs[1]);
+            if (await Task.WhenAny(connected.Task, Task.Delay(15000)) != connected.Task) throw new TimeoutException("The push channel did not connect.");
+            await connected.Task;
+            await _client.Pusher.SendEvent(inputs[1], new { text = inputs[2] }, false);
+            if (await Task.WhenAny(received.Task, Task.Delay(15000)) != received.Task) throw new TimeoutException("No event came back on the channel.");
+            Console.WriteLine($"received '{received.Task.Result.EventName}' on the channel: {received.Task.Result.Data}");
+        }
+
+        private static async Task BuzzChannels(string[] inputs)
+        {
+            foreach (var c in (await _client.Buzz.GetChannelsAsync(None)).channels)
+                Console.WriteLine($"{c.Id} '{c.Title}' ({c.Type}): {c.ReplyCount} message(s), last updated {DateTimeOffset.FromUnixTimeMilliseconds(c.LastUpdated):u}");
+        }
+
+        /// <summary>Posts TEXT to the channel (about the page PAGE_ID when given), then lists the channels.</summary>
+        private static async Task BuzzPost(string[] inputs)
+        {
+            await _client.Buzz.CreateBuzzMessageAsync(None, inputs[0], new SellaLor.Model.Buzz.BuzzComment(inputs[1], inputs.ElementAtOrDefault(2)));
+            await BuzzChannels(inputs);
+        }
+
+        /// <summary>Grants USER_ID a data access key to the dataset, with a random salt and init vector.</summary>
+        private static async Task CreateDataKey(string[] inputs)
+        {
+            var random = new byte[32];
+            new Random().NextBytes(random);
+            await _client.Users.CreateUserDataAccessAsync(None, new SellaLor.Model.User.UserDataKey(long.Parse(inputs[1]), inputs[0],
+                Convert.ToBase64String(random, 0, 16), Convert.ToBase64String(random, 16, 16), null, null, "AES", null));
+            await DataKeys(inputs);
+        }
+
+        private static async Task DataKeys(string[] inputs)
+        {
+            var keys = await _client.Users.GetUserDataAccessAsync(None, inputs[0]);
+            Console.WriteLine($"{keys.Count} data access key(s) for dataset {inputs[0]}");
+            keys.ForEach(k => Console.WriteLine($"  user {k.OwnerId}: {k.Algorithm}, salt {k.Salt}, granted by {k.CreatedByUserId}"));
+        }
+
+        private static async Task RevokeDataKeys(string[] inputs)
+        {
+            await _client.Users.RevokeUserDataAccessAsync(None, inputs[0], inputs.Skip(1).Select(long.Parse).ToList());
+            await DataKeys(inputs);
+        }
+
+        /// <summary>Copies the users named by EMAIL to DEST_DOMAIN (signed in there with the same user and password), with API tokens of both.</summary>
+        private static async Task ReplicateUsers(string[] inputs)
+        {
+            var provider = new ClientProvider(MitaLorAuthProvider.Instance);
+            var originToken = await _client.Users.CreateApiTokenAsync(None, "user replication");
+            using (var origin = provider.CreateClient(_connection, new SellaLor.Auth.SellaLorTokenAuth(originToken.Token)))
+            using (var destination = provider.CreateClient(new MelletraConnection { Domain = inputs[0], Username = _connection.Username, Password = _connection.Password }))
+            {
+                var destinationToken = await destination.Users.CreateApiTokenAsync(None, "user replication");
+                var users = await origin.ReplicateUsersAsync(inputs[0], destinationToken.Token,
+                    inputs.Skip(1).Select(e => new SellaLor.Model.Resource.ReplicateUserRequest.UserDetails { SourceUserEmail = e }).ToList());
+                users.ForEach(u => Console.WriteLine($"on {inputs[0]}: user {u.Id} {u.DisplayName} <{u.EmailAddress}> ({u.Role})"));
+            }
+        }
     }
 }

@@ -32,10 +32,14 @@ builder.WebHost.ConfigureKestrel(k =>
 var app = builder.Build();
 var gate = new SemaphoreSlim(1);
 string[] open = { "/api/identity/v1/authentication/method", "/api/domoweb/auth/login", "/api/content/v2/authentication", "/labs/officeaddin/" };
+// The push sockets and the user replication service keep the store unlocked and check their own
+// credentials (the channel signature, the tokens in the body).
+string[] ungated = { "/app/", "/api/v1/contentmanagement/users/replicate" };
 
 // One request at a time over the store; every path but the open ones needs a valid sid or token.
 app.Use(async (ctx, next) =>
 {
+    if (ungated.Any(u => (ctx.Request.Path.Value ?? "").StartsWith(u))) { await next(ctx); return; }
     await gate.WaitAsync();
     try
     {
@@ -435,6 +439,220 @@ app.MapPost("/api/data/v1/onboard/agents/{agentId}/logs/{level}", async (string 
 {
     store.Logs.Add(new JsonObject { ["agentId"] = agentId, ["level"] = level, ["received"] = Now(), ["log"] = await Body(r) });
     return Results.Ok();
+});
+
+// ---- agents and jobs, push channel, Buzz, data access keys, user replication (library jobs 16-18, 20)
+IResult NoAgent(long id) => Error(404, $"Agent {id} not found");
+app.MapPost("/api/data/v1/onboard/agents", async (HttpRequest r, HttpContext c) =>
+{
+    var b = await Body(r);
+    if (string.IsNullOrWhiteSpace(S(b, "name"))) return Error(400, "An agent name is required");
+    var owner = L(b["ownerId"]) == 0 ? Me(c) : store.User(L(b["ownerId"]));
+    if (owner == null) return Error(404, $"Owner {L(b["ownerId"])} not found");
+    var a = new JsonObject
+    {
+        ["id"] = store.NextId(), ["ownerId"] = L(owner["id"]), ["name"] = S(b, "name"), ["type"] = S(b, "type"), ["ipAddress"] = S(b, "ipAddress"),
+        ["localAccount"] = S(b, "localAccount"), ["publicKey"] = S(b, "publicKey"), ["created"] = Now(), ["started"] = 0, ["lastCheckin"] = Now(),
+        ["dsnCollection"] = new JsonArray(), ["driverCollection"] = new JsonArray(), ["build"] = AgentBuild(r.Headers.UserAgent),
+    };
+    store.Agents.Add(a);
+    return Json(AgentJson(a));
+});
+app.MapGet("/api/data/v1/onboard/agents", (HttpRequest r) => Json(new JsonArray(store.Agents.OfType<JsonObject>()
+    .Where(a => Q(r, "name") == null || S(a, "name") == Q(r, "name")).Where(a => Q(r, "type") == null || S(a, "type") == Q(r, "type"))
+    .Select(a => (JsonNode)AgentJson(a)).ToArray())));
+app.MapGet("/api/data/v1/onboard/agents/{id:long}", (long id) => store.Agent(id) is { } a ? Json(AgentJson(a)) : NoAgent(id));
+app.MapPut("/api/data/v1/onboard/agents/{id:long}", async (long id, HttpRequest r) =>
+{
+    if (store.Agent(id) is not { } a) return NoAgent(id);
+    var b = await Body(r);
+    if (string.IsNullOrWhiteSpace(S(b, "name"))) return Error(400, "An agent name is required");
+    if (L(b["ownerId"]) != 0 && store.User(L(b["ownerId"])) == null) return Error(404, $"Owner {L(b["ownerId"])} not found");
+    foreach (var key in new[] { "name", "type", "ipAddress", "localAccount", "publicKey" }) a[key] = S(b, key);
+    if (L(b["ownerId"]) != 0) a["ownerId"] = L(b["ownerId"]);
+    a["build"] = AgentBuild(r.Headers.UserAgent) ?? S(a, "build");
+    return Json(AgentJson(a));
+});
+app.MapDelete("/api/data/v1/onboard/agents/{id:long}", (long id) =>
+{
+    if (store.Agent(id) is not { } a) return NoAgent(id);
+    store.Agents.Remove(a);
+    store.JobsOf(id).ToList().ForEach(j => store.AgentJobs.Remove(j));
+    return Results.Ok();
+});
+app.MapPost("/api/data/v1/onboard/agents/{id:long}/start", async (long id, HttpRequest r) =>
+{
+    if (store.Agent(id) is not { } a) return NoAgent(id);
+    var b = await Body(r);
+    if (b?["dsnCollection"] is JsonArray dsns) a["dsnCollection"] = dsns.DeepClone();
+    if (b?["driverCollection"] is JsonArray drivers) a["driverCollection"] = drivers.DeepClone();
+    a["started"] = Now(); a["lastCheckin"] = L(a["started"]);
+    a["build"] = AgentBuild(r.Headers.UserAgent) ?? S(a, "build");
+    return Json(new JsonObject { ["jobs"] = new JsonArray(store.JobsOf(id).Select(j => (JsonNode)JobJson(j)).ToArray()) });
+});
+app.MapPost("/api/data/v1/onboard/agents/shouldAutoUpdate", async (HttpRequest r) =>
+{
+    var agents = Ids(await Body(r)).Select(x => (id: L(x), agent: store.Agent(L(x)))).ToList();
+    if (agents.Count == 0) return Error(400, "No agent ids");
+    if (agents.Where(x => x.agent == null).Select(x => (long?)x.id).FirstOrDefault() is { } missing) return NoAgent(missing);
+    return Json(agents.All(x => ShouldAutoUpdate(x.agent)));
+});
+app.MapPost("/api/data/v1/onboard/agents/{id:long}/jobs", async (long id, HttpRequest r) =>
+{
+    if (store.Agent(id) == null) return NoAgent(id);
+    var b = await Body(r);
+    if (string.IsNullOrWhiteSpace(S(b, "name"))) return Error(400, "A job name is required");
+    if (store.JobsOf(id).Any(j => S(j, "name") == S(b, "name"))) return Error(409, $"Agent {id} already has a job named {S(b, "name")}");
+    var j = new JsonObject { ["id"] = store.NextId(), ["agentId"] = id, ["name"] = S(b, "name"), ["created"] = Now(), ["modified"] = Now(), ["executionTimeout"] = LN(b["executionTimeout"]) };
+    store.AgentJobs.Add(j);
+    return Json(JobJson(j));
+});
+app.MapGet("/api/data/v1/onboard/agents/{id:long}/jobs", (long id, HttpRequest r) => store.Agent(id) == null ? NoAgent(id)
+    : Json(new JsonArray(store.JobsOf(id).Where(j => Q(r, "name") == null || S(j, "name") == Q(r, "name")).Select(j => (JsonNode)JobJson(j)).ToArray())));
+IResult WithJob(long id, long jobId, Func<JsonObject, IResult> then) =>
+    store.Agent(id) == null ? NoAgent(id) : store.AgentJob(id, jobId) is { } j ? then(j) : Error(404, $"Job {jobId} of agent {id} not found");
+app.MapGet("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}", (long id, long jobId) => WithJob(id, jobId, j => Json(JobJson(j))));
+app.MapPut("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}", async (long id, long jobId, HttpRequest r) =>
+{
+    var b = await Body(r);
+    return WithJob(id, jobId, j =>
+    {
+        if (string.IsNullOrWhiteSpace(S(b, "name"))) return Error(400, "A job name is required");
+        if (store.JobsOf(id).Any(o => o != j && S(o, "name") == S(b, "name"))) return Error(409, $"Agent {id} already has a job named {S(b, "name")}");
+        j["name"] = S(b, "name"); j["executionTimeout"] = LN(b["executionTimeout"]); j["modified"] = Now();
+        return Results.Ok();
+    });
+});
+app.MapDelete("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}", (long id, long jobId) => WithJob(id, jobId, j => { store.AgentJobs.Remove(j); return Results.Ok(); }));
+app.MapGet("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}/config", (long id, long jobId) => WithJob(id, jobId, j => Json(j["config"]?.DeepClone())));
+app.MapPut("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}/config", async (long id, long jobId, HttpRequest r) =>
+{
+    var b = await Body(r);
+    return WithJob(id, jobId, j => { SetJobConfig(j, b); return Results.Ok(); });
+});
+app.MapPut("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}/schedule", async (long id, long jobId, HttpRequest r) =>
+{
+    var b = await Body(r);
+    return WithJob(id, jobId, j =>
+    {
+        if (string.IsNullOrWhiteSpace(S(b, "value"))) return Error(400, "A schedule value is required");
+        j["schedule"] = new JsonObject { ["type"] = S(b, "type") is "1" or "Interval" ? "Interval" : "Cron", ["value"] = S(b, "value") };
+        j["modified"] = Now();
+        return Results.Ok();
+    });
+});
+app.MapDelete("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}/schedule", (long id, long jobId) => WithJob(id, jobId, j => { j.Remove("schedule"); j["modified"] = Now(); return Results.Ok(); }));
+app.MapPost("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}/executions", async (long id, long jobId, HttpRequest r) =>
+{
+    var b = await Body(r);
+    return WithJob(id, jobId, j => { AddExecution(j, b); return Results.Ok(); });
+});
+app.MapGet("/api/data/v1/onboard/agents/{id:long}/jobs/{jobId:long}/executions", (long id, long jobId, HttpRequest r) =>
+    WithJob(id, jobId, j => Json(ExecutionHistory(j, int.TryParse(Q(r, "limit"), out var l) && l >= 0 ? l : 10))));
+app.MapPost("/api/social/v3/messages/{template}/send", async (string template, HttpRequest r) =>
+    store.Notify(template, Q(r, "recipients"), await Body(r)) is { } err ? Error(400, err) : Results.Ok());
+// the push channel: socket info, channel authorization, the Pusher socket, triggered events
+app.UseWebSockets();
+app.MapGet("/api/data/v1/onboard/agents/{id:long}/socket", (long id, HttpRequest r) => store.Agent(id) == null ? NoAgent(id) : Json(new JsonObject
+{
+    ["applicationKey"] = store.Push.Key, ["channel"] = AgentChannel(id), ["host"] = r.Host.ToString(), ["sslPort"] = (r.Host.Port ?? 443).ToString(),
+}));
+app.MapPost("/api/data/v1/onboard/agents/{id:long}/authenticate", async (long id, HttpRequest r) =>
+{
+    var b = await Body(r);
+    if (store.Agent(id) == null) return NoAgent(id);
+    if (S(b, "channel_name") != AgentChannel(id) || string.IsNullOrEmpty(S(b, "socket_id"))) return Error(403, $"Agent {id} may not subscribe to {S(b, "channel_name")}");
+    return Json(new JsonObject { ["auth"] = store.Push.Sign(S(b, "socket_id"), S(b, "channel_name")) });
+});
+app.Map("/app/{key}", async (string key, HttpContext c) =>
+{
+    if (!c.WebSockets.IsWebSocketRequest) { c.Response.StatusCode = 400; return; }
+    await store.Push.Serve(await c.WebSockets.AcceptWebSocketAsync(), key);
+});
+app.MapPost("/api/data/v1/onboard/agents/{id:long}/triggerPush", async (long id, HttpRequest r) =>
+{
+    var b = await Body(r);
+    if (store.Agent(id) == null) return NoAgent(id);
+    if (S(b, "channel") != AgentChannel(id) || string.IsNullOrEmpty(S(b, "event"))) return Error(400, $"Agent {id} pushes on {AgentChannel(id)} only, with an event name");
+    var received = await store.Push.Trigger(S(b, "channel"), S(b, "event"), b["data"], S(b, "socketID"));
+    return Json(new JsonObject { ["delivered"] = received });
+});
+// Buzz
+app.MapGet("/api/buzz/v1/channels/", () => Json(store.BuzzChannelsJson()));
+app.MapPost("/api/buzz/v1/channels/{channelId}/messages", async (string channelId, HttpRequest r, HttpContext c) =>
+{
+    var b = await Body(r);
+    if (store.BuzzChannel(channelId) is not { } channel) return Error(404, $"Channel {channelId} not found");
+    if (string.IsNullOrWhiteSpace(S(b?["content"], "text"))) return Error(400, "A message text is required");
+    store.PostBuzz(channel, b, L(Me(c)["id"]));
+    return Results.Ok();
+});
+// users' data access keys
+app.MapPost("/api/data/v2/onboard/agents/datakey", async (HttpRequest r, HttpContext c) =>
+{
+    var b = (await Body(r))?.AsObject();
+    if (store.Dataset(S(b, "dataSourceId")) == null) return Error(404, "DataSet not found");
+    if (store.User(L(b["ownerId"])) == null) return Error(404, $"User {S(b, "ownerId")} not found");
+    var key = (JsonObject)b.DeepClone();
+    key["createdByUserId"] = L(Me(c)["id"]);
+    store.SetDataKey(key);
+    return Results.Ok();
+});
+app.MapGet("/api/data/v2/onboard/agents/datakey/{id}/useraccess", (string id) => store.Dataset(id) == null ? Error(404, "DataSet not found")
+    : Json(new JsonArray(store.DataKeysOf(id).Select(k => k.DeepClone()).ToArray())));
+app.MapDelete("/api/data/v2/onboard/agents/datakey/{id}", (string id, HttpRequest r) =>
+{
+    if (store.Dataset(id) == null) return Error(404, "DataSet not found");
+    var users = (Q(r, "users") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries).Select(u => LN(u) ?? 0).ToList();
+    if (users.Count == 0) return Error(400, "No users to revoke");
+    store.RevokeDataKeys(id, users);
+    return Results.Ok();
+});
+// user replication (https://replication.example): copies the origin's users, by id or email, onto
+// the destination instance through both instances' own endpoints, with the tokens the request carries
+var replicationHttp = new HttpClient();
+app.MapPost("/api/v1/contentmanagement/users/replicate", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    async Task<JsonNode> Call(string side, HttpMethod method, string path, JsonNode body = null)
+    {
+        using var request = new HttpRequestMessage(method, $"https://{S(b, side + "Domain")}{path}");
+        request.Headers.Add("X-MELLETRA-Developer-Token", S(b, side + "AuthToken") ?? "");
+        if (body != null) request.Content = new StringContent(body.ToJsonString(), System.Text.Encoding.UTF8, "application/json");
+        using var response = await replicationHttp.SendAsync(request);
+        var text = await response.Content.ReadAsStringAsync();
+        if (!response.IsSuccessStatusCode)
+            throw new BadHttpRequestException($"{side} {S(b, side + "Domain")}: {(int)response.StatusCode} {(text.StartsWith('{') ? S(JsonNode.Parse(text), "message") : response.ReasonPhrase)}", (int)response.StatusCode);
+        return string.IsNullOrEmpty(text) ? null : JsonNode.Parse(text);
+    }
+    try
+    {
+        var originUsers = Ids(await Call("origin", HttpMethod.Get, "/api/content/v2/users"));
+        var destinationUsers = Ids(await Call("destination", HttpMethod.Get, "/api/content/v2/users"));
+        var emails = new List<string>();
+        foreach (var wanted in Ids(b?["sourceUsers"]))
+        {
+            var u = originUsers.FirstOrDefault(x => L(wanted["sourceUserId"]) != 0 ? L(x["id"]) == L(wanted["sourceUserId"])
+                : string.Equals(S(x, "emailAddress"), S(wanted, "sourceUserEmail"), StringComparison.OrdinalIgnoreCase));
+            if (u == null) return Error(404, $"User {(L(wanted["sourceUserId"]) != 0 ? L(wanted["sourceUserId"]) : S(wanted, "sourceUserEmail"))} not found on {S(b, "originDomain")}");
+            emails.Add(S(u, "emailAddress"));
+            if (destinationUsers.Any(x => string.Equals(S(x, "emailAddress"), S(u, "emailAddress"), StringComparison.OrdinalIgnoreCase)))
+            {
+                if (S(b, "duplicateResourceHandling") is "1" or "produceError") return Error(409, $"{S(u, "emailAddress")} already exists on {S(b, "destinationDomain")}");
+                continue;
+            }
+            await Call("destination", HttpMethod.Post, "/api/content/v3/users", new JsonObject
+            {
+                ["displayName"] = S(u, "displayName"), ["role"] = S(u, "role"),
+                ["detail"] = new JsonObject { ["email"] = S(u, "emailAddress"), ["title"] = S(u, "title"), ["phoneNumber"] = S(u, "phoneNumber"), ["employeeNumber"] = S(u, "employeeNumber") },
+            });
+        }
+        var replicated = Ids(await Call("destination", HttpMethod.Get, "/api/content/v2/users"))
+            .Where(x => emails.Contains(S(x, "emailAddress"), StringComparer.OrdinalIgnoreCase)).Select(x => x.DeepClone()).ToArray();
+        return Json(new JsonArray(replicated));
+    }
+    catch (BadHttpRequestException e) { return Error(e.StatusCode, e.Message); }
+    catch (HttpRequestException e) { return Error(502, e.Message); }
 });
 
 app.Run();
