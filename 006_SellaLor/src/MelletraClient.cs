@@ -243,7 +243,7 @@ namespace SellaLor
 
         public string Domain
         {
-            get { return HttpClient.BaseAddress.Host; }
+            get { return HttpClient.BaseAddress.Authority; }
             set
             {
                 // Also clears and re-adds Accept and User-Agent, so repeated assignments do not

@@ -27,11 +27,11 @@ namespace Connections.Tests
         private const string Admin = "admin@sylatra.example";
         private const string Member = "pat.lee@sylatra.example";
 
-        private static MitaLorClient Login(string username = Admin, string password = "Passw0rd!") =>
+        internal static MitaLorClient Login(string username = Admin, string password = "Passw0rd!", string domain = "localhost:8443") =>
             new ClientProvider(MitaLorAuthProvider.Instance).CreateClient(
-                new MelletraConnection { Domain = "localhost:8443", Username = username, Password = password });
+                new MelletraConnection { Domain = domain, Username = username, Password = password });
 
-        private static string Unique(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
+        internal static string Unique(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
 
         private static async Task<string> SalesDatasetId(MitaLorClient client) =>
             (await client.GetDatasetsAsync()).First(d => d.Name == "Sales").Id;
