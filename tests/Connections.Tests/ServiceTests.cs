@@ -27,9 +27,9 @@ namespace Connections.Tests
         private const string Admin = "admin@sylatra.example";
         private const string Member = "pat.lee@sylatra.example";
 
-        internal static MitaLorClient Login(string username = Admin, string password = "Passw0rd!") =>
+        internal static MitaLorClient Login(string username = Admin, string password = "Passw0rd!", string domain = "localhost:8443") =>
             new ClientProvider(MitaLorAuthProvider.Instance).CreateClient(
-                new MelletraConnection { Domain = "localhost:8443", Username = username, Password = password });
+                new MelletraConnection { Domain = domain, Username = username, Password = password });
 
         internal static string Unique(string prefix) => prefix + " " + Guid.NewGuid().ToString("N").Substring(0, 8);
 
