@@ -1098,8 +1098,8 @@ namespace Melletra.DotNetCore.Rendering.Utility
                 }
                 // Grouping and ordering are cleared so the aggregate comes back as one row, which
                 // is what GetSumoFooter requires.
-                retVal.GroupByColumns.Clear();
-                retVal.OrderByColumns.Clear();
+                retVal.GroupByColumns?.Clear();
+                retVal.OrderByColumns?.Clear();
 
                 return retVal;
             }

@@ -313,6 +313,38 @@ app.MapPut("/api/content/v1/cards/{id:long}", async (long id, HttpRequest r) =>
     return Json(store.CardJson(card));
 });
 
+// ---- card images: chart images and table HTML with summaries, document previews, badges, page filters, navigation
+app.MapPost("/api/content/v1/charts/{id:long}", async (long id, HttpRequest r) =>
+{
+    if (store.Card(id) is not { } c) return Error(404, "Card not found");
+    var b = await Body(r);
+    if ((Q(r, "parts") ?? "").Contains("graph"))
+        return Evaluate(() => new JsonObject { ["html"] = store.TableHtml(c, b?["filters"]), ["summary"] = store.SummaryOf(c, b?["filters"]) });
+    var (width, height) = S(b, "size") == "TINY" ? (200, 105) : ((int)L(b?["width"]), (int)L(b?["height"]));
+    if (width <= 0 || height <= 0) return Error(400, "An image size is required");
+    return Evaluate(() => new JsonObject { ["image"] = new JsonObject { ["data"] = Convert.ToBase64String(BlankPng(width, height)) }, ["summary"] = store.SummaryOf(c, b?["filters"]) });
+});
+app.MapPost("/api/content/v1/cards/kpi/{id:long}/render", async (long id, HttpRequest r) =>
+{
+    var filters = (await Body(r))?["filters"];
+    return store.Card(id) is { } c ? Evaluate(() => new JsonObject { ["summary"] = store.SummaryOf(c, filters) }) : Error(404, "Card not found");
+});
+app.MapGet("/api/content/v1/doc-previews/{type}/{id:long}/PNG", (long id, HttpRequest r) =>
+{
+    var width = int.TryParse(Q(r, "width"), out var w) && w > 0 ? w : 1920;
+    return store.Card(id) is { } c && S(c, "type") == "document" ? Results.File(BlankPng(width, width * 22 / 17), "image/png") : Error(404, "Document not found");
+});
+app.MapGet("/api/content/v2/badges", (HttpRequest r) => Json(new JsonArray((Q(r, "ids") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)
+    .Select(i => store.Card(long.TryParse(i, out var id) ? id : 0)).Where(c => c != null).Select(c => (JsonNode)store.Badge(c)).ToArray())));
+app.MapGet("/api/content/v2/badges/{id:long}", (long id) => store.Card(id) is { } c ? Json(store.Badge(c)) : Error(404, "Card not found"));
+app.MapGet("/api/content/v1/pages/{id:long}/analyzer/load", (long id) => store.Page(id) is { } p ? Json(store.PageFilters(p)) : Error(404, "Page not found"));
+app.MapGet("/api/content/v1/pages/navigation", () => Json(store.Navigation()));
+// An app card's page, where its app id leads (the apps domain stands here as this instance's /apps/).
+app.MapGet("/apps/{appId}", (string appId, HttpContext ctx) =>
+    store.Cards.OfType<JsonObject>().FirstOrDefault(c => S(c, "domoAppId") == appId) is { } c
+        ? Results.Content($"<html><body><p>{WebUtility.HtmlEncode(S(c, "description"))}</p><p>Signed in as {WebUtility.HtmlEncode(S(Me(ctx), "displayName"))}</p></body></html>", "text/html")
+        : Error(404, "App not found"));
+
 // ---- datasets -----------------------------------------------------------------------------
 app.MapGet("/api/data/v3/datasources", (HttpRequest r) =>
 {
