@@ -4,6 +4,8 @@
 # https://localhost:8444 from seed-b.json; the first one also answers on 443 for the fixed
 # .example hosts below), waits until they answer, then starts the add-in in ExcelHost.
 # Usage: scripts/start.sh [--servers-only]
+# SYLATRA_AUTH_METHOD=pingsso|saml2 starts the second instance (8444) with that sign-in method
+# (single sign-on) in place of password.
 set -euo pipefail
 cd "$(dirname "$0")/.."
 srv=stubs/MelletraServer
@@ -51,7 +53,7 @@ start() { # port seed [extra args]
   echo $! > "/tmp/melletra-server-$port.pid"
 }
 start 8443 seed-a.json --port 443
-start 8444 seed-b.json
+start 8444 seed-b.json ${SYLATRA_AUTH_METHOD:+--auth-method "$SYLATRA_AUTH_METHOD"}
 for port in 8443 8444; do
   for _ in $(seq 60); do answers "$port" && break; sleep 1; done
   answers "$port" || { echo "stand-in on port $port did not start; see /tmp/melletra-server-$port.log"; exit 1; }

@@ -2,6 +2,7 @@
 // here: an HTTPS server on 127.0.0.1 serving only the endpoints the SDK (006_SellaLor) calls for
 // those jobs, over the in-memory state of Store.cs, loaded from a seed JSON file.
 // Args: --port N (repeatable) --seed FILE --cert PEM --key PEM
+//       --auth-method password|pingsso|saml2 (how the instance says users sign in; password by default)
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json.Nodes;
@@ -9,7 +10,7 @@ using MelletraServer;
 using static MelletraServer.Store;
 
 var ports = new List<int>();
-string seed = null, certFile = null, keyFile = null;
+string seed = null, certFile = null, keyFile = null, authMethod = "password";
 for (var i = 0; i + 1 < args.Length; i += 2)
 {
     switch (args[i])
@@ -18,6 +19,7 @@ for (var i = 0; i + 1 < args.Length; i += 2)
         case "--seed": seed = args[i + 1]; break;
         case "--cert": certFile = args[i + 1]; break;
         case "--key": keyFile = args[i + 1]; break;
+        case "--auth-method": authMethod = args[i + 1]; break;
     }
 }
 
@@ -82,8 +84,10 @@ static JsonArray Page(IEnumerable<JsonNode> items, HttpRequest r, string skipNam
 app.MapGet("/labs/officeaddin/admin/currentversion.html", () => Results.Text((S(store.Seed, "currentVersion") ?? "1.0.0.0") + "\n", "text/html"));
 
 // ---- authentication -----------------------------------------------------------------------
-app.MapGet("/api/identity/v1/authentication/method", () => Json(new JsonObject { ["type"] = "password" }));
-app.MapPost("/api/content/v2/authentication", () => Json(new JsonObject { ["success"] = false }));
+app.MapGet("/api/identity/v1/authentication/method", (HttpRequest r) => Json(authMethod == "password" ? new JsonObject { ["type"] = authMethod }
+    : new JsonObject { ["type"] = authMethod, ["url"] = $"https://{r.Host}/sso/signin" }));
+app.MapPost("/api/content/v2/authentication", async (HttpRequest r) => store.SamlUser(S(await Body(r), "samlResponse")) is { } u
+    ? Json(new JsonObject { ["success"] = true, ["sessionToken"] = S(store.NewSession(u), "sid") }) : Json(new JsonObject { ["success"] = false }));
 app.MapPost("/api/domoweb/auth/login", async (HttpRequest r) =>
 {
     var b = await Body(r);
@@ -92,13 +96,8 @@ app.MapPost("/api/domoweb/auth/login", async (HttpRequest r) =>
         password = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(password));
     var u = store.UserByEmail(S(b, "username"));
     if (u == null || S(u, "password") == null || S(u, "password") != password) return Error(401, "Invalid username or password");
-    var sid = Guid.NewGuid().ToString("N");
-    store.Sessions[sid] = L(u["id"]);
-    return Json(new JsonObject
-    {
-        ["user"] = new JsonObject { ["USER_ID"] = L(u["id"]), ["USER_NAME"] = S(u, "emailAddress"), ["USER_FULLNAME"] = S(u, "displayName"), ["USER_ROLE"] = S(u, "role") },
-        ["sid"] = sid, ["customerHash"] = S(store.Seed, "customer"), ["isCustomerWhitelabeled"] = false, ["systemUser"] = false,
-    });
+    if (TwoFactorOn(u)) return Results.Content(store.TwoFactorChallenge(u).ToJsonString(), "application/json", statusCode: 403);
+    return Json(store.NewSession(u));
 });
 app.MapGet("/api/authorization/v1/authorities/me", (HttpContext c) => Json(store.Role(Me(c)["role"])?["authorities"]?.DeepClone() ?? new JsonArray()));
 app.MapPost("/api/data/v1/accesstokens", async (HttpRequest r) =>
@@ -112,6 +111,64 @@ app.MapPost("/api/data/v1/accesstokens", async (HttpRequest r) =>
         ["id"] = store.NextId(), ["name"] = S(b, "name"), ["ownerId"] = L(owner["id"]), ["ownerName"] = S(owner, "displayName"),
         ["ownerEmail"] = S(owner, "emailAddress"), ["expires"] = L(b["expires"]), ["token"] = token,
     });
+});
+
+// ---- access, sign-in branches, Labs (library jobs 19, 21, 22) -------------------------------
+// These paths need no Melletra sign-in: they check their own codes, tokens and keys.
+open = [.. open, "/api/domoweb/auth/validateTwoFactor", "/api/identity/v1/authentication/twoFactorEmail", "/sso/", "/api/oauth2/",
+    "/api/v1/customers/register", "/api/crud/v1/applications/me"];
+app.MapGet("/api/content/v1/access/users/{id:long}", (long id) => store.User(id) != null ? Json(store.UserAccess(id)) : Error(404, "User not found"));
+app.MapGet("/api/content/v1/share/accesslist/badge/{id:long}", (long id) => store.Card(id) is { } c ? Json(store.BadgeAccess(c)) : Error(404, "Card not found"));
+app.MapGet("/api/content/v1/customer-states/{name}", (string name) => store.CustomerState(name) is { } v ? Json(v) : Error(404, "Customer state not found"));
+app.MapPost("/api/identity/v1/authentication/twoFactorEmail", async (HttpRequest r) =>
+    store.MailTwoFactorCode((await new StreamReader(r.Body).ReadToEndAsync()).Trim().Trim('"')) ? Results.Ok() : Error(400, "No sign-in is waiting for a code"));
+app.MapPost("/api/domoweb/auth/validateTwoFactor", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return store.ValidateTwoFactor(S(b, "token"), S(b, "code")) is { } u ? Json(store.NewSession(u)) : Error(401, "Invalid two-factor code");
+});
+// The identity provider's sign-in page: the signed-in user's SAML response in a form, as a provider posts it back.
+app.MapGet("/sso/signin", (HttpRequest r) => store.SignOnUser() is { } u ? Results.Content($"""
+    <html><head><title>Single sign-on</title></head><body><p>Signed in as {S(u, "emailAddress")}.</p>
+    <form method="post" action="https://{r.Host}/api/content/v2/authentication"><input type="hidden" name="SAMLResponse" value="{store.SamlResponse(u, $"https://{r.Host}/sso/signin")}"/>
+    <input type="submit" value="Continue"/></form></body></html>
+    """, "text/html") : Error(401, "Nobody is signed in"));
+// OAuth authorization code: the signed-on user approves at once.
+app.MapGet("/api/oauth2/authorize", (HttpRequest r) =>
+{
+    var (redirect, client) = (Q(r, "redirect_uri"), Q(r, "client_id"));
+    if (redirect == null || client == null || Q(r, "response_type") != "code") return Error(400, "client_id, redirect_uri and response_type=code are required");
+    if (store.SignOnUser() is not { } u) return Error(401, "Nobody is signed in");
+    var code = store.NewAuthorizationCode(L(u["id"]), client, redirect);
+    return Results.Redirect($"{redirect}{(redirect.Contains('?') ? '&' : '?')}code={code}&state={Uri.EscapeDataString(Q(r, "state") ?? "")}");
+});
+app.MapPost("/api/oauth2/token", async (HttpRequest r) =>
+{
+    var form = await r.ReadFormAsync();
+    var grant = store.TokenGrant(k => form[k].FirstOrDefault());
+    return grant is JsonObject ? Json(grant) : Results.Json(new { error = grant.ToString() }, statusCode: 400);
+});
+// Labs services (https://office-services.example) and an instance's CRUD applications.
+app.MapPost("/api/v1/customers/register", async (HttpRequest r) =>
+{
+    var b = await Body(r);
+    return store.RegisterLabsCustomer(S(b, "domain"), S(b, "melletraApiKey")) is { } t ? Json(new JsonObject { ["authToken"] = t }) : Error(401, "The Melletra API key is not valid for this instance");
+});
+app.MapGet("/api/crud/v1/applications/me", (HttpRequest r) =>
+    store.CrudApp(a => S(a, "headerToken") == r.Headers["X-CRUD-TOKEN"].FirstOrDefault()) is { } a ? Json(a) : Error(404, "No application holds this header token"));
+app.MapGet("/api/crud/v1/applications/{name}", (string name, HttpContext c) =>
+    store.CrudApp(a => S(a, "name") == name && L(a["ownerId"]) == L(Me(c)["id"])) is { } a ? Json(a) : Error(404, "Application not found"));
+app.MapPost("/api/crud/v1/applications/{id}/token", (string id, HttpContext c) =>
+{
+    if (store.CrudApp(a => S(a, "id") == id && L(a["ownerId"]) == L(Me(c)["id"])) is not { } app) return Error(404, "Application not found");
+    return Json(store.NewHeaderToken(app));
+});
+app.MapPost("/api/crud/v1/applications", async (HttpRequest r, HttpContext c) =>
+{
+    var name = S(await Body(r), "name");
+    if (string.IsNullOrWhiteSpace(name)) return Error(400, "An application name is required");
+    if (store.CrudApp(a => S(a, "name") == name) != null) return Error(409, "An application of this name exists");
+    return Json(store.NewCrudApp(name, L(Me(c)["id"])));
 });
 
 // ---- users --------------------------------------------------------------------------------

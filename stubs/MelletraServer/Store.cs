@@ -33,7 +33,7 @@ public partial class Store
     public long? TokenOwner(string token)
     {
         var i = token.LastIndexOf('.');
-        return i > 0 && Sign(token[..i]) == token[(i + 1)..] ? LN(token.Split('.')[0]) : null;
+        return i > 0 && Sign(token[..i]) == token[(i + 1)..] ? LN(token.Split('.')[0]) : SeededTokenOwner(token);
     }
     public static long Now() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 

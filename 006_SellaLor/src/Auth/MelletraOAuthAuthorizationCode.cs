@@ -149,8 +149,9 @@ namespace SellaLor.Auth
                     _listener.Start();
 
                     HttpListenerContext context;
-                    // Opens the URL with the system's default handler, normally the browser.
-                    using (Process proc = Process.Start(GetUriFromBuilder(authUri)))
+                    // Opens the URL with the system's default handler, normally the browser; on Linux
+                    // that is the opener xdg-open, which Mono's Process.Start(url) does not reach.
+                    using (Process proc = Environment.OSVersion.Platform == PlatformID.Unix ? Process.Start("xdg-open", "\"" + GetUriFromBuilder(authUri) + "\"") : Process.Start(GetUriFromBuilder(authUri)))
                     {
                         // Only the first request to the prefix is handled. CancelListener from
                         // another thread aborts this wait, which throws and leads to false.

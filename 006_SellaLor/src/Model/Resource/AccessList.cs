@@ -8,6 +8,14 @@ namespace SellaLor.Model.Resource
     /// </summary>
     public class AccessList
     {
+        [JsonProperty(PropertyName = "users", NullValueHandling = NullValueHandling.Ignore)]
+        public List<User.User> Users { get; set; }
+
+        [JsonProperty(PropertyName = "groups", NullValueHandling = NullValueHandling.Ignore)]
+        public List<Group.Group> Groups { get; set; }
+
+        [JsonProperty(PropertyName = "totalUserCount", NullValueHandling = NullValueHandling.Ignore)]
+        public int TotalUserCount { get; set; }
     }
 
     /// <summary>
@@ -15,6 +23,11 @@ namespace SellaLor.Model.Resource
     /// </summary>
     public class NameValuePair
     {
+        [JsonProperty(PropertyName = "name", NullValueHandling = NullValueHandling.Ignore)]
+        public string Name { get; set; }
+
+        [JsonProperty(PropertyName = "value", NullValueHandling = NullValueHandling.Ignore)]
+        public string Value { get; set; }
     }
 
     /// <summary>
