@@ -712,8 +712,8 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
         {
             // Every page change is routed through here. When leaving the server-auth page, the
             // detected type picks the next page: Dsso goes to credentials, Sso goes to the SSO
-            // page, and null keeps the default. Once an API key exists, both the credentials and
-            // admin pages go straight to the progress page. The cases are tried in order, so the
+            // page, and null keeps the default. Once an API key exists, the access token, credentials
+            // and admin pages go straight to the progress page. The cases are tried in order, so the
             // ApiKey case must stay after the serverAuthenticationPage cases.
             e.Page = MatchCase.For(e.PrevPage)
                 .Case(p => p == serverAuthenticationPage && _serverAuthentication == null, e.Page)
@@ -721,7 +721,7 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 .Case(p => p == serverAuthenticationPage && _serverAuthentication.Type == ServerAuthentication.Sso, ssoWizardPage)
                 .Case(p => p == ssoWizardPage, MatchCase.For(_connection.IsSSO).Case(true, completionWizardPage).Case(false, accessTokenPage).Match<BaseWizardPage>())
                 .Case(p => !string.IsNullOrEmpty(_connection.ApiKey)
-                           && new[] {credentialsWizardPage, selectOwnerWizardPage}.Contains(p), progressWizardPage)
+                           && new[] {accessTokenPage, credentialsWizardPage, selectOwnerWizardPage}.Contains(p), progressWizardPage)
                 .Case(p => true, e.Page)
                 .Match<BaseWizardPage>();
         }
