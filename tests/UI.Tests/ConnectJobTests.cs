@@ -22,7 +22,7 @@ namespace UI.Tests
     /// scripts/start.sh --servers-only), driven through the real dialogs on a UI thread (run under xvfb-run).
     /// A connection to the domain saved before the test is put back afterwards.
     /// </summary>
-    public class ConnectJobTests
+    public partial class ConnectJobTests
     {
         private const string Domain = "localhost:8443";
         private const string Password = "Passw0rd!";
