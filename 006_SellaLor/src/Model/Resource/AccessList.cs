@@ -6,16 +6,8 @@ namespace SellaLor.Model.Resource
     /// <summary>
     /// Reply of GET /api/content/v1/share/accesslist/{page|badge}/{id}.
     /// </summary>
-    public class AccessList
+    public class AccessList : ResourceAccess
     {
-        [JsonProperty(PropertyName = "users", NullValueHandling = NullValueHandling.Ignore)]
-        public List<User.User> Users { get; set; }
-
-        [JsonProperty(PropertyName = "groups", NullValueHandling = NullValueHandling.Ignore)]
-        public List<Group.Group> Groups { get; set; }
-
-        [JsonProperty(PropertyName = "totalUserCount", NullValueHandling = NullValueHandling.Ignore)]
-        public int TotalUserCount { get; set; }
     }
 
     /// <summary>
