@@ -60,22 +60,24 @@ public partial class Store
 
     static string PhoneMask(JsonObject u) => System.Text.RegularExpressions.Regex.Replace(S(u, "phoneNumber") ?? "", @"\d(?=.*\d\d)", "*");
 
-    /// Starts a challenge for a user who signed in with the right password: the code goes to the log.
+    /// Starts a challenge for a user who signed in with the right password (it replaces the user's
+    /// earlier one): the code goes to the log.
     public JsonObject TwoFactorChallenge(JsonObject u)
     {
+        foreach (var old in _twoFactor.Where(t => t.Value.UserId == L(u["id"])).ToList()) _twoFactor.Remove(old.Key);
         var token = Random(16);
         _twoFactor[token] = (L(u["id"]), RandomNumberGenerator.GetInt32(1000000).ToString("D6"), 0);
         Console.WriteLine($"two-factor code for {S(u, "emailAddress")}: {_twoFactor[token].Code} (text to {PhoneMask(u)})");
         return new JsonObject { ["twoFactorInfo"] = new JsonObject { ["status"] = "REQUIRED", ["token"] = token, ["phoneMask"] = PhoneMask(u) } };
     }
 
-    /// Sends the code of the user's open challenges by mail (to the log); false when none is open.
+    /// Sends the code of the user's open challenge by mail (to the log); false when none is open.
     public bool MailTwoFactorCode(string email)
     {
         var u = UserByEmail(email);
-        var open = _twoFactor.Values.Where(t => u != null && t.UserId == L(u["id"])).ToList();
-        foreach (var t in open) Console.WriteLine($"two-factor code for {S(u, "emailAddress")}: {t.Code} (mail to {S(u, "emailAddress")})");
-        return open.Count > 0;
+        if (u == null || !_twoFactor.Values.Any(t => t.UserId == L(u["id"]))) return false;
+        Console.WriteLine($"two-factor code for {S(u, "emailAddress")}: {_twoFactor.Values.First(t => t.UserId == L(u["id"])).Code} (mail to {S(u, "emailAddress")})");
+        return true;
     }
 
     /// The user when the code is the challenge's; a challenge ends when used or after three wrong codes.
