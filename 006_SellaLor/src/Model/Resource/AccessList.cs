@@ -6,7 +6,7 @@ namespace SellaLor.Model.Resource
     /// <summary>
     /// Reply of GET /api/content/v1/share/accesslist/{page|badge}/{id}.
     /// </summary>
-    public class AccessList
+    public class AccessList : ResourceAccess
     {
     }
 
@@ -15,6 +15,11 @@ namespace SellaLor.Model.Resource
     /// </summary>
     public class NameValuePair
     {
+        [JsonProperty(PropertyName = "name", NullValueHandling = NullValueHandling.Ignore)]
+        public string Name { get; set; }
+
+        [JsonProperty(PropertyName = "value", NullValueHandling = NullValueHandling.Ignore)]
+        public string Value { get; set; }
     }
 
     /// <summary>
