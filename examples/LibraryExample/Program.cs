@@ -37,6 +37,7 @@ namespace LibraryExample
         private static readonly CancellationToken None = CancellationToken.None;
         private static MelletraConnection _connection;
         private static MitaLorClient _client;
+        private static readonly ClientProvider Provider = new ClientProvider(MitaLorAuthProvider.Instance);
 
         /// <summary>
         /// Runs the job whose method is named JOB (any case) with the inputs after it; a failed call
@@ -52,7 +53,7 @@ namespace LibraryExample
             }
 
             _connection = new MelletraConnection { Domain = args[0], Username = args[1], Password = args[2] };
-            using (_client = new ClientProvider(MitaLorAuthProvider.Instance).CreateClient(_connection))
+            using (_client = Provider.CreateClient(_connection))
             {
                 try
                 {
@@ -437,10 +438,9 @@ namespace LibraryExample
         /// <summary>Copies the users named by EMAIL to DEST_DOMAIN (signed in there with the same user and password), with API tokens of both.</summary>
         private static async Task ReplicateUsers(string[] inputs)
         {
-            var provider = new ClientProvider(MitaLorAuthProvider.Instance);
             var originToken = await _client.Users.CreateApiTokenAsync(None, "user replication");
-            using (var origin = provider.CreateClient(_connection, new SellaLor.Auth.SellaLorTokenAuth(originToken.Token)))
-            using (var destination = provider.CreateClient(new MelletraConnection { Domain = inputs[0], Username = _connection.Username, Password = _connection.Password }))
+            using (var origin = Provider.CreateClient(_connection, new SellaLor.Auth.SellaLorTokenAuth(originToken.Token)))
+            using (var destination = Provider.CreateClient(new MelletraConnection { Domain = inputs[0], Username = _connection.Username, Password = _connection.Password }))
             {
                 var destinationToken = await destination.Users.CreateApiTokenAsync(None, "user replication");
                 var users = await origin.ReplicateUsersAsync(inputs[0], destinationToken.Token,
@@ -578,7 +578,7 @@ namespace LibraryExample
         /// </summary>
         private static async Task TwoFactor(string[] inputs)
         {
-            var auth = new ClientProvider(MitaLorAuthProvider.Instance).GetUnauthenticatedClient(_connection).Auth;
+            var auth = Provider.GetUnauthenticatedClient(_connection).Auth;
             var response = inputs.Length < 2
                 ? await auth.LoginAsync(None, new AuthenticationRequest { UserName = _connection.Username, Password = _connection.Password })
                 : await auth.ValidateTwoFactorAuthAsync(None, new ValidateTwoFactorAuthRequest { Token = inputs[0], Code = inputs[1], Remember = true });
@@ -594,7 +594,7 @@ namespace LibraryExample
         /// <summary>saml: the sign-in page the instance's SAML method names, its SAMLResponse exchanged for a session.</summary>
         private static async Task Saml(string[] inputs)
         {
-            var users = new ClientProvider(MitaLorAuthProvider.Instance).GetUnauthenticatedClient(_connection).Users;
+            var users = Provider.GetUnauthenticatedClient(_connection).Users;
             var method = await users.GetServerAuthenticationMethod();
             if (method.Type != ServerAuthentication.Saml) throw new InvalidOperationException($"{_connection.Domain} signs in with {method.Type}, not SAML");
             var page = await new System.Net.Http.HttpClient().GetStringAsync(method.Url);
@@ -606,7 +606,7 @@ namespace LibraryExample
 
         private static async Task PrintSessionUser(string sessionToken)
         {
-            using (var client = new ClientProvider(MitaLorAuthProvider.Instance).CreateClient(_connection, new MelletraSessionAuth(sessionToken)))
+            using (var client = Provider.CreateClient(_connection, new MelletraSessionAuth(sessionToken)))
             {
                 var user = await client.Users.GetCurrentUserAsync(None);
                 Console.WriteLine($"signed in as {user.EmailAddress} ({user.Role}); session {sessionToken}");
@@ -618,7 +618,7 @@ namespace LibraryExample
         {
             var oauth = await OAuthConnection(inputs[0]);
             Console.WriteLine($"OAuth connection to {oauth.Connection.Domain} as {oauth.Connection.Username} ({oauth.User.Role}); products: {string.Join(", ", oauth.Connection.ProductList)}");
-            using (var client = new ClientProvider(MitaLorAuthProvider.Instance).CreateClient(oauth.Connection))
+            using (var client = Provider.CreateClient(oauth.Connection))
                 Console.WriteLine("its refresh token signs in as " + (await client.Users.GetCurrentUserAsync(None)).EmailAddress);
         }
 
