@@ -452,10 +452,13 @@ namespace Melletra.DotNetCore.Rendering.Utility
                         cardToReturn.ImageWidth = width;
                         cardToReturn.ImageHeight = height;
 
-                        cardToReturn.CardImage.Image.Bitmap = ImageUtility.AddMelletraWatermark(cardToReturn.CardImage.Image.Bitmap);
-                        if (filtered)
+                        if (cardToReturn.CardImage != null && cardToReturn.CardImage.Image != null)
                         {
-                            cardToReturn.CardImage.Image.Bitmap = ImageUtility.AddFilterIcon(cardToReturn.CardImage.Image.Bitmap);
+                            cardToReturn.CardImage.Image.Bitmap = ImageUtility.AddMelletraWatermark(cardToReturn.CardImage.Image.Bitmap);
+                            if (filtered)
+                            {
+                                cardToReturn.CardImage.Image.Bitmap = ImageUtility.AddFilterIcon(cardToReturn.CardImage.Image.Bitmap);
+                            }
                         }
 
                         retval.Add(cardToReturn);
@@ -496,10 +499,10 @@ namespace Melletra.DotNetCore.Rendering.Utility
                     {
                         // cardToReturn was created with no image, so this always fetches the app
                         // image here. The call replaces cardToReturn entirely.
-                        cardToReturn = await GetDefaultMelletraAppImage(token, cardToReturn.Card, melletraClient);
+                        cardToReturn = await GetDefaultMelletraAppImage(token, cardToReturn.Card, melletraClient) ?? cardToReturn;
                     }
 
-                    if (cardToReturn.CardImage.Image.Bitmap != null)
+                    if (cardToReturn.CardImage != null && cardToReturn.CardImage.Image.Bitmap != null)
                     {
                         Bitmap bmp = cardToReturn.CardImage.Image.Bitmap;
                         bmp = ImageUtility.ScaleImage(bmp, Convert.ToInt32(widthToUse), Convert.ToInt32(heightToUse), true);
@@ -877,7 +880,7 @@ namespace Melletra.DotNetCore.Rendering.Utility
             //we need to get the badge data (the subscribers) to find out
             try
             {
-                var badges = await melletraClient.GetBadgesAsync(token, new string[] { card.CardId.ToString() });
+                var badges = await melletraClient.GetBadgesAsync(token, new string[] { card.CardId > 0 ? card.CardId.ToString() : card.Urn });
                 // A request is built only when exactly one badge comes back, and it uses that
                 // badge's first subscription query.
                 if (badges != null && badges.Count == 1)
@@ -969,7 +972,7 @@ namespace Melletra.DotNetCore.Rendering.Utility
         {
             try
             {
-                return await melletraClient.DataSets.QuerySumoTableAsync(token, card.CardId.ToString(), request);
+                return await melletraClient.DataSets.QuerySumoTableAsync(token, card.CardId > 0 ? card.CardId.ToString() : card.Urn, request);
             }
             catch (Exception)
             {
