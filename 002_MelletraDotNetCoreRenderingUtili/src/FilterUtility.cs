@@ -143,8 +143,8 @@ namespace Melletra.DotNetCore.Rendering.Utility
         public static bool FilterMatchesColumn(Filter pageFilter, Column column)
         {
             // Empty or null value strings are ignored; a filter whose values are all empty never
-            // matches, and a null Values list would throw here.
-            if (pageFilter.Column != column.Name || pageFilter.Values.Where(v => !String.IsNullOrEmpty(v)).Count() == 0)
+            // matches, and neither does a null Values list.
+            if (pageFilter.Column != column.Name || pageFilter.Values == null || pageFilter.Values.Where(v => !String.IsNullOrEmpty(v)).Count() == 0)
             {
                 return false;
             }
