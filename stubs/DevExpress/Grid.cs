@@ -166,6 +166,19 @@ namespace DevExpress.XtraGrid.Columns
         public AppearanceObject AppearanceCell { get; } = new AppearanceObject();
         public OptionsColumn OptionsColumn { get; } = new OptionsColumn();
         public OptionsColumnFilter OptionsFilter { get; } = new OptionsColumnFilter();
+
+        /// <summary>Copies the shown settings of another column into this one.</summary>
+        public void Assign(GridColumn column)
+        {
+            Name = column.Name;
+            Caption = column.Caption;
+            FieldName = column.FieldName;
+            ColumnEdit = column.ColumnEdit;
+            Visible = column.Visible;
+            VisibleIndex = column.VisibleIndex;
+            Width = column.Width;
+            AppearanceCell.Font = column.AppearanceCell.Font;
+        }
     }
 
     public class GridColumnCollection : Collection<GridColumn>

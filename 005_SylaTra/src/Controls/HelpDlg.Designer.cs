@@ -374,14 +374,14 @@ namespace SylaTra.Controls
             // migrationGridView
             // 
             this.migrationGridView.Columns.AddRange(new DevExpress.XtraGrid.Columns.GridColumn[] {
-            this.NameColumn,
-            this.DescriptionColumn,
-            this.CommandColumn,
-            this.SourceDomainColumn,
-            this.SourceInfoColumn,
-            this.DestinationDomainColumn,
-            this.DestinationInfoColumn,
-            this.OptionsColumn,
+            CopyColumn(this.NameColumn),
+            CopyColumn(this.DescriptionColumn),
+            CopyColumn(this.CommandColumn),
+            CopyColumn(this.SourceDomainColumn),
+            CopyColumn(this.SourceInfoColumn),
+            CopyColumn(this.DestinationDomainColumn),
+            CopyColumn(this.DestinationInfoColumn),
+            CopyColumn(this.OptionsColumn),
             this.gridColumn1});
             this.migrationGridView.FocusRectStyle = DevExpress.XtraGrid.Views.Grid.DrawFocusRectStyle.RowFocus;
             this.migrationGridView.GridControl = this.migrationGridControl;
@@ -611,5 +611,12 @@ namespace SylaTra.Controls
         private System.Windows.Forms.WebBrowser webBrowser;
         private DevExpress.XtraTab.XtraTabPage migrationTab;
         private DevExpress.XtraGrid.Columns.GridColumn gridColumn1;
+
+        private static DevExpress.XtraGrid.Columns.GridColumn CopyColumn(DevExpress.XtraGrid.Columns.GridColumn source)
+        {
+            DevExpress.XtraGrid.Columns.GridColumn column = new DevExpress.XtraGrid.Columns.GridColumn();
+            column.Assign(source);
+            return column;
+        }
     }
 }
