@@ -36,8 +36,8 @@ namespace SylaTra.Utilities
             this.Application = application;
 
             //  Save height and width of our worksheet into member variables
-            Excel.Range rowRange = application.ActiveSheet.get_Range("A1", Excel.XlDirection.xlDown);
-            Excel.Range colRange = application.ActiveSheet.get_Range("A1", Excel.XlDirection.xlToRight);
+            Excel.Range rowRange = application.ActiveSheet.get_Range("A1", ((Excel.Range)application.ActiveSheet.get_Range("A1")).End[Excel.XlDirection.xlDown]);
+            Excel.Range colRange = application.ActiveSheet.get_Range("A1", ((Excel.Range)application.ActiveSheet.get_Range("A1")).End[Excel.XlDirection.xlToRight]);
 
             _rowCount = rowRange.Rows.Count;
             _columnCount = colRange.Columns.Count;
