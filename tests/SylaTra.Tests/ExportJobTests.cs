@@ -39,6 +39,10 @@ namespace SylaTra.Tests
                 Assert.Equal(groups.SelectMany(g => (g.UserIds ?? new List<long>()).Select(id => Join(g.Id, id))), Cells(driver, "Groups and Users", 0, 2));
                 var pages = client.Resources.GetPageAdminSummaryAsync(None, 10000, 0).Result.PageAdminSummaries;
                 Assert.Equal(pages.Select(p => Join(p.PageId, p.PageTitle, p.CardCount)), Cells(driver, "Pages", 0, 1, 7));
+
+                // Publication groups look their user groups up one at a time; the policies then read all groups.
+                Run(driver, "Export", DataExporter.PublicationGroups, DataExporter.PdpPolicies);
+                Assert.Contains("All Rows|Finance", Cells(driver, "PDP Policies", 3, 7));
             }
         }
 

@@ -243,9 +243,8 @@ namespace SylaTra.Utilities
         /// <returns></returns>
         public async Task<List<SellaLor.Model.Group.Group>> GetGroups()
         {
-            // Groups without an Id are dropped. If two groups share an Id, Add throws and the
-            // fetched flag stays false, so the next call retries on a dictionary that is already
-            // partly filled.
+            // Groups without an Id are dropped. If two groups share an Id, or a group was already
+            // cached by GetGroup, the fetched group replaces the earlier entry.
             if (!_groupsFetched)
             {
                 var client = await this.GetClient();
@@ -254,7 +253,7 @@ namespace SylaTra.Utilities
                 {
                     if (group.Id.HasValue)
                     {
-                        _groupsCache.Add(group.Id.Value, group);
+                        _groupsCache[group.Id.Value] = group;
                     }
                 }
 
