@@ -79,10 +79,14 @@ namespace SylaTra.Utilities
 
                 var allDestDatasources = await GetAllDestDatasources();
 
-                // First throws InvalidOperationException when no destination dataset has the same
-                // name (exact, case-sensitive), which ends the whole batch; SyncCard uses Find and
-                // returns null instead.
-                var destDataset = allDestDatasources.First((x)=> x.Name == dataset.Name);
+                // FirstOrDefault returns null when no destination dataset has the same name
+                // (exact, case-sensitive); that card is logged and skipped.
+                var destDataset = allDestDatasources.FirstOrDefault((x)=> x.Name == dataset.Name);
+                if (null == destDataset)
+                {
+                    _logger($"could not find destination dataset \"{dataset.Name}\" for card {cardId}");
+                    continue;
+                }
 
                 var cardResult = await ReplicateCard(cardId.ToString(), dataset.Id, destDataset.Id, destinationPageId);
 
@@ -429,9 +433,13 @@ namespace SylaTra.Utilities
                 return null;
             }
 
-            // Find returns null when no name matches, and destDataset.Id then throws
-            // NullReferenceException.
+            // Find returns null when no name matches; that card is logged and skipped.
             var destDataset = (await GetAllDestDatasources()).Find((x) => x.Name == dataset.Name);
+            if (null == destDataset)
+            {
+                _logger($"ERROR - Could not find destination dataset \"{dataset.Name}\" for card {sourceCardId}");
+                return null;
+            }
 
             return await SyncCard(sourceCardId, destinationCardId, dataset.Id, destDataset.Id);
         }
@@ -519,12 +527,11 @@ namespace SylaTra.Utilities
                     {
                         if (entry.Name == origdestentry.Name)
                         {
-                            // A same-named card formula keeps its destination id unless the id
-                            // also equals the source id. In that case it gets a fresh one, and it
-                            // is never added a second time.
-                            if (entry.Id == origdestentry.Id)
+                            // A same-named card formula takes its destination id. When the ids
+                            // already match, no mapping is needed.
+                            if (entry.Id != origdestentry.Id)
                             {
-                                beastrewrite.Add(entry.Id, GetRandomFormulaId());
+                                beastrewrite.Add(entry.Id, origdestentry.Id);
                             }
 
                             isfound = true;
