@@ -155,7 +155,8 @@ namespace SellaLor.Auth
                     {
                         // Only the first request to the prefix is handled. CancelListener from
                         // another thread aborts this wait, which throws and leads to false.
-                        context = await _listener.GetContextAsync();
+                        using (cancelToken.Register(CancelListener))
+                            context = await _listener.GetContextAsync();
                         // HttpListener needs ContentLength64 set before the body is written;
                         // setting it afterwards throws.
                         var rdata = Encoding.UTF8.GetBytes(HtmlResponse);
