@@ -96,10 +96,9 @@ namespace SellaLor.Manager
             var uri = "/api/data/v1/data-files";
             if (queryString.Count > 0)
             {
-                // Values are joined without URL encoding. For example, name "a b&c" would break
-                // the query. With name=x and public set, the URI becomes
+                // Values are URL encoded before being joined. With name=x and public set, the URI becomes
                 // /api/data/v1/data-files?name=x&public=True.
-                uri = uri + "?" + string.Join("&", queryString.Select(kvp => kvp.Key + "=" + kvp.Value));
+                uri = uri + "?" + string.Join("&", queryString.Select(kvp => kvp.Key + "=" + Uri.EscapeDataString(kvp.Value)));
             }
 
             // Unlike the other managers, this method does not call EnsureAuthenticatedAsync before
