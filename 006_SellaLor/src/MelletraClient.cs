@@ -378,7 +378,7 @@ namespace SellaLor
                 EnsureSuccessStatusCode(response);
                 // GDI+ needs the source stream for the image's lifetime. The cast fails for images
                 // that are not bitmaps.
-                return (Bitmap) Image.FromStream(await response.Content.ReadAsStreamAsync());
+                return (Bitmap) Image.FromStream(new MemoryStream(await response.Content.ReadAsByteArrayAsync()));
             }
         }
 
@@ -516,13 +516,14 @@ namespace SellaLor
             return await SendRequest<T>(cancelToken, async token =>
             {
                 additionalHeaders = additionalHeaders ?? new Dictionary<string, string>();
-                foreach (var item in additionalHeaders)
+                using (var request = new HttpRequestMessage(HttpMethod.Post, url))
                 {
-                    HttpClient.DefaultRequestHeaders.Add(item.Key, item.Value);
-                }
-                using (var content = new FormUrlEncodedContent(requestBody))
-                {
-                    return await HttpClient.PostAsync(url, content, cancelToken);
+                    foreach (var item in additionalHeaders)
+                    {
+                        request.Headers.Add(item.Key, item.Value);
+                    }
+                    request.Content = new FormUrlEncodedContent(requestBody);
+                    return await HttpClient.SendAsync(request, cancelToken);
                 }
             }, retryOnError);
         }
@@ -724,6 +725,7 @@ namespace SellaLor
         {
             var attemptCount = 0;
             HttpResponseMessage response = null;
+            Exception lastException = null;
             var cts = CancellationTokenSource.CreateLinkedTokenSource(cancelToken);
             var retryCancelToken = cts.Token;
 
@@ -750,6 +752,7 @@ namespace SellaLor
                     }
                     catch (Exception ex)
                     {
+                        lastException = ex;
                         //this is a proxy error.
                         if (ex.InnerException != null && ex.InnerException is WebException)
                         {
@@ -775,7 +778,7 @@ namespace SellaLor
 
             if (response == null)
             {
-                throw new Exception("Failed to get a response from the server");
+                throw new Exception("Failed to get a response from the server", lastException);
             }
 
             // A non-success response left after the loop is raised through HandleErrorStatusCode.
