@@ -156,7 +156,7 @@ namespace SellaLor.Model.Data
                 {
                     Objects.Add(new Dictionary<string, string> { { "Identity", column.Name } });
                 }
-                if (column.Metadata.Encrypted)
+                if (column.Metadata != null && column.Metadata.Encrypted)
                 {
                     Objects.Add(new Dictionary<string, string> { { "Encrypted", column.Name } });
                 }
@@ -229,7 +229,7 @@ namespace SellaLor.Model.Data
                 // Numbering starts at 1, e.g. "1: name (type) [ENCRYPTED] [UPSERT_KEY]", one
                 // column per line.
                 sb.AppendFormat("{0}: {1} ({2})", i + 1, col.Name, col.Type.ToString());
-                if (col.Metadata.Encrypted)
+                if (col.Metadata != null && col.Metadata.Encrypted)
                 {
                     sb.Append(" [ENCRYPTED]");
                 }
