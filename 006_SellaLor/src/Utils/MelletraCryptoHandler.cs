@@ -50,9 +50,15 @@ namespace SellaLor.Utils
                 }
             }
 
-            _Crypto = null;
-            crypto = GetMelletraCrypto(MelletraEncryptionMethods.DpApi);
-            return crypto.Decrypt(value);
+            crypto = new DpApiCryptography(ProtectionScope);
+            try
+            {
+                return crypto.Decrypt(value);
+            }
+            finally
+            {
+                crypto.Dispose();
+            }
         }
 
         public byte[] DecryptFromBase64String(string base64Value)
@@ -96,9 +102,15 @@ namespace SellaLor.Utils
                 }
             }
 
-            _Crypto = null;
-            crypto = GetMelletraCrypto(MelletraEncryptionMethods.DpApi);
-            return crypto.GetEncoding().GetString(crypto.Decrypt(value));
+            crypto = new DpApiCryptography(ProtectionScope);
+            try
+            {
+                return crypto.GetEncoding().GetString(crypto.Decrypt(value));
+            }
+            finally
+            {
+                crypto.Dispose();
+            }
         }
 
         public void Dispose()
@@ -202,6 +214,12 @@ namespace SellaLor.Utils
             else
             {
                 crypto = _Crypto;
+            }
+
+            var cachedRsa = crypto as RsaCryptography;
+            if (method == MelletraEncryptionMethods.Rsa_DpApi && cachedRsa != null && cachedRsa.GetMaxStringLength() < dataLength)
+            {
+                crypto = new DpApiCryptography(ProtectionScope);
             }
 
             return (crypto);
