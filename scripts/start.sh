@@ -10,8 +10,8 @@ set -euo pipefail
 cd "$(dirname "$0")/.."
 srv=stubs/MelletraServer
 certs=${SYLATRA_CERTS:-/var/lib/sylatra-standin}   # outside the checkout, so every clone and user shares one CA
-# fixed hosts a job calls: the version feed (005 Constants.2.cs), user replication (006 UsersManager),
-# the Labs services (001 LabsConnectionHelper)
+# fixed hosts a job calls: the version feed (SylaTra Constants.2.cs), user replication (SellaLor UsersManager),
+# the Labs services (Melletra.DotNetCore.Connections LabsConnectionHelper)
 hosts="app.example replication.example office-services.example"
 mkdir -p "$certs"
 

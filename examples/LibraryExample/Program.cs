@@ -1,6 +1,6 @@
-// The library example: the start of the library jobs, the public calls of the SDK (006),
-// Connections (001), Rendering (002) and Utility (004) that the add-in never makes.
-// It builds the connection and the client the way the add-in does (a MelletraConnection, 001's
+// The library example: the start of the library jobs, the public calls of the SDK (SellaLor),
+// Melletra.DotNetCore.Connections, .Rendering.Utility and .Utility that the add-in never makes.
+// It builds the connection and the client the way the add-in does (a MelletraConnection, Connections'
 // ClientProvider with MitaLorAuthProvider, a MitaLorClient), runs one job on the inputs given and
 // prints what came back. Run it against the service's stand-in (scripts/start.sh --servers-only).
 // Usage: LibraryExample.exe DOMAIN USER PASSWORD JOB [inputs...]   (the JOB names: README)
@@ -449,7 +449,7 @@ namespace LibraryExample
             }
         }
 
-        // jobs 23-24: card images (002), utility helpers (004)
+        // jobs 23-24: card images (Rendering.Utility), utility helpers (Utility)
 
         /// <summary>
         /// 23: PAGE_ID [FOLDER]. The page's cards to images under the page's filters (the progress

@@ -1,6 +1,6 @@
 // Stands in for Excel and its interop types (Microsoft.Office.Interop.Excel), which no registry here
 // serves: the application, its workbooks and their sheets, kept in memory. Only the members the
-// add-in (005_SylaTra) and the start (stubs/ExcelHost) call.
+// add-in (SylaTra) and the start (stubs/ExcelHost) call.
 using System;
 using System.Collections;
 using System.Collections.Generic;

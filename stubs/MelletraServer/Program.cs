@@ -1,5 +1,5 @@
 // Stand-in for the Melletra BI web service (one instance per process), so the add-in's jobs run
-// here: an HTTPS server on 127.0.0.1 serving only the endpoints the SDK (006_SellaLor) calls for
+// here: an HTTPS server on 127.0.0.1 serving only the endpoints the SDK (SellaLor) calls for
 // those jobs, over the in-memory state of Store.cs, loaded from a seed JSON file.
 // Args: --port N (repeatable) --seed FILE --cert PEM --key PEM
 //       --auth-method password|pingsso|saml2 (how the instance says users sign in; password by default)

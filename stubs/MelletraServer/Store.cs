@@ -2,7 +2,7 @@
 // definitions), datasets (schemas, rows as arrays in the schema's column order, versions, beast modes,
 // PDP policies), data flows, publication groups, tokens, sessions and agent logs, held in memory and
 // loaded from a seed JSON file.
-// The JSON shapes written here are those the SDK's model classes (006_SellaLor/src/Model) read.
+// The JSON shapes written here are those the SDK's model classes (SellaLor/src/Model) read.
 using System.Text.Json.Nodes;
 
 namespace MelletraServer;

@@ -7,8 +7,8 @@ namespace SellaLor.Tests
     public class CryptoTests
     {
         /// <summary>
-        /// The method and scope the add-in stores connection passwords and tokens with (004
-        /// MelletraCryptography); a value saved in one session must decrypt in the next.
+        /// The method and scope the add-in stores connection passwords and tokens with
+        /// (MelletraCryptography); a value saved in one session must decrypt in the next.
         /// </summary>
         [Fact]
         public void StoredSecretDecryptsToTheOriginalInALaterHandler()
