@@ -336,12 +336,12 @@ namespace SylaTra
             {
                 if (exporter.DataFileInfo != null && exporter.DataFileInfo.Exists)
                 {
-                    WriteDataAsync(exporter.SheetName, exporter.GetType().FullName, exporter.DataFileInfo);
+                    WriteData(exporter.SheetName, exporter.GetType().FullName, exporter.DataFileInfo);
                 }
             }
         }
 
-        private void WriteDataAsync(string sheetName, string exporterType, FileInfo dataFileInfo)
+        private void WriteData(string sheetName, string exporterType, FileInfo dataFileInfo)
         {
             Worksheet sheet = null;
             QueryTables queryTables = null;
@@ -583,9 +583,9 @@ namespace SylaTra
         private System.Windows.Forms.NativeWindow GetExcelAsWindow()
         {
             System.Windows.Forms.NativeWindow nativeWin = new System.Windows.Forms.NativeWindow();
-            Microsoft.Office.Interop.Excel._Application excelA = HostApplication as Microsoft.Office.Interop.Excel._Application;
+            Microsoft.Office.Interop.Excel._Application excelApplication = HostApplication as Microsoft.Office.Interop.Excel._Application;
             // Wrapping Excel's main window handle lets dialogs open modal to Excel.
-            nativeWin.AssignHandle(new IntPtr(excelA.Hwnd));
+            nativeWin.AssignHandle(new IntPtr(excelApplication.Hwnd));
             return nativeWin;
         }
 
@@ -645,16 +645,16 @@ namespace SylaTra
         private int GetNextFreeLine()
         {
             int currentRow = 0;
-            double aColumnDataCount = 1;
+            double rowDataCount = 1;
 
             // Scans down from row 1 until a row holds no values in any column, so a blank row
             // inside the data ends the scan there.
-            while (aColumnDataCount > 0)
+            while (rowDataCount > 0)
             {
                 string currentCell = "A" + (++currentRow).ToString();
                 Range currentRange = ExcelApp.get_Range(currentCell, currentCell).EntireRow;
                 // CountA counts non-empty cells across the whole row, not just column A.
-                aColumnDataCount = ExcelApp.WorksheetFunction.CountA(currentRange);
+                rowDataCount = ExcelApp.WorksheetFunction.CountA(currentRange);
             }
             return currentRow;
         }

@@ -553,10 +553,10 @@ namespace Melletra.DotNetCore.Connections.Helpers
                 {
                     using (var client = await GetMelletraClient(connection))
                     {
-                        var ur = await GetValidProducts(token, client, user);
+                        var validProducts = await GetValidProducts(token, client, user);
                         if (token.IsCancellationRequested)
                             return null;
-                        client.CheckForPermissions(product, user, ur);
+                        client.CheckForPermissions(product, user, validProducts);
                     }
                 }
                 return connection;

@@ -1127,7 +1127,7 @@ namespace SellaLor.Manager
     /// <returns>The first IPv4 address of the host, or "?" if none is found.</returns>
     private string GetLocalIPAddress()
     {
-      string IPAddress = "?";
+      string ipAddress = "?";
 
       // Only the first IPv4 address in DNS order is used. Hosts with only IPv6 addresses report
       // "?", and a failed DNS lookup throws.
@@ -1135,13 +1135,13 @@ namespace SellaLor.Manager
       {
         if (item.AddressFamily == AddressFamily.InterNetwork)
         {
-          IPAddress = item.ToString();
+          ipAddress = item.ToString();
 
           break;
         }
       }
 
-      return IPAddress;
+      return ipAddress;
     }
 
   }

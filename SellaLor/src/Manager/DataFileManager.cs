@@ -89,9 +89,9 @@ namespace SellaLor.Manager
             }
 
             // Pass this in the stream header
-            IDictionary<string, string> steamHeaderData = new Dictionary<string, string>();
+            IDictionary<string, string> streamHeaderData = new Dictionary<string, string>();
             // The content type travels as a header on the streamed body, not in the query string.
-            steamHeaderData["Content-Type"] = contentType;
+            streamHeaderData["Content-Type"] = contentType;
 
             var uri = "/api/data/v1/data-files";
             if (queryString.Count > 0)
@@ -107,7 +107,7 @@ namespace SellaLor.Manager
             cancelToken,
             uri,
             stream,
-            steamHeaderData);
+            streamHeaderData);
 
             return response;
         }

@@ -139,7 +139,7 @@ namespace SellaLor.Manager
         public async Task SendEvent(string eventName, object data, bool sendSocketID)
         {
             // Push data out to the pusher channel!
-            var dataFileSent = new PusherTriggerEventRequest
+            var triggerRequest = new PusherTriggerEventRequest
             {
                 Channel = _channel.Name,
                 Event = eventName,
@@ -149,7 +149,7 @@ namespace SellaLor.Manager
 
             // Uses CancellationToken.None, so this post cannot be cancelled and does not call
             // EnsureAuthenticatedAsync.
-            await _client.PostAsync(CancellationToken.None, string.Format("/api/data/v1/onboard/agents/{0}/triggerPush", _agentId), dataFileSent);
+            await _client.PostAsync(CancellationToken.None, string.Format("/api/data/v1/onboard/agents/{0}/triggerPush", _agentId), triggerRequest);
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace SylaTra.Controls
             // Clears the browser before the embedded page is assigned below.
             webBrowser.DocumentText = string.Empty;
 
-            GetHelpDataFromRtf();
+            GetHelpDataFromHtml();
 
             // Settings are read once here, so a change made while the dialog is open takes effect
             // only on the next open.
@@ -388,7 +388,7 @@ namespace SylaTra.Controls
         /// Reads the export help page from the assembly's embedded resources and shows it in the
         /// browser.
         /// </summary>
-        private void GetHelpDataFromRtf()
+        private void GetHelpDataFromHtml()
         {
             // The name is the default namespace plus the folder and file name. If the file is
             // renamed or moved, the stream comes back null.

@@ -134,19 +134,19 @@ namespace SylaTra.Domain
                     if (optionSyntax != null && optionSyntax.Length > 0)
                     {
                         //for each option syntax parse the values
-                        foreach (string t in optionSyntax)
+                        foreach (string option in optionSyntax)
                         {
-                            string[] values2 = t.Split(new[] {"="}, StringSplitOptions.RemoveEmptyEntries);
-                            if (values2.Length >= 2)
+                            string[] nameAndValue = option.Split(new[] {"="}, StringSplitOptions.RemoveEmptyEntries);
+                            if (nameAndValue.Length >= 2)
                             {
                                 // Only a value of "true" (any case) turns an option on. "false" or
                                 // any other value drops it silently, so absent and false mean the
                                 // same thing. Parts after the second "=" are ignored: "a=b=true"
                                 // gives the value "b" and is not added.
-                                if (values2[1].ToLower() == "true")
+                                if (nameAndValue[1].ToLower() == "true")
                                 {
                                     //add the option if it was set to true ex: allowduplicate=true
-                                    cmd.Options.Add(values2[0].ToLower());
+                                    cmd.Options.Add(nameAndValue[0].ToLower());
                                 }
                             }
                             else
@@ -157,7 +157,7 @@ namespace SylaTra.Domain
                                 // example, "allowduplicate|sendnotification=true" adds
                                 // "allowduplicate" and then "sendnotification". IsValid rejects a
                                 // segment that matches no option name.
-                                cmd.Options.Add(t.ToLower());
+                                cmd.Options.Add(option.ToLower());
                             }
                         }
                     }

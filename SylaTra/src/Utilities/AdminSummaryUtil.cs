@@ -53,10 +53,10 @@ namespace SylaTra.Utilities
 
             do
             {
-                var blah = await client.GetDatasetCollectionAsync(limit, offset, token);
-                rv.AddRange(blah.DataSources);
+                var datasetPage = await client.GetDatasetCollectionAsync(limit, offset, token);
+                rv.AddRange(datasetPage.DataSources);
 
-                if (offset + limit >= blah.Metadata.TotalDatasourceCount)
+                if (offset + limit >= datasetPage.Metadata.TotalDatasourceCount)
                 {
                     cont = false;
                 }

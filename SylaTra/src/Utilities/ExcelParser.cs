@@ -18,11 +18,11 @@ namespace SylaTra.Utilities
         //  Current Excel row we are processing
         public int CurrentRow { get; set; }
 
-        //  Cell x-coordinate
-        private int x;
+        //  Row of the cell being read
+        private int cellRow;
 
-        //  Cell y-coordinate
-        private int y;
+        //  Column of the cell being read
+        private int cellColumn;
 
         //  Reference to the current Excel instance
         private Excel.Application Application;
@@ -53,9 +53,9 @@ namespace SylaTra.Utilities
             {
                 // Rows and columns are 0-based here and Excel cells 1-based, so CurrentRow 0 reads
                 // row 1.
-                x = CurrentRow + 1;
-                y = currentColumn + 1;
-                Excel.Range cell = Application.ActiveSheet.Cells[x, y] as Excel.Range;
+                cellRow = CurrentRow + 1;
+                cellColumn = currentColumn + 1;
+                Excel.Range cell = Application.ActiveSheet.Cells[cellRow, cellColumn] as Excel.Range;
                 if (cell != null)
                 {
                     rowData.Add(cell.Value2);

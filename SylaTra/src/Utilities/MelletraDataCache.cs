@@ -54,7 +54,7 @@ namespace SylaTra.Utilities
         private bool _pagesFetched;
 
         private Dictionary<long, List<PageSummary>> _pageHierarchy;
-        private bool _pageHierarchFetched;
+        private bool _pageHierarchyFetched;
 
         private Dictionary<long, List<Card>> _cardCache;
         private Dictionary<long, CardDataSource> _cardDataSetCache;
@@ -100,7 +100,7 @@ namespace SylaTra.Utilities
 
             _pageHierarchy = new Dictionary<long, List<PageSummary>>();
             _pagesFetched = false;
-            _pageHierarchFetched = false;
+            _pageHierarchyFetched = false;
 
             _cardCache = new Dictionary<long, List<Card>>();
             _cardDataSetCache = new Dictionary<long, CardDataSource>();
@@ -411,7 +411,7 @@ namespace SylaTra.Utilities
         {
             // Built from GetPages and filled only once. Pages without a parent id never appear as
             // children. The key is the parent page id.
-            if (!_pageHierarchFetched)
+            if (!_pageHierarchyFetched)
             {
                 var allPages = await this.GetPages();
 
@@ -434,7 +434,7 @@ namespace SylaTra.Utilities
                     }
                 }
 
-                _pageHierarchFetched = true;
+                _pageHierarchyFetched = true;
             }
 
             return _pageHierarchy;
@@ -655,7 +655,7 @@ namespace SylaTra.Utilities
             }
         }
 
-        public async Task<KpiDataSet> GetDataSetByKip(long kpi)
+        public async Task<KpiDataSet> GetDataSetByKpi(long kpi)
         {
             try
             {

@@ -68,9 +68,9 @@ namespace SylaTra.Utilities
             foreach (var cardId in cardIds)
             {
 
-                var cards = await _sourceclient.GetCardDatasetAsync(cardId.ToString(), _token);
+                var cardDatasets = await _sourceclient.GetCardDatasetAsync(cardId.ToString(), _token);
 
-                var dataset = cards.Datasources.FirstOrDefault();
+                var dataset = cardDatasets.Datasources.FirstOrDefault();
                 if (null == dataset)
                 {
                     _logger($"could not find dataset for card {cardId}");
@@ -423,9 +423,9 @@ namespace SylaTra.Utilities
         public async Task<CardEditResponse> SyncCard(string sourceCardId, string destinationCardId)
         {
             
-            var sourceCards = await _sourceclient.GetCardDatasetAsync(sourceCardId, _token);
+            var sourceCardDatasets = await _sourceclient.GetCardDatasetAsync(sourceCardId, _token);
 
-            var dataset = sourceCards.Datasources.FirstOrDefault();
+            var dataset = sourceCardDatasets.Datasources.FirstOrDefault();
 
             if (null == dataset)
             {
@@ -627,10 +627,10 @@ namespace SylaTra.Utilities
         protected async Task<CardEditResponse> ReplicateDrillCards(string drillCardId, long destCardId, string sourceDatasetId, string destinationDatasetId,
             long? destPageId = null)
         {
-            var drillCards = await _sourceclient.GetCardDatasetAsync(drillCardId, _token);
-            if (drillCards != null)
+            var drillCardDatasets = await _sourceclient.GetCardDatasetAsync(drillCardId, _token);
+            if (drillCardDatasets != null)
             {
-                var dataset = drillCards.Datasources.FirstOrDefault();
+                var dataset = drillCardDatasets.Datasources.FirstOrDefault();
                 if (null == dataset)
                 {
                     _logger($"ERROR - Could not find any dataset associated to drill card: {drillCardId}");
@@ -672,10 +672,10 @@ namespace SylaTra.Utilities
 
         protected async Task<CardEditResponse> SyncDrillCards(string drillCardId, long destCardId, string sourceDatasetId, string destinationDatasetId)
         {
-            var drillCards = await _sourceclient.GetCardDatasetAsync(drillCardId, _token);
-            if (drillCards != null)
+            var drillCardDatasets = await _sourceclient.GetCardDatasetAsync(drillCardId, _token);
+            if (drillCardDatasets != null)
             {
-                var dataset =  drillCards.Datasources.FirstOrDefault();
+                var dataset =  drillCardDatasets.Datasources.FirstOrDefault();
                 if (null == dataset)
                 {
                     _logger($"ERROR - Could not find any dataset associated to drill card: {drillCardId}");

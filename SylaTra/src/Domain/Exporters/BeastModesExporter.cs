@@ -60,7 +60,7 @@ namespace SylaTra.Domain.Exporters
             try
             {
                 // Cards whose data set is null or has no calculations add no rows.
-                var dataSet = await this.Cache.GetDataSetByKip(card.CardId);
+                var dataSet = await this.Cache.GetDataSetByKpi(card.CardId);
                 if (dataSet != null && dataSet.Formulas != null && dataSet.Formulas.Calculations != null && dataSet.Formulas.Calculations.Count > 0)
                 {
                     var duplicates = this.GetDuplicateCalculations(dataSet.Formulas.Calculations);

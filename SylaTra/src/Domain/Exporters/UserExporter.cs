@@ -249,7 +249,7 @@ namespace SylaTra.Domain.Exporters
             }
             // Checks only users loaded at the start; users created earlier in the same push are
             // not in the dictionary, so duplicate new rows are not caught here.
-            if (users.Values.Any(exitingUser => exitingUser.EmailAddress.ToLowerInvariant().Equals(email.ToLowerInvariant())))
+            if (users.Values.Any(existingUser => existingUser.EmailAddress.ToLowerInvariant().Equals(email.ToLowerInvariant())))
             {
                 ((Excel.Range)row.Cells[5]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.LightGray;

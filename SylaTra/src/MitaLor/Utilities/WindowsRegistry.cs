@@ -5,13 +5,13 @@ namespace MitaLor.Utilities
 {
     public static class WindowsRegistry
     {
-        private static readonly string featuredBrowserEmulationPath1 =
+        private static readonly string browserEmulationPath =
             @"SOFTWARE\Microsoft\Internet Explorer\MAIN\FeatureControl\FEATURE_BROWSER_EMULATION";
 
         /// <summary>
         /// Explicit redirected path for 32-bit processes, written alongside the native path.
         /// </summary>
-        private static readonly string featuredBrowserEmulationPath2 =
+        private static readonly string browserEmulationWow6432Path =
             @"SOFTWARE\Wow6432Node\Microsoft\Internet Explorer\MAIN\FeatureControl\FEATURE_BROWSER_EMULATION";
 
         public static bool SetCurrentUserRegistry(string path, string key, object value,
@@ -46,12 +46,12 @@ namespace MitaLor.Utilities
             // Both views get the same value as a DWORD; the second write is attempted only if the
             // first succeeds, so a false result may leave the native view set and the Wow6432Node
             // view unset.
-            var ret = SetCurrentUserRegistry(featuredBrowserEmulationPath1, applicationExecutableName, value,
+            var ret = SetCurrentUserRegistry(browserEmulationPath, applicationExecutableName, value,
                                              RegistryValueKind.DWord);
 
             if (ret)
             {
-                ret = SetCurrentUserRegistry(featuredBrowserEmulationPath2, applicationExecutableName, value,
+                ret = SetCurrentUserRegistry(browserEmulationWow6432Path, applicationExecutableName, value,
                                              RegistryValueKind.DWord);
             }
 
