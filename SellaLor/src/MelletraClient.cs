@@ -152,7 +152,7 @@ namespace SellaLor
 
             // 24 h = 86,400,000 ms, so long transfers are limited by cancellation tokens and
             // MaxRetryTimeout rather than by HttpClient.
-            HttpClient = new HttpClient(HttpClientHandler) {Timeout = TimeSpan.FromMilliseconds(24 /*hours */ * 60 /*minutes */ * 60 /*seconds */ * 1000 /* milliseconds */)};
+            HttpClient = new HttpClient(HttpClientHandler) {Timeout = TimeSpan.FromMilliseconds(InternalConstants.DefaultHttpRequestTimeout)};
 
             Authentication = auth;
             // With an empty domain, BaseAddress stays unset. Relative URLs and the

@@ -288,7 +288,7 @@ namespace SellaLor.Manager
             client.RaiseRequestProgress("Requesting Melletra DataSets collection.");
             IDictionary<string, string> parameters = new Dictionary<string, string>();
             // The page size is fixed at 50. A page with fewer than 50 items ends the loop.
-            parameters.Add("limit", 50L.ToString());
+            parameters.Add("limit", InternalConstants.DatasourcesEndpointBatchSize.ToString());
             if (!string.IsNullOrEmpty(ownerId)) parameters.Add("ownerId", ownerId);
             if (!string.IsNullOrEmpty(nameLike)) parameters.Add("nameLike", nameLike);
 
@@ -323,7 +323,7 @@ namespace SellaLor.Manager
                 // first.
                 cancelToken.ThrowIfCancellationRequested();
             }
-            while (returned >= 50);
+            while (returned >= InternalConstants.DatasourcesEndpointBatchSize);
 
             return resultList;
         }
@@ -357,7 +357,7 @@ namespace SellaLor.Manager
         {
             // The limit is capped at 50, so 200 becomes 50. Values of 50 or less pass through
             // unchanged.
-            limit = limit > 50 ? 50L : limit;
+            limit = limit > InternalConstants.DatasourcesEndpointBatchSize ? InternalConstants.DatasourcesEndpointBatchSize : limit;
 
             client.RaiseRequestProgress("Requesting Melletra DataSet collection, Limit: {0}, Offset: {1}.", limit, offset);
             IDictionary<string, string> parameters = new Dictionary<string, string>();
