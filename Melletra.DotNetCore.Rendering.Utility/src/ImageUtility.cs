@@ -54,15 +54,15 @@ namespace Melletra.DotNetCore.Rendering.Utility
                 return 0;
             }
 
-            float heightPadding = 30;
+            float heightPadding = Constants.RenderedTitleHeaderHeight;
             bool writeSummary = summary != null && !String.IsNullOrEmpty(summary.Value);
             if (writeSummary)
             {
-                heightPadding = 80;
+                heightPadding = Constants.RenderedSummaryHeaderHeight;
             }
             else
             {
-                heightPadding += 20;
+                heightPadding += Constants.RenderedTitleOnlyBuffer;
             }
             return heightPadding;
         }
@@ -92,33 +92,33 @@ namespace Melletra.DotNetCore.Rendering.Utility
                     graphics.DrawImage(bitmap, 0f, heightPadding, bitmap.Width, bitmap.Height);
                     graphics.FillRectangle(backgroundBrush, 0f, 0f, bitmap.Width, heightPadding);
 
-                    using (Font font = new Font("Open Sans Light", 16))
+                    using (Font font = new Font("Open Sans Light", Constants.RenderedTitleFontSize))
                     {
                         graphics.DrawString(title, font, Brushes.Black, 0, 0);
                     }
 
                     if (WriteSummaryNumber(summary))
                     {
-                        SizeF size = new SizeF();
-                        using (Font font = new Font("Open Sans", 22, FontStyle.Bold))
+                        SizeF valueSize = new SizeF();
+                        using (Font font = new Font("Open Sans", Constants.RenderedSummaryNumberFontSize, FontStyle.Bold))
                         {
                             // The summary value sits at y = 30, just under the 16pt title drawn at
                             // the top.
-                            graphics.DrawString(summary.Value, font, Brushes.Black, 0, 30);
+                            graphics.DrawString(summary.Value, font, Brushes.Black, 0, Constants.RenderedTitleHeaderHeight);
                             // Measured with a trailing space so the label starts one space-width
                             // after the value.
-                            size = graphics.MeasureString(summary.Value + " ", font);
+                            valueSize = graphics.MeasureString(summary.Value + " ", font);
                         }
 
-                        if (!String.IsNullOrEmpty(summary.Label) && size != default(SizeF))
+                        if (!String.IsNullOrEmpty(summary.Label) && valueSize != default(SizeF))
                         {
-                            using (Font font = new Font("Open Sans", 10))
+                            using (Font font = new Font("Open Sans", Constants.RenderedSummaryNumberLabelFontSize))
                             {
-                                SizeF size2 = graphics.MeasureString(summary.Label, font);
+                                SizeF labelSize = graphics.MeasureString(summary.Label, font);
                                 // Aligns the label's bottom with the value's bottom, lifted 7
                                 // pixels, so the small label sits on the large figure's baseline
                                 // region.
-                                graphics.DrawString(summary.Label, font, Brushes.Black, 0 + size.Width, 30 - (size2.Height) + size.Height - 7);
+                                graphics.DrawString(summary.Label, font, Brushes.Black, 0 + valueSize.Width, Constants.RenderedTitleHeaderHeight - (labelSize.Height) + valueSize.Height - 7);
                             }
                         }
                     }
@@ -198,8 +198,8 @@ namespace Melletra.DotNetCore.Rendering.Utility
                 return bitmap;
             }
 
-            var ratioX = (float)Convert.ToSingle(newSize.Width) / bitmap.Width;
-            var ratioY = (float)Convert.ToSingle(newSize.Height) / bitmap.Height;
+            var ratioX = Convert.ToSingle(newSize.Width) / bitmap.Width;
+            var ratioY = Convert.ToSingle(newSize.Height) / bitmap.Height;
             // The smaller ratio keeps the aspect ratio and fits inside the target; e.g. 400x200
             // into 200x200 gives ratio 0.5, drawn 200x100 centered at y = 50.
             var ratio = Math.Min(ratioX, ratioY);
