@@ -735,13 +735,11 @@ namespace Melletra.DotNetCore.Rendering.Utility
             CardImage cardImage = new CardImage();
             cardImage.Image.Bitmap = bmp;
 
-            CardWithImage card2 = new CardWithImage()
+            return new CardWithImage()
             {
                 Card = new CardWithOwner(card),
                 CardImage = cardImage
             };
-
-            return card2;
         }
         #endregion
 
@@ -1636,10 +1634,8 @@ namespace Melletra.DotNetCore.Rendering.Utility
                     }));
                 }
 
-                var temp = HtmlRender.RenderToImageGdiPlus(html, imageSize, imageSize,
+                Bitmap imageToReturn = (Bitmap)HtmlRender.RenderToImageGdiPlus(html, imageSize, imageSize,
                     System.Drawing.Text.TextRenderingHint.AntiAliasGridFit, cssData, null, null);
-
-                Bitmap imageToReturn = (Bitmap)temp;
 
                 if (imageToReturn != null)
                 {

@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using DoubleExcel = System.Double;
 
 namespace SylaTra.Utilities
 { 
@@ -103,7 +102,7 @@ namespace SylaTra.Utilities
 	            {                    
                     // Only numeric cells in a date-like format are converted. Text that merely
                     // looks like a date is returned unchanged.
-                    if (this.IsDateFormat(cell) && cell.Value is DoubleExcel)
+                    if (this.IsDateFormat(cell) && cell.Value is double)
                     {
                         currentRow.Add(ExcelDoubleToDate(Convert.ToDouble(cell.Value)));
                     }
@@ -153,7 +152,7 @@ namespace SylaTra.Utilities
             return isDate;
         }
 
-        private static DateTime ExcelDoubleToDate(DoubleExcel value)
+        private static DateTime ExcelDoubleToDate(double value)
         {
             return ExcelParser.ExcelStartDate + TimeSpan.FromDays(value);
         }
