@@ -168,7 +168,7 @@ namespace Melletra.DotNetCore.Connections.Helpers
             return roles.Select(x => x.Description).ToList();
         }
 
-        //Check to see if the first list is a subset of the second set
+        //Check to see if the second list is a subset of the first
         private bool ListIsSubset(List<string> masterList, List<string> subsetList)
         {
             return !subsetList.Except(masterList).Any();
