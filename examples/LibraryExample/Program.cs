@@ -70,7 +70,7 @@ namespace LibraryExample
 
         // ---- jobs: one short method each, named as the README lists them ----
 
-        // jobs 12-15: datasets, upload, query and export, data files
+        // datasets, upload, query and export, data files
         private static async Task CreateDataset(string[] inputs)
         {
             var id = await _client.CreateDatasetAsync(inputs[0], "api", "Created by the library example", SchemaOf(inputs.Skip(1)));
@@ -238,7 +238,7 @@ namespace LibraryExample
             Console.WriteLine("{0} rows", table.RowCount);
         }
 
-        // ---- jobs 16-18 and 20: agents and jobs, push channel, Buzz, data access keys and replication ----
+        // ---- agents and jobs, push channel, Buzz, data access keys and replication ----
         private static void Print(SellaLor.Model.Agent.Agent a) =>
             Console.WriteLine($"agent {a.Id} '{a.Name}' ({a.Type}), owner {a.OwnerId}, {a.LocalAccount} at {a.IPAddress}, " +
                 $"started {(a.StartedUnixTimestampExtendedUtc == 0 ? "never" : a.StartedDateTimeUtc.ToString("u"))}, DSNs: {string.Join(", ", a.DSNs ?? new System.Collections.Generic.List<string>())}");
@@ -449,7 +449,7 @@ namespace LibraryExample
             }
         }
 
-        // jobs 23-24: card images (Rendering.Utility), utility helpers (Utility)
+        // card images (Rendering.Utility), utility helpers (Utility)
 
         /// <summary>
         /// 23: PAGE_ID [FOLDER]. The page's cards to images under the page's filters (the progress
@@ -559,7 +559,7 @@ namespace LibraryExample
             return Task.CompletedTask;
         }
 
-        // ---- jobs 19, 21, 22: access; sign-in branches (twofactor, saml, oauth); saved connections and Labs
+        // ---- access; sign-in branches (twofactor, saml, oauth); saved connections and Labs
 
         /// <summary>access USER_ID BADGE_ID: the user's pages and cards, who sees the badge, the fiscal calendar.</summary>
         private static async Task Access(string[] inputs)

@@ -117,7 +117,7 @@ app.MapPost("/api/data/v1/accesstokens", async (HttpRequest r) =>
     });
 });
 
-// ---- access, sign-in branches, Labs (library jobs 19, 21, 22) -------------------------------
+// ---- access, sign-in branches, Labs -------------------------------
 // These paths need no Melletra sign-in: they check their own codes, tokens and keys.
 open = [.. open, "/api/domoweb/auth/validateTwoFactor", "/api/identity/v1/authentication/twoFactorEmail", "/sso/", "/api/oauth2/",
     "/api/v1/customers/register", "/api/crud/v1/applications/me"];
@@ -679,7 +679,7 @@ app.MapPost("/api/data/v1/onboard/agents/{agentId}/logs/{level}", async (string 
     return Results.Ok();
 });
 
-// ---- agents and jobs, push channel, Buzz, data access keys, user replication (library jobs 16-18, 20)
+// ---- agents and jobs, push channel, Buzz, data access keys, user replication
 IResult NoAgent(long id) => Error(404, $"Agent {id} not found");
 app.MapPost("/api/data/v1/onboard/agents", async (HttpRequest r, HttpContext c) =>
 {

@@ -1,4 +1,4 @@
-// Stand-in for the service's agent side (the library jobs 16-18 and 20), held in memory: agents with
+// Stand-in for the service's agent side, held in memory: agents with
 // their jobs (config, schedule, execution history), the notifications sent to users (also written to
 // the log), Buzz channels (seeded as "buzzChannels") with the messages posted to them, users' data
 // access keys per dataset, and the push channel: a Pusher-protocol (version 7) WebSocket server whose

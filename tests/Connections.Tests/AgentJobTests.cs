@@ -19,7 +19,7 @@ using static Connections.Tests.ServiceTests;
 namespace Connections.Tests
 {
     /// <summary>
-    /// The library jobs 16-18 and 20 (agents and jobs, push channel, Buzz, data access keys and user
+    /// The library's agent calls (agents and jobs, push channel, Buzz, data access keys and user
     /// replication) through the SDK's managers against the running stand-in, as a caller runs them.
     /// </summary>
     public class AgentJobTests

@@ -23,7 +23,7 @@ using static Melletra.DotNetCore.Utility.Constants;
 namespace Connections.Tests
 {
     /// <summary>
-    /// Library jobs 19 (access lists), 21 (sign-in branches) and 22 (saved connections and Labs) against the
+    /// Access lists, sign-in branches, saved connections and Labs, against the
     /// stand-in at https://localhost:8443. The OAuth sign-in runs the browser stand-in (stubs/Browser/xdg-open,
     /// put first on PATH here); the saved connection to the domain is put back after the tests that save one.
     /// </summary>

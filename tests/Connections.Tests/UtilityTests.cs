@@ -9,7 +9,7 @@ using Xunit;
 namespace Connections.Tests
 {
     /// <summary>
-    /// Library job 24: the Utility part's helpers as the library example calls them, and the rules they
+    /// The Utility part's helpers as the library example calls them, and the rules they
     /// rest on. The settings file lives in the current folder, so those tests run in a folder of their own.
     /// </summary>
     public class UtilityTests

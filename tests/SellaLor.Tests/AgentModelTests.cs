@@ -5,7 +5,7 @@ using Xunit;
 namespace SellaLor.Tests
 {
     /// <summary>
-    /// The rules of the agent job reports (library job 16): an execution's error codes and messages
+    /// The rules of the agent job reports: an execution's error codes and messages
     /// fill one entry, and a notification keeps only real error texts.
     /// </summary>
     public class AgentModelTests

@@ -11,7 +11,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace SylaTra.Tests
 {
     /// <summary>
-    /// Job 8: card, page and data set command rows run by EXECUTE from instance A (8443) to B (8444), the
+    /// Card, page and data set command rows run by EXECUTE from instance A (8443) to B (8444), the
     /// results read from "Sheet1Output" and the instances read back through the SDK. Names carry a tag,
     /// so a second run against the same instances finds its own pages.
     /// </summary>

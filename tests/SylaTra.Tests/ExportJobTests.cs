@@ -15,7 +15,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace SylaTra.Tests
 {
     /// <summary>
-    /// Jobs 4 and 5: Export SylaTra Data and Push Edits, clicked through the ribbon and the export dialog
+    /// Export SylaTra Data and Push Edits, clicked through the ribbon and the export dialog
     /// against instance A (8443); the sheets are checked against the instance read through the SDK.
     /// </summary>
     public class ExportJobTests

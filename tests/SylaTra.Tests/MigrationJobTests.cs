@@ -16,7 +16,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace SylaTra.Tests
 {
     /// <summary>
-    /// Job 9: Feature Migration ▸ Publication Groups and its EXECUTE, against localhost:8443 (run under xvfb-run).
+    /// Feature Migration ▸ Publication Groups and its EXECUTE, against localhost:8443 (run under xvfb-run).
     /// Each test adds its own publication group (unique filter names), with two data sources and a filter on a
     /// data source the group lacks, and removes what it made.
     /// </summary>

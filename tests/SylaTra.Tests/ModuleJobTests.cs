@@ -11,7 +11,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 
 namespace SylaTra.Tests
 {
-    /// <summary>Jobs 1, 2, 6, 10 and 11: the module started as ExcelHost starts it (run under xvfb-run).</summary>
+    /// <summary>The module started as ExcelHost starts it (run under xvfb-run).</summary>
     public class ModuleJobTests
     {
         private const string Emulation = @"SOFTWARE\Microsoft\Internet Explorer\MAIN\FeatureControl\FEATURE_BROWSER_EMULATION";

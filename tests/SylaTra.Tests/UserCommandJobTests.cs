@@ -12,7 +12,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 namespace SylaTra.Tests
 {
     /// <summary>
-    /// Job 7: user and group command rows inserted with the ribbon buttons, filled in and run by EXECUTE
+    /// User and group command rows inserted with the ribbon buttons, filled in and run by EXECUTE
     /// against A (8443) and B (8444); the Result column of "Sheet1Output" and the instances (read through
     /// the SDK) are checked. Every user and group a test makes carries a tag, so tests tolerate a rerun.
     /// </summary>

@@ -14,7 +14,7 @@ using Xunit;
 namespace UI.Tests
 {
     /// <summary>
-    /// Library job 23 (card images) against the running stand-in at https://localhost:8443: page 3181 of
+    /// Card images from the library, against the running stand-in at https://localhost:8443: page 3181 of
     /// seed-a holds a table card (4181, Sales), a chart (4182, Customers), a SUMO card (4183, Sales), a
     /// document (4184) and an app card (4185), under the page filters Region IN West,East (no dataset),
     /// Product NOT_IN Gizmo (no dataset) and Segment EQUALS Enterprise (Customers).

@@ -11,7 +11,7 @@ using Xunit;
 namespace UI.Tests
 {
     /// <summary>
-    /// The connect wizard's sign-in branches (library job 21): a two-factor user on localhost:8443, and an
+    /// The connect wizard's sign-in branches: a two-factor user on localhost:8443, and an
     /// instance of the stand-in this test starts on localhost:8445 with its sign-in method set to single
     /// sign-on, where an access token of its seed makes the connection.
     /// </summary>
