@@ -163,6 +163,12 @@ namespace Connections.Tests
                 Assert.Contains(Product.Writer, MelletraAccount.Load(Domain).ProductList);
                 await helper.ValidateConnection(Domain, Product.Admin, None);
                 Assert.Contains("Admin Add-in", refused);
+                // Another user of the same domain signs in as itself: a participant may open Writer, not the SDK.
+                refused = null;
+                Assert.NotNull(await helper.ValidateConnection(Connection("pat.lee@sylatra.example"), Product.Writer, None));
+                Assert.Null(refused);
+                await helper.ValidateConnection(Connection("pat.lee@sylatra.example"), Product.SellaLor, None);
+                Assert.Contains("Role of 'Admin'", refused);
             }
             finally
             {
@@ -172,7 +178,7 @@ namespace Connections.Tests
             using (var client = Provider.CreateClient(Connection("pat.lee@sylatra.example")))
             {
                 var user = await client.Users.GetCurrentUserAsync(None);
-                Assert.Equal(new[] { Product.Workbench }, (await helper.GetValidProducts(None, client, user.Role)).ToArray());
+                Assert.Equal(new[] { Product.Workbench, Product.Writer }, (await helper.GetValidProducts(None, client, user.Role)).ToArray());
                 Assert.Equal(new[] { Product.PowerPoint }, (await helper.GetValidProducts(None, client, "")).ToArray());
             }
             Assert.Equal("Export From Melletra", RolesHelper.GetRolesHelper().GetRole("CONTENT.export").Description);

@@ -394,6 +394,7 @@ namespace Melletra.DotNetCore.Connections.Helpers
                 else if (rl.Equals("participant"))
                 {
                     toReturn.Add(Product.Workbench);
+                    toReturn.Add(Product.Writer);
                 }
             }
             return toReturn;
@@ -496,8 +497,8 @@ namespace Melletra.DotNetCore.Connections.Helpers
             {
                 SellaLor.Model.User.User user;
                 // A cached user means authentication is skipped and the given connection is
-                // returned as is for this domain.
-                if (!_userCache.TryGetPlainValue(connection.Domain, out user))
+                // returned as is for this domain and user name.
+                if (!_userCache.TryGetPlainValue(GetProductCacheKey(connection), out user))
                 {
                     //we'll start by attempting to authenticate with the provided connection information.                    
                     using (var client = await GetMelletraClient(connection))
@@ -541,10 +542,9 @@ namespace Melletra.DotNetCore.Connections.Helpers
                         }
                         attempts = null; //destroy
                     }
-                    // Keyed by domain only, so any later validation for the same domain within the
-                    // cache window reuses this user and skips authentication entirely, whichever
-                    // connection is passed in.
-                    _userCache.AddOrUpdate(connection.Domain, user); //we do this to minimize the number of requests we make to Melletra Office, since that user data doesn't change, cache it.                    
+                    // Keyed by domain and user name, so a later validation of the same user within
+                    // the cache window reuses this user and skips authentication.
+                    _userCache.AddOrUpdate(GetProductCacheKey(connection), user); //we do this to minimize the number of requests we make to Melletra Office, since that user data doesn't change, cache it.                    
                 }
 
                 // Product.None means authentication only; any other product also runs the
