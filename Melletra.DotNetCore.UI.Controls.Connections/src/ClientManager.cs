@@ -70,9 +70,9 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
         /// <returns>An updated IMelletraAuth instance.</returns>
         public static async Task<IMelletraAuth> CreateSSOConnection(IWin32Window parent, MelletraConnection connection, ServerAuthTypeResponse serverAuth = null)
         {
-            // This task is completed only from the SamlResponse handler. If another prompt is
-            // already open, or the server is not SAML, nothing completes it and the await below
-            // never returns.
+            // This task is completed from the SamlResponse handler, or when the browser closes
+            // without a response. If another prompt is already open, or the server is not SAML, it
+            // is completed at once with the connection's current auth.
             var tcs = new TaskCompletionSource<IMelletraAuth>();
 
             var tempClient = _clientProvider.GetUnauthenticatedClient(connection);
@@ -83,11 +83,10 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                 serverAuth = await GetServerAuthenticationType(connection);
             }
 
+            // Don't prompt more than once per program execution
+            bool promptForSsoLogin = false;
             if (serverAuth.Type == ServerAuthentication.Saml)
             {
-                // Don't prompt more than once per program execution
-                bool promptForSsoLogin = false;
-                
                 // Check and set under the lock so that concurrent unauthorized responses open at
                 // most one SSO browser.
                 lock (ClientCacheLocker)
@@ -107,17 +106,29 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                     {
 
                         var ssoBrowser = new SSOBrowser(serverAuth);
+                        bool samlResponded = false;
                         // Closing the browser by any route clears the prompt flag. This includes
                         // the Close call in the SAML handler, so a later failure can prompt again.
                         ssoBrowser.OnSsoBrowserClosed += OnSsoBrowserClose;
+                        // Closed without a SAML response, the caller gets the connection's current auth.
+                        ssoBrowser.OnSsoBrowserClosed += () => { if (!samlResponded) tcs.TrySetResult(MitaLorAuthProvider.Instance.CreateAuth(connection)); };
 
                         ssoBrowser.SamlResponse += async (string samlResponse) =>
                         {
+                            samlResponded = true;
                             ssoBrowser.Close();
 
-                            // A failed SAML login yields a null token. It is still saved, as an
-                            // empty session token, and the task still completes.
-                            var token = await AcquireSessionToken(tempClient, samlResponse);
+                            // A failed SAML login, or a login call that throws, yields a null
+                            // token. It is still saved, as an empty session token, and the task
+                            // still completes.
+                            string token = null;
+                            try
+                            {
+                                token = await AcquireSessionToken(tempClient, samlResponse);
+                            }
+                            catch (Exception)
+                            {
+                            }
 
                             SaveConnectionAsSSO(connection, token);
 
@@ -130,8 +141,11 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
                     }, null);
                 }
             }
-            // Callers wait here until the SSO login finishes. Cancelling the browser leaves this
-            // pending.
+            if (!promptForSsoLogin)
+            {
+                tcs.SetResult(MitaLorAuthProvider.Instance.CreateAuth(connection));
+            }
+            // Callers wait here until the SSO login finishes or the browser closes.
             return await tcs.Task;
         }
 

@@ -52,8 +52,7 @@ namespace UI.Tests
                         ui.Click(wizard, "Next >");
                         ui.WaitFor(() => wizard.Controls.Find("warningPanel", true)[0].Visible, "the domain warning");
                         ui.Click(wizard, "Next >");
-                        ui.WaitFor(() => PageOf(wizard) == "ssoWizardPage", "the single sign-on page");
-                        ui.Click(wizard, "Next >");
+                        // The single sign-on page gets no session from a server that is not SAML and moves on by itself.
                         ui.WaitFor(() => PageOf(wizard) == "accessTokenPage", "the access token page");
                         ui.SetText(wizard, "accessTokenBox", SeededAccessToken);
                         ui.Click(wizard, "Apply");
