@@ -17,8 +17,8 @@ namespace SylaTra.Tests
 {
     /// <summary>
     /// Feature Migration ▸ Publication Groups and its EXECUTE, against localhost:8443 (run under xvfb-run).
-    /// Each test adds its own publication group (unique filter names), with two data sources and a filter on a
-    /// data source the group lacks, and removes what it made.
+    /// Each test adds its own publication group (unique filter names), with two data sources, a filter on a
+    /// data source the group lacks and a filter with a column but no name, and removes what it made.
     /// </summary>
     public class MigrationJobTests
     {
@@ -112,7 +112,8 @@ namespace SylaTra.Tests
                 Title = "Migration " + Name;
                 Client.PublicationGroups.CreatePublicationGroupAsync(CancellationToken.None, JsonConvert.DeserializeObject<CreatePublicationGroup>(
                     "{'title':'" + Title + "','landingPage':3005,'pages':[3005],'filters':[{'name':'" + Name + "','column':'Region','dataSourceId':'" + Sales + "'}," +
-                    "{'name':'" + Name + "all','column':null,'dataSourceId':'" + Customers + "'},{'name':'" + Name + "x','column':'Region','dataSourceId':'3f2a1c40-0a11-4b6e-9c01-5a1e00000005'}]," +
+                    "{'name':'" + Name + "all','column':null,'dataSourceId':'" + Customers + "'},{'name':'" + Name + "x','column':'Region','dataSourceId':'3f2a1c40-0a11-4b6e-9c01-5a1e00000005'}," +
+                    "{'name':null,'column':'Region','dataSourceId':'" + Sales + "'}]," +
                     "'groups':[{'name':'G','emails':['jordan.kim@sylatra.example'],'groupIds':[2001],'vars':{'" + Name + "':{'values':['A','B']},'" + Name + "x':{'values':['C']}}}]," +
                     "'sources':[{'all':true,'ds':{'dataSourceId':'" + Sales + "'}},{'all':true,'ds':{'dataSourceId':'" + Customers + "'}}]}")).Wait();
                 Id = Client.PublicationGroups.GetPublicationGroupsAsync(CancellationToken.None).Result.Single(g => g.Title == Title).Id.ToString();

@@ -302,8 +302,8 @@ namespace SylaTra.Domain.Exporters
                 foreach(Variable var in userGroup.Vars.Variables)
                 {
                     // Only variables whose name equals the filter name supply values for this
-                    // recipient.
-                    if(filter.Name.Equals(var.Name))
+                    // recipient; a filter with no name matches none.
+                    if(string.Equals(filter.Name, var.Name))
                     {
                         if(var.Wildcard == true)
                         {
