@@ -47,7 +47,7 @@ namespace SylaTra.Tests
         }
 
         [Fact]
-        public void PushEdits_SendsAnEditedTitleAndMarksAnEmptyEmail()
+        public void PushEdits_SendsAnEditedTitle_MarksAnEmptyEmail_CountsAnIdThatIsNoUser()
         {
             using (var driver = new ModuleDriver())
             using (MelletraClient client = Sdk())
@@ -62,14 +62,16 @@ namespace SylaTra.Tests
                     Run(driver, "Export", DataExporter.User);
                     List<string[]> rows = driver.Do(() => ModuleDriver.Rows(driver.Sheet("Users")));
                     int edited = rows.FindIndex(r => r[0] == user.Id.ToString()) + 1, other = edited == 2 ? 3 : 2;
+                    int notUser = new[] { 2, 3, 4 }.First(r => r != edited && r != other);
                     string otherEmail = rows[other - 1][4];
                     driver.Do(() =>
                     {
                         Cell(driver, edited, 3).Value = "After " + tag;
                         Cell(driver, other, 5).Value = null;
+                        Cell(driver, notUser, 1).Value = "id " + tag;
                     });
 
-                    Assert.StartsWith("0 user(s) created", Run(driver, "Push Edits"));
+                    Assert.Equal("0 user(s) created, 1 user(s) updated with 2 errors.", Run(driver, "Push Edits"));
                     Assert.Equal("After " + tag, client.Users.GetUserAsync(None, user.Id).Result.Title);
                     Assert.Equal(otherEmail, client.Users.GetUserAsync(None, long.Parse(rows[other - 1][0])).Result.EmailAddress);
                     Assert.Equal(Color.Red, driver.Do(() => Cell(driver, other, 5).Interior.Color));

@@ -137,10 +137,15 @@ namespace SylaTra.Domain.Exporters
                 }
                 else
                 {
-                    // The id must parse as a long and be present in the cache, otherwise Parse or
-                    // the dictionary lookup throws and ends the whole push.
-                    var id = long.Parse(idKey.ToString());
-                    var user = userDict[id];
+                    // An id that does not parse as a long, or is not a user in the cache, counts
+                    // as an error and the push goes on with the next row.
+                    long id;
+                    User user;
+                    if (!long.TryParse(idKey.ToString(), out id) || !userDict.TryGetValue(id, out user))
+                    {
+                        errorCount++;
+                        continue;
+                    }
                     // An unchanged row is skipped so no request is sent; DisplayName is compared
                     // by instance call and throws if the cached name is null.
                     if (user.DisplayName.Equals(name) && string.Equals(user.Title, title) && string.Equals(user.Role, profile)
@@ -249,7 +254,7 @@ namespace SylaTra.Domain.Exporters
             }
             // Checks only users loaded at the start; users created earlier in the same push are
             // not in the dictionary, so duplicate new rows are not caught here.
-            if (users.Values.Any(existingUser => existingUser.EmailAddress.ToLowerInvariant().Equals(email.ToLowerInvariant())))
+            if (users.Values.Any(existingUser => string.Equals(existingUser.EmailAddress?.ToLowerInvariant(), email.ToLowerInvariant())))
             {
                 ((Excel.Range)row.Cells[5]).Interior.Color = System.Drawing.Color.Red;
                 ((Excel.Range)row.Cells[5]).Borders.Color = System.Drawing.Color.LightGray;
