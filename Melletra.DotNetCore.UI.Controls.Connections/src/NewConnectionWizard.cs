@@ -342,9 +342,9 @@ namespace Melletra.DotNetCore.UI.Controls.Connections
         #region Lots of Validation
 
         /// <summary>
-        /// async void: anything assigned to e after the first await happens after the wizard has
-        /// already consumed the event arguments. The duplicate-account check therefore cannot block
-        /// navigation synchronously.
+        /// async void: the wizard reads e when the handler returns. GetConnections awaits nothing,
+        /// so its task is already complete, the await goes on at once and the duplicate-account
+        /// error is set on e in time to block navigation.
         /// </summary>
         private async void serverWizardPage_PageValidating(object sender, WizardPageValidatingEventArgs e)
         {
