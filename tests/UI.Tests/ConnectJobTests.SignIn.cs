@@ -13,7 +13,7 @@ namespace UI.Tests
     /// <summary>
     /// The connect wizard's sign-in branches: a two-factor user on localhost:8443, and an
     /// instance of the stand-in this test starts on localhost:8445 with its sign-in method set to single
-    /// sign-on, where an access token of its seed makes the connection.
+    /// sign-on (pingsso, or SAML), where an access token of its seed makes the connection.
     /// </summary>
     public partial class ConnectJobTests
     {
@@ -32,17 +32,19 @@ namespace UI.Tests
             });
         }
 
-        [Fact]
-        public void Connect_SsoServerTakesTheWizardThroughTheAccessTokenPage()
+        [Theory]
+        [InlineData("pingsso")]
+        [InlineData("saml2")]
+        public void Connect_SsoServerTakesTheWizardThroughTheAccessTokenPage(string authMethod)
         {
             string root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../..")), srv = "stubs/MelletraServer/";
             string certs = Environment.GetEnvironmentVariable("SYLATRA_CERTS") ?? "/var/lib/sylatra-standin";
-            using (var server = Process.Start(new ProcessStartInfo("dotnet", $"{srv}bin/Debug/net10.0/MelletraServer.dll --port 8445 --auth-method pingsso " +
+            using (var server = Process.Start(new ProcessStartInfo("dotnet", $"{srv}bin/Debug/net10.0/MelletraServer.dll --port 8445 --auth-method {authMethod} " +
                        $"--seed {srv}seed-b.json --cert {certs}/server.pem --key {certs}/server.key") { WorkingDirectory = root, UseShellExecute = false }))
             {
                 try
                 {
-                    for (int i = 0; i < 60 && !Answers(); i++) Thread.Sleep(500);
+                    for (int i = 0; i < 60 && !Answers(authMethod); i++) Thread.Sleep(500);
                     InIsolation(ui =>
                     {
                         ui.Click(ui.Open<ManageConnectionsDlg>(), "Add...");
@@ -52,7 +54,14 @@ namespace UI.Tests
                         ui.Click(wizard, "Next >");
                         ui.WaitFor(() => wizard.Controls.Find("warningPanel", true)[0].Visible, "the domain warning");
                         ui.Click(wizard, "Next >");
-                        // The single sign-on page gets no session from a server that is not SAML and moves on by itself.
+                        // The single sign-on page moves on by itself when it gets no session: at once from a server
+                        // that is not SAML, and from a SAML server once its browser is closed without a response.
+                        if (authMethod == "saml2")
+                        {
+                            ui.WaitFor(() => ui.Open<SSOBrowser>() != null, "the single sign-on browser");
+                            SSOBrowser browser = ui.Open<SSOBrowser>();
+                            ui.Do(() => { browser.Close(); return true; });
+                        }
                         ui.WaitFor(() => PageOf(wizard) == "accessTokenPage", "the access token page");
                         ui.SetText(wizard, "accessTokenBox", SeededAccessToken);
                         ui.Click(wizard, "Apply");
@@ -75,11 +84,11 @@ namespace UI.Tests
             }
         }
 
-        private static bool Answers()
+        private static bool Answers(string authMethod)
         {
             try
             {
-                return new HttpClient().GetStringAsync($"https://{SsoDomain}/api/identity/v1/authentication/method").Result.Contains("pingsso");
+                return new HttpClient().GetStringAsync($"https://{SsoDomain}/api/identity/v1/authentication/method").Result.Contains(authMethod);
             }
             catch (AggregateException)
             {
